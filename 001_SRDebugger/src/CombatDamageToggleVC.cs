@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CombatDamageToggleVC : MonoBehaviour
+{
+	/// <summary>
+	/// Damage mode this toggle selects.
+	/// </summary>
+	public CombatDamageMode Type;
+}

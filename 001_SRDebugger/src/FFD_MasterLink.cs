@@ -1,0 +1,36 @@
+using _scripts.character_sheet.modal_windows.sheets.right_click;
+using _scripts.core.managers;
+using _scripts.data_source;
+using _scripts.ui;
+using _scripts.ui.modal_windows.character_sheet;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FFD_MasterLink : MonoBehaviour
+{
+    /// <summary>
+    /// Static handle set in Awake. It points to the most recently awakened instance.
+    /// </summary>
+    public static FFD_MasterLink i;
+    public Canvas encyclopediaCanvas;
+
+    public StoreScreen storeScreen;
+    public CharacterSheetSelectionScreen characterSheetSelectionScreen;
+    public BaseEquipmentListVC baseEquipmentListVc;
+    public GraphicsSettingsController graphicsSettingsController;
+    
+    [SerializeField] private CharacterStatesVC _statesPanel;
+    
+    private void Awake()
+    {
+        i = this;
+        // The encyclopedia canvas starts hidden whatever its state in the scene.
+        encyclopediaCanvas.gameObject.SetActive(false);
+    }
+
+    public void UpdateAllScreens()
+    {
+        _statesPanel.UpdateValues();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the exit button handler of the healing panel.
+/// </summary>
+public class HealingPanelVC : MonoBehaviour
+{
+    public void OnExitBtn()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using DAS_Unity_Components;
+
+/// <summary>
+/// Tab content for the log list tab.
+/// </summary>
+public class LogTabContentVC : TabContentVC
+{
+	public override Tabs tab { get { return Tabs.LOG; } }
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+using com.torbelio.DCS.Data;
+using com.torbelio.DCS.UI;
+using DataModelManager = com.torbelio.Traveller.DataManager;
+
+/// <summary>
+/// Screen holding the login, loading and addressable download panels.
+/// </summary>
+public class LoginScreen : NavigationScreen
+{
+    [SerializeField]
+    private LoginPanelVC _loginPanel;
+
+    [SerializeField]
+    private LoadingPanelVC _loadingPanel;
+    
+    [SerializeField]
+	private AddressableDownloadPanelVC _addressableDownloadPanel;
+
+    public override void OnIncomingTransitionStarted(NavigationTransition transition)
+    {
+        base.OnIncomingTransitionStarted(transition);
+        // Every incoming transition starts with the loading panel hidden.
+        _loadingPanel.gameObject.SetActive(false);
+    }
+
+    public void ShowLoadingPanel(bool show)
+    {
+        _loadingPanel.gameObject.SetActive(show);
+    }
+
+    public void UpdateLoadingPercentage(float percent, string message = null)
+    {
+        // A null message leaves the loading panel's current message unchanged.
+        if(message!=null)
+        {            
+            _loadingPanel.ShowPercentage(percent, message);
+        }
+        else
+        {            
+            _loadingPanel.ShowPercentage(percent);
+        }
+    }
+
+    public void ShowGreeting(string text)
+    {
+        _loadingPanel.ShowGreeting(text);
+    }
+	
+	public void ShowAddressablesPanel(bool b, DataModelManager dm)
+	{
+		_addressableDownloadPanel.gameObject.SetActive(b);
+		// Initialize runs even when b is false, so this call always starts a new download wait.
+		_addressableDownloadPanel.Initialize(dm);        
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using com.torbelio.Traveller;
+using com.torbelio.Traveller.DataModel;
+using com.torbelio.Traveller.DataModel.Equipment;
+using UnityEngine;
+using UnityEngine.UI;
+using _scripts.data_source.data_models;
+using _scripts.character_sheet.modal_windows.combat;
+using scripts.ek_digital_arc_system.ui;
+using _scripts.character_sheet;
+
+
+
+/// <summary>
+/// Computer management dialog. It stores a callback for closing and sends the item to its main
+/// screen.
+/// </summary>
+public class ManageComputerWindow : ModalWindowInstant {
+
+	public EquipmentDM item;
+	public EquipmentDM selectedComponent;
+	public CharacterDM owner;
+
+	[SerializeField] private Button _closeButton;
+    public com.torbelio.Traveller.DataManager dataManager;
+
+    private WeaponComponentDescriptionPanel _componentDescr;
+	/// <summary>
+	/// The panel is looked up on first use and cached, including one on an inactive child.
+	/// </summary>
+	private WeaponComponentDescriptionPanel ComponentDescriptionPanel {
+		get {
+			if (_componentDescr == null) {
+				_componentDescr = GetComponentInChildren<WeaponComponentDescriptionPanel> (true);
+			}
+			return _componentDescr;
+		}
+	}
+
+	private ManagedWeaponPanel _mainDescr;
+	private ManagedWeaponPanel WeaponDescriptionPanel {
+		get {
+			if (_mainDescr == null) {
+				_mainDescr = GetComponentInChildren<ManagedWeaponPanel> (true);
+			}
+			return _mainDescr;
+		}
+	}
+
+	private WeaponComponentsListPanel _componentsList;
+
+	private WeaponComponentsListPanel ComponentsListPanel {
+		get {
+			if (_componentsList == null) {
+				_componentsList = GetComponentInChildren<WeaponComponentsListPanel> ();
+			}
+			return _componentsList;
+		}
+	}
+
+	private Button CloseBtn{
+		get{ return _closeButton; }
+	}
+
+	public void Setup(EquipmentDM _equipmentItem, CharacterDM _owner, com.torbelio.Traveller.DataManager _dataManager, System.Action _callback = null)
+	{
+		Debug.Log("Loading Item: " + _equipmentItem);
+		item = _equipmentItem;
+		owner = _owner;
+        dataManager = _dataManager;
+		// A null callback is allowed, and any earlier callback is replaced on each Setup.
+		_callbackOnClose = _callback;
+		
+		RefreshPanels ();
+		InitMainScreen ();
+	}
+
+    public FFD_MainScreen mainScreen;
+
+	public void InitMainScreen(){
+		// Fails with a null reference if Setup has not assigned item first.
+		mainScreen.Init(item, owner, dataManager);
+	}
+
+	public void SelectComponent(EquipmentDM _selectedComponent){
+		Debug.Log ("Selected Component: " + _selectedComponent);
+		selectedComponent = _selectedComponent;
+		RefreshPanels ();
+	}
+
+	public void RenameManaged(string _newName){		
+		Debug.LogWarning ("NOT_IMPLEMNETED: RenameManaged weapon");
+	}
+
+	public void EquipSelectedComponent(){
+		Debug.LogWarning("NOT_IMPLEMENTED: Equipping stuff");
+	}
+
+	public void UnequipSelectedComponent(){
+		Debug.LogWarning("NOT_IMPLEMENTED: removing subcomponents");
+	}
+
+	protected override void Awake(){
+		base.Awake ();
+		CloseBtn.onClick.AddListener (() => {
+			OnCloseBtn ();
+			FFD_MasterLink.i.UpdateAllScreens ();
+		});
+	}
+
+	public void RefreshPanels(){
+		Debug.Log ("refreshing panels in weapon managment window, managed stuff set?= " + (item != null));
+	}
+
+}

@@ -1,0 +1,9 @@
+using DAS_Unity_Components;
+
+/// <summary>
+/// Tab content for the free notes tab.
+/// </summary>
+public class NotesTabContentVC : TabContentVC
+{
+	public override Tabs tab { get { return Tabs.NOTES; } }
+}

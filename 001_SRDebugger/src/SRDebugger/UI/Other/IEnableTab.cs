@@ -1,0 +1,11 @@
+using UnityEngine;
+using SRDebugger.Internal;
+using SRDebugger.Services;
+
+namespace SRDebugger.UI.Other
+{
+    public interface IEnableTab
+    {
+        bool IsEnabled { get; }
+    }
+}
