@@ -19,7 +19,7 @@ namespace RPGSuiteCloud
         }
 
         protected static IApiProvider _provider;
-        protected const string _awsLambdaRootUrl = "https://cloud-api.example";
+        protected static readonly string _awsLambdaRootUrl = Environment.GetEnvironmentVariable("RPGSUITE_CLOUD_URL") ?? "https://cloud-api.example";
         protected static Dictionary<ApiTableIndices, string> _api;
 
         protected static Dictionary<ApiTableIndices, string> _awsProductionAPI = new Dictionary<ApiTableIndices, string>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using RPGSuiteCloud.Api;
 
 namespace RPGSuiteCloud.Abstraction
 {

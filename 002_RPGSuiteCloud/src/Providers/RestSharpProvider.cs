@@ -6,7 +6,6 @@ using System.Text;
 using Newtonsoft.Json;
 using RestSharp;
 using RPGSuiteCloud.Abstraction;
-using RPGSuiteCloud.Api;
 using System.Linq;
 
 namespace RPGSuiteCloud.Providers

@@ -1,0 +1,260 @@
+// Stand-in for Unity's Resources, TextAsset and ScriptableObject. A prefab is a plain text file under
+// 001_SRDebugger/Resources naming its root's component classes, one a line; art without a file is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public string text => Encoding.UTF8.GetString(data);
+        public byte[] bytes => data;
+        public long dataSize => data.Length;
+        public override string ToString() => text;
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var o = (ScriptableObject)Activator.CreateInstance(type, true);
+            o.name = "";
+            Life.Call(o, "Awake");
+            Life.Call(o, "OnEnable");
+            return o;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int fullPathHash { get; set; }
+        public int shortNameHash { get; set; }
+        public float normalizedTime { get; set; }
+        public float length { get; set; }
+        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash || Animator.StringToHash(name) == fullPathHash;
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public static class Resources
+    {
+        static string root;
+        static bool rootSearched;
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly string[] imageExt = { ".png", ".jpg", ".jpeg" };
+        static readonly string[] textExt = { ".txt", ".bytes", ".json", ".xml", ".csv", ".html", ".htm", ".yaml" };
+
+        /// The folder Resources.Load reads (<repo>/001_SRDebugger/Resources), found by walking up from the program.
+        public static string StandInRoot
+        {
+            get
+            {
+                if (!rootSearched)
+                {
+                    rootSearched = true;
+                    for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                    {
+                        var p = Path.Combine(d.FullName, "001_SRDebugger", "Resources");
+                        if (Directory.Exists(p)) { root = p; break; }
+                        if (root == null && Directory.Exists(Path.Combine(d.FullName, "001_SRDebugger"))) root = p;
+                    }
+                }
+                return root;
+            }
+            set { root = value; rootSearched = true; cache.Clear(); }
+        }
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            var key = systemTypeInstance.FullName + "|" + path.Replace('\\', '/').ToLowerInvariant();
+            if (cache.TryGetValue(key, out var hit) && !Object.IsNull(hit)) return hit;
+            var o = LoadUncached(path.Replace('\\', '/'), systemTypeInstance);
+            if (!Object.IsNull(o)) cache[key] = o;
+            return o;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
+        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+        public static Object[] LoadAll(string path, Type type)
+        {
+            var dir = FindPath(path, true);
+            var r = new List<Object>();
+            if (dir != null && Directory.Exists(dir))
+                foreach (var f in Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    if (f.EndsWith(".meta")) continue;
+                    var rel = Path.Combine(path, Path.GetFileNameWithoutExtension(f)).Replace('\\', '/');
+                    var o = Load(rel, type);
+                    if (!Object.IsNull(o) && !r.Contains(o)) r.Add(o);
+                }
+            if (r.Count == 0 && IsArt(type)) r.Add(Placeholder(type, Path.GetFileName(path.TrimEnd('/'))));
+            return r.ToArray();
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Life.FindAll(typeof(T)).Cast<T>().ToArray();
+        public static Object[] FindObjectsOfTypeAll(Type type) => Life.FindAll(type).ToArray();
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.MarkDone(); return op; }
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        static bool IsArt(Type t) => t == typeof(Texture) || t == typeof(Texture2D) || t == typeof(Sprite);
+        static Object Placeholder(Type t, string name)
+        {
+            var tex = Assets.BlankTexture(); tex.name = name;
+            return t == typeof(Sprite) ? (Object)Sprite.Blank(tex) : tex;
+        }
+
+        /// Finds a file or folder under the root, matching each part of the path without regard to case, as Unity does.
+        static string FindPath(string rel, bool directory)
+        {
+            var dir = StandInRoot;
+            if (dir == null || !Directory.Exists(dir)) return null;
+            var parts = rel.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                bool last = i == parts.Length - 1;
+                var entries = last && !directory ? Directory.GetFiles(dir) : Directory.GetDirectories(dir);
+                var m = entries.FirstOrDefault(e => Path.GetFileName(e) == parts[i]) ?? entries.FirstOrDefault(e => string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase));
+                if (m == null) return null;
+                dir = m;
+            }
+            return dir;
+        }
+        static IEnumerable<string> Candidates(string path)
+        {
+            var exact = FindPath(path, false);
+            if (exact != null) yield return exact;
+            foreach (var ext in new[] { ".prefab", ".asset" }.Concat(imageExt).Concat(textExt))
+            {
+                var f = FindPath(path + ext, false);
+                if (f != null) yield return f;
+            }
+        }
+
+        static Object LoadUncached(string path, Type type)
+        {
+            bool wantsGo = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            bool any = type == typeof(Object);
+            foreach (var file in Candidates(path))
+            {
+                var ext = Path.GetExtension(file).ToLowerInvariant();
+                bool image = imageExt.Contains(ext), text = textExt.Contains(ext);
+                if (image && (any || IsArt(type)))
+                {
+                    var tex = Assets.BlankTexture();
+                    tex.LoadImage(File.ReadAllBytes(file));
+                    tex.name = Path.GetFileNameWithoutExtension(file);
+                    Assets.Track(tex);
+                    return type == typeof(Sprite) ? Sprite.Blank(tex) : tex;
+                }
+                if (text && (any || type == typeof(TextAsset)))
+                    return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+                if (!image && !text && (any || wantsGo))
+                {
+                    var go = Assets.BuildPrefab(file);
+                    if (go == null) continue;
+                    return type == typeof(GameObject) || any ? go : (Object)go.GetComponent(type);
+                }
+            }
+            if (IsArt(type)) return Placeholder(type, Path.GetFileName(path));
+            return null;
+        }
+
+        internal static void Reset() { cache.Clear(); }
+    }
+
+    /// The stand-in's asset helpers: blank objects, prefab templates, loaded-asset tracking.
+    internal static class Assets
+    {
+        static readonly List<WeakReference<Object>> loaded = new List<WeakReference<Object>>();
+        static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+
+        internal static Texture2D BlankTexture()
+        {
+            var t = new Texture2D(2, 2);
+            var px = new Color[4];
+            for (int i = 0; i < 4; i++) px[i] = Color.clear;
+            t.SetPixels(px);
+            return t;
+        }
+        internal static Object Blank(Type t)
+        {
+            if (t == typeof(Texture2D) || t == typeof(Texture)) return Track(BlankTexture());
+            if (t == typeof(Sprite)) return Track(Sprite.Blank(BlankTexture()));
+            if (t == typeof(TextAsset)) return new TextAsset("");
+            if (typeof(ScriptableObject).IsAssignableFrom(t)) return Track(ScriptableObject.CreateInstance(t));
+            if (t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            return Track((Object)Activator.CreateInstance(t, true));
+        }
+        internal static T Track<T>(T o) where T : Object { lock (loaded) loaded.Add(new WeakReference<Object>(o)); return o; }
+        internal static IEnumerable<Object> Loaded()
+        {
+            lock (loaded)
+            {
+                loaded.RemoveAll(w => !w.TryGetTarget(out var o) || o.destroyed);
+                return loaded.Select(w => w.TryGetTarget(out var o) ? o : null).Where(o => o != null).ToList();
+            }
+        }
+
+        internal static Type FindType(string name)
+        {
+            lock (typeCache)
+            {
+                if (typeCache.TryGetValue(name, out var t)) return t;
+                var asms = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1).ToArray();
+                foreach (var a in asms) { t = a.GetType(name, false); if (t != null) break; }
+                if (t == null)
+                    foreach (var a in asms)
+                    {
+                        Type[] types;
+                        try { types = a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                        t = types.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+                        if (t != null) break;
+                    }
+                return typeCache[name] = t;
+            }
+        }
+
+        /// A template GameObject (not in the scene, never updated) carrying the listed components, filled.
+        internal static GameObject BuildPrefab(string file)
+        {
+            string[] lines;
+            try { lines = File.ReadAllLines(file); } catch (Exception) { return null; }
+            var n = Path.GetFileName(file);
+            if (n.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) n = n.Substring(0, n.Length - 7);
+            var go = new GameObject(n, true);
+            foreach (var raw in lines)
+            {
+                var line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
+                var t = FindType(line);
+                if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("Prefab " + file + ": no component class named " + line); continue; }
+                go.AddComponent(t);
+            }
+            return go;
+        }
+
+        internal static void Reset()
+        {
+            lock (loaded) loaded.Clear();
+            Resources.Reset();
+            Texture2D.ResetStatics();
+            RenderTexture.active = null;
+        }
+    }
+}
