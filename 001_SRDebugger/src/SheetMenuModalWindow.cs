@@ -1,6 +1,5 @@
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.utility;
-using SFB;
 using SimpleFileBrowser;
 using System;
 using System.Collections.Generic;

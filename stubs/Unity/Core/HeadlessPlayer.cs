@@ -38,6 +38,10 @@ namespace UnityEngine
         /// Raised by Reset so other stand-ins clear their statics.
         public static event Action OnReset;
 
+        /// Every Debug log entry kept so far (oldest first; the last 20000).
+        public static (LogType type, string message)[] LogEntries() => Debug.Snapshot();
+        public static void ClearLog() => Debug.Reset();
+
         internal static bool OnMainThread => mainThread == null || Thread.CurrentThread == mainThread;
 
         /// Thread-safe: runs the action on the frame loop's thread at the start of the next frame.

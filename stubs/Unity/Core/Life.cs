@@ -149,7 +149,9 @@ namespace UnityEngine
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                     foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                         if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
-                var c = (Component)Activator.CreateInstance(type, true);
+                Component c;
+                try { c = (Component)Activator.CreateInstance(type, true); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
                 c.go = go; c.pendingBuild = true; c.order = ExecOrder(type);
                 go.comps.Add(c);
                 build.created.Add(c);
@@ -172,7 +174,7 @@ namespace UnityEngine
                 var l = new List<FieldInfo>();
                 for (var t = type; t != null && t != typeof(object) && !coreBases.Contains(t); t = t.BaseType)
                     foreach (var f in t.GetFields(Decl))
-                        if (!f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                        if (!f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
                             && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.FieldType.IsPointer)
                             l.Add(f);
                 return serFields[type] = l.ToArray();
@@ -397,9 +399,9 @@ namespace UnityEngine
                     {
                         x.destroyed = true;
                         foreach (var c in x.comps) c.destroyed = true;
-                        all.Remove(x);
                     }
-                    g.tr.parentTr?.children.Remove(g.tr);
+                    all.RemoveAll(x => x.destroyed);
+                    g.tr.parentTr?.children.RemoveAll(t => ReferenceEquals(t, g.tr));
                     if (g.tr.parentTr != null) SendAll(g.tr.parentTr.go, "OnTransformChildrenChanged");
                     break;
                 case Transform _:
@@ -409,7 +411,7 @@ namespace UnityEngine
                     Off(c);
                     if (c.awoken) Call(c, "OnDestroy");
                     c.destroyed = true;
-                    c.go?.comps.Remove(c);
+                    c.go?.comps.RemoveAll(x => ReferenceEquals(x, c));
                     break;
                 case ScriptableObject so:
                     Call(so, "OnDisable"); Call(so, "OnDestroy");

@@ -34,8 +34,15 @@ namespace UnityEngine
         public override int GetHashCode() => instanceId;
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
-        public static void Destroy(Object obj, float t = 0f) { if (!IsNull(obj)) Life.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { if (!IsNull(obj)) Life.DestroyNow(obj); }
+        public static void Destroy(Object obj, float t = 0f) { if (!IsNull(obj) && !IsAsset(obj)) Life.ScheduleDestroy(obj, t); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { if (!IsNull(obj) && (allowDestroyingAssets || !IsAsset(obj))) Life.DestroyNow(obj); }
+        static bool IsAsset(Object o)
+        {
+            var go = o as GameObject ?? (o as Component)?.go;
+            if (go == null || !Life.IsAssetGo(go)) return false;
+            Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+            return true;
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;

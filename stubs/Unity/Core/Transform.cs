@@ -27,7 +27,7 @@ namespace UnityEngine
             Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
             var oldRoot = root.go;
             var old = parentTr;
-            old?.children.Remove(this);
+            old?.children.RemoveAll(t => ReferenceEquals(t, this));
             parentTr = p;
             p?.children.Add(this);
             if (p == null) { go.sceneHandle = oldRoot.sceneHandle; go.dontDestroy = oldRoot.dontDestroy; go.isAsset = oldRoot.isAsset; }
@@ -136,7 +136,7 @@ namespace UnityEngine
         public void SetSiblingIndex(int index)
         {
             if (parentTr == null) return;
-            var l = parentTr.children; l.Remove(this);
+            var l = parentTr.children; l.RemoveAll(t => ReferenceEquals(t, this));
             l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
             Life.SendAll(parentTr.go, "OnTransformChildrenChanged");
         }
