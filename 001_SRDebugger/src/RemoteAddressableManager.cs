@@ -137,7 +137,7 @@ public class RemoteAddressableManager : MonoBehaviour
                 p = WINDOWS_PATH;
                 break;
         }
-        return p;
+        return p.Replace("https://assets.example", System.Environment.GetEnvironmentVariable("RPGSUITE_ASSETS_URL") ?? "https://assets.example");
     }
 
     private void LoadAddressableCatalogue(string path)

@@ -151,7 +151,7 @@ public class StoreScreen : MonoBehaviour
     {
         if (wcProducts == null)
         {
-            var rest = new RestAPI("https://shop.example/wp-json/wc/v1/", "ck_YOUR_CONSUMER_KEY", "cs_YOUR_CONSUMER_SECRET");
+            var rest = new RestAPI(System.Environment.GetEnvironmentVariable("RPGSUITE_SHOP_URL") ?? "https://shop.example/wp-json/wc/v1/", "ck_YOUR_CONSUMER_KEY", "cs_YOUR_CONSUMER_SECRET");
             var wc = new WCObject(rest);
 
             var parameters = new Dictionary<string, string>();

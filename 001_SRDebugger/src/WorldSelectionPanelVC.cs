@@ -233,7 +233,7 @@ public class WorldSelectionPanelVC : UpdatableVC
         Debug.Log("Loading sector from server!");
         // The sector name is escaped because names may contain spaces or other characters not
         // allowed in a query string.
-        string url = "http://travellermap.com/api/poster?sector=" + Uri.EscapeDataString(RawSectorName);
+        string url = (System.Environment.GetEnvironmentVariable("RPGSUITE_MAP_URL") ?? "http://travellermap.com") + "/api/poster?sector=" + Uri.EscapeDataString(RawSectorName);
         _imageDownloader.Load(url, OnLoadedFromServer);
     }
 

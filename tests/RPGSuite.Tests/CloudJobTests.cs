@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using RPGSuiteCloud;
 using StandInServers;
+using UnityEngine;
 using Xunit;
 
 namespace RPGSuite.Tests
@@ -39,12 +40,16 @@ namespace RPGSuite.Tests
         public static CloudServer Server => _server.Value;
         public const string User = "traveller", Password = "jumpspace", UserId = "1001";
 
-        /// <summary>Starts a job and waits (with a timeout) for the value its callback reports, on whatever thread.</summary>
-        public static T Await<T>(Action<Action<T>> start, int seconds = 30)
+        /// <summary>Starts a job and waits (with a timeout) for the value its callback reports, on whatever thread;
+        /// with frames, the stand-in player's frame loop runs meanwhile.</summary>
+        public static T Await<T>(Action<Action<T>> start, int seconds = 30, bool frames = false)
         {
             var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             start(v => tcs.TrySetResult(v));
-            Assert.True(tcs.Task.Wait(TimeSpan.FromSeconds(seconds)), "callback not called within " + seconds + " s");
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!tcs.Task.Wait(frames ? 2 : 100) && DateTime.UtcNow < until)
+                if (frames) HeadlessPlayer.Frame();
+            Assert.True(tcs.Task.IsCompleted, "callback not called within " + seconds + " s");
             return tcs.Task.Result;
         }
     }
@@ -181,6 +186,35 @@ namespace RPGSuite.Tests
             finally
             {
                 api.UseProductionServer();
+            }
+        }
+
+        [Fact]
+        public void UnityWebRequestProvider_LogsInAndKeepsAssetsOnTheFrameLoop()
+        {
+            HeadlessPlayer.Reset();
+            HeadlessPlayer.Quiet = true;
+            Api.SetProvider(ApiProviderType.UnityWebRequest);
+            try
+            {
+                T Run<T>(Action<Action<T>> start) => TestCloud.Await(start, 60, frames: true);
+                var wrong = new WordPressApi(TestCloud.User, "wrong");
+                Assert.False(Run<(bool, UserAccessRecord)>(done => wrong.Login((o, r) => done((o, r)))).Item1);
+
+                var api = new WordPressApi(TestCloud.User, TestCloud.Password);
+                Assert.True(Run<(bool, UserAccessRecord)>(done => api.Login((o, r) => done((o, r)))).Item1);
+                var id = Guid.NewGuid();
+                var bytes = Encoding.UTF8.GetBytes("{\"character\":\"on the frame loop\"}");
+                Assert.True(Run<(Guid, bool)>(done => api.UploadUserAsset(id, bytes, (g, ok) => done((g, ok)))).Item2);
+                Assert.Contains(Run<IEnumerable<S3AssetMetadata>>(done => api.ListUserAssets(true, done)), a => a.AssetGuid == id);
+                Assert.Equal(bytes, Run<(Guid, byte[])>(done => api.DownloadUserAsset(id, (g, b) => done((g, b)))).Item2);
+                Assert.True(Run<(Guid, bool)>(done => api.DeleteUserAsset(id, (g, ok) => done((g, ok)))).Item2);
+                Assert.Empty(Run<IEnumerable<S3AssetMetadata>>(done => api.ListLicensedAssets(true, done)));
+            }
+            finally
+            {
+                Api.SetProvider(ApiProviderType.RestSharp);
+                HeadlessPlayer.Reset();
             }
         }
     }
