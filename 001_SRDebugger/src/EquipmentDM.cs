@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.torbelio.Traveller.DataModel.CharacterGeneration;
 using System.Linq;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
@@ -216,6 +215,18 @@ public class EquipmentDM
     {
         // The cast to Equipment throws if rawData is an IEquipment of another class.
         return Utility.GetStatistics((Equipment)this.rawData);
+    }
+
+    /// <summary>
+    /// The wrapper that fits the item's kind: a weapon gets a WeaponDM, ammunition an AmmoDM.
+    /// </summary>
+    public static EquipmentDM Create(IEquipment equipment)
+    {
+        if (equipment is IWeapon weapon)
+            return new WeaponDM(weapon);
+        if (equipment is IAmmunition ammunition)
+            return new AmmoDM(ammunition);
+        return new EquipmentDM(equipment);
     }
 
     /// <summary>

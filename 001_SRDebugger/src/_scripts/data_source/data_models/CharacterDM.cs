@@ -220,7 +220,7 @@ namespace _scripts.data_source.data_models {
             // Compares against the enum name in its raw form, but stores the name in title case.
             // The Sex property upper-cases it again before parsing.
             if (rawCharacter.Gender.name != gender.ToString()) {
-                rawCharacter.Gender = new Gender();
+                rawCharacter.Gender = new com.torbelio.Traveller.DataModel.Gender();
                 rawCharacter.Gender.name = gender.ToString();
                 rawCharacter.Gender.name = rawCharacter.Gender.name.CTToTitleCase();
 
