@@ -27,7 +27,7 @@ public class App : MonoSingleton<App>
         _ = gameObject.AddComponent<AudioManager>();
         // Answers shared data-model requests with the current adapter, which is null after
         // DestroyDataManager.
-        _ = Locator.L.Register<ReqSharedDataModel, IDataModel>(OnDataModelRequest);
+        Locator.L.Register<ReqSharedDataModel, IDataModel>(OnDataModelRequest);
 
         Application.runInBackground = true;
     }
@@ -89,6 +89,12 @@ public class App : MonoSingleton<App>
 
     private void Update()
     {
+        // The system back button (Escape on desktop) goes out as a message to the screens and modals.
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            Hub.H.Send(new MsgSystemBackButtonWasPressed());
+        }
+
         if (_actionsQueue != null && _actionsQueue.Count > 0)
         {
             // Runs newest first, the reverse of enqueue order. Actions queued during a run are

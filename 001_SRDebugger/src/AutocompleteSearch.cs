@@ -4,6 +4,7 @@ using System.Linq;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
+using Attribute = com.torbelio.Traveller.DataModel.Attribute;
 using com.torbelio.Traveller.utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using DG.Tweening;
 using RPGSuiteUnityFramework.CharacterAvatars;

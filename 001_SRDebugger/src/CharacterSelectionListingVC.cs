@@ -9,7 +9,6 @@ using SimpleFileBrowser;
 using com.torbelio.Traveller.utility;
 using _scripts.character_sheet.modal_windows.alert;
 using DG.Tweening;
-using _scripts.character_sheet.character_creation;
 using System.IO;
 
 /// <summary>

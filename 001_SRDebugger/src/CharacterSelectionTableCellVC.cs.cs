@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.DCS.UI;
-using com.torbelio.DCS.Data;
 using TableCellVC = com.torbelio.DCS.UI.TableCellVC;
 using DataModelManager = com.torbelio.Traveller.DataManager;
 
@@ -38,7 +37,7 @@ public class CharacterSelectionTableCellVC : TableCellVC
 	
     public void Setup(Character character)
     {
-        NonLicensedBinaryAsset picAssetBinaryBase = character.GetChildren<NonLicensedBinaryAsset>(AssetTag.Portrait, AssetTag.Picture).FirstOrDefault();
+        NonLicensedBinaryAsset picAssetBinaryBase = character.GetChildren<NonLicensedBinaryAsset>(AssetTag.THUMBNAIL, AssetTag.IMAGE).FirstOrDefault();
         if(picAssetBinaryBase!=null && picAssetBinaryBase.Contents.Length >0)
         {
             Debug.Log(picAssetBinaryBase.Contents.Length);
@@ -97,7 +96,7 @@ public class CharacterSelectionTableCellVC : TableCellVC
 	{
         _frame.gameObject.SetActive(!Toggle.isOn);
         _selectedFrame.gameObject.SetActive(Toggle.isOn);
-        Color levelColor = UIColorValues.Color(Toggle.isOn ? UIColor.Selected : UIColor.Tertiary);
+        Color levelColor = UIColorValues.Color(Toggle.isOn ? UIColor.NAVY : UIColor.BLUE_LIGHT);
         _name.color = levelColor;
         _ageRace.color = levelColor;
         _date.color = levelColor;

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using com.torbelio.Traveller.DataModel;
-using DataModel;
 using TCG_CS_Engine;
 using TCG_CS_Engine.com.torbelio.Traveller;
 using UnityEngine;

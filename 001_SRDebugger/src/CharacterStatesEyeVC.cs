@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using com.torbelio.DCS.UI;
-using com.torbelio.DCS.Log;
 using com.torbelio.Traveller.DataModel;
 
 /// <summary>

@@ -85,12 +85,12 @@ public abstract class ColoredSelectable :
 			return;
 		}
 		UIColor	background = Scheme.BackgroundColor(state);
-		if (background != UIColor.UNDEFINED) {
+		if (background != UIColor.NOT_SET) {
 			Background.color = UIColorValues.Color(background);
 		}
 		foreach (var lbl in Labels) {
 			var textColor = Scheme.TextColor(state);
-			if (textColor != UIColor.UNDEFINED) {
+			if (textColor != UIColor.NOT_SET) {
 				lbl.color = UIColorValues.Color(textColor);
 			}
 		}

@@ -78,7 +78,7 @@ public class ColoredText : MonoBehaviour {
 	protected virtual void	UpdateColors() {
 		if (Background != null) {
 			UIColor background = Scheme.BackgroundColor(state);
-			if (background == UIColor.UNDEFINED) {
+			if (background == UIColor.NOT_SET) {
 				Debug.LogError("TextColorScheme ImageText not set for state" + state.ToString() + " on " + transform.Path());
 			} else {
 				Background.color = UIColorValues.Color(background);
@@ -86,7 +86,7 @@ public class ColoredText : MonoBehaviour {
 		}
 		foreach (var lbl in Labels) {
 			UIColor text = Scheme.TextColor(state);
-			if (text == UIColor.UNDEFINED) {
+			if (text == UIColor.NOT_SET) {
 				Debug.LogError("TextColorScheme TextColor not set for state: " + state.ToString() + " on " + transform.Path());
 			} else {
 				lbl.color = UIColorValues.Color(text);

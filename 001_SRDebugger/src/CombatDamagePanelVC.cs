@@ -239,7 +239,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
         if (button.GetComponent<Toggle>().isOn)
         {
             // The icon turns purple for Radiation and green for every other mode.
-            Color color = UIColorValues.Color((button.Type != CombatDamageMode.Radiation) ? UIColor.GREEN : UIColor.PURPLE);
+            Color color = UIColorValues.Color((button.Type != CombatDamageMode.Radiation) ? UIColor.GREEN : UIColor.VIOLET);
             _radiationIcon.color = color;
             SetupForMode(button.Type);
         }

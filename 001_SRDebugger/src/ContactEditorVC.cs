@@ -1,4 +1,3 @@
-using Shared.data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System;
-using Shared.data;
 
 public class CustomSkillModalWindow : ModalWindowInstant {
     

@@ -1,6 +1,5 @@
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
-using Shared.data;
 using UnityEngine;
 using UnityEngine.UI;
 using CustomSkill = com.torbelio.Traveller.DataModel.CustomSkill;

@@ -2,8 +2,6 @@ using _scripts.data_source.data_models;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
-using DAS_Unity_Framework.Desktop;
-using DAS_Unity_Framework.Mobile;
 using System;
 using System.Collections.Generic;
 using System.Linq;

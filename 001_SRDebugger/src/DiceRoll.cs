@@ -9,7 +9,7 @@ public class DiceRollBasic {
 
 public class DiceRollBoonBane : DiceRollBasic {
 
-    public DiceRollBoonBane(bool isBoon, int modifier) {
+    public DiceRollBoonBane(bool isBoon, int modifier = 0) {
         Result = modifier;
         Modifier = modifier;
         Rolls = new List<int>(3);
@@ -33,7 +33,7 @@ public class DiceRollBoonBane : DiceRollBasic {
 
 public class DiceRollDSix : DiceRollBasic {
 
-    public DiceRollDSix(int number, int modifier) {
+    public DiceRollDSix(int number, int modifier = 0) {
         Result = modifier;
         Modifier = modifier;
         Rolls = new List<int>(number);

@@ -36,7 +36,7 @@ public class DieHexVC : ColoredItemVC, IPointerDownHandler, IPointerUpHandler
     /// With a roll, the die shows the number and IsOn follows active. Without a roll, it shows "D6"
     /// and is either off or disabled.
     /// </summary>
-    public void Setup(bool active, int? roll = null)
+    public void Setup(bool active = true, int? roll = null)
     {
         Active = active;
 

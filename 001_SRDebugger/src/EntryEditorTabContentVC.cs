@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
-using DAS_Unity_Components;
 using DataManager = com.torbelio.Traveller.DataManager;
 using UnityEngine;
 using UnityEngine.UI;

@@ -62,7 +62,7 @@ public class EquipmentDM
             extensive.Add(thing);
 
         foreach (var thing in extensive)
-            dm.Add(new EquipmentDM(thing));
+            dm.Add(Create(thing));
 
         return dm;
     }
@@ -186,7 +186,7 @@ public class EquipmentDM
     /// </summary>
     public Texture2D Image()
     {
-        var img = rawData.GetChildren<LicensedBinaryAsset>(AssetTag.image, default(AssetTag)).FirstOrDefault();
+        var img = rawData.GetChildren<LicensedBinaryAsset>(AssetTag.IMAGE, default(AssetTag)).FirstOrDefault();
         if (img == null)
         {
             return null;

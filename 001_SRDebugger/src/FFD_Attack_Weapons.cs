@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using com.torbelio.Traveller.DataModel;
-using com.torbelio.Traveller.DataModel.Creatures;
 using com.torbelio.Traveller.DataModel.Equipment;
 
 

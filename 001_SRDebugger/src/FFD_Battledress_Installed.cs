@@ -1,15 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using com.torbelio.Traveller.DataModel.Equipment;
-using com.torbelio.Traveller.DataModel.NpcGeneration;
-using com.torbelio.Traveller.DataModel.Services;
-using com.torbelio.Traveller.DataModel.Skills;
-using BelveBex.Scripts.Foundation.Interface;
-using RPGSuiteCloud.Scripts.Inventory;
-using _scripts._combat.model;
-using _scripts.character_sheet;
-using _scripts.character_sheet.character_creation.navigation;
-using _scripts.character_sheet.ffd;
 using _scripts.character_sheet.modal_windows.combat;
 using _scripts.character_sheet.modal_windows;
 using _scripts.data_source.data_models;
@@ -18,7 +9,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using com.torbelio.Traveller.DataModel;
-using com.torbelio.Traveller.utilities;
 
 /// <summary>
 /// Installed-hardware and weapons panel of the battledress screen; the list rows match hardwareList
@@ -108,7 +98,7 @@ public class FFD_Battledress_Installed : MonoBehaviour {
             navMan.ShowModalWindow(ModalID.ROLL_COMBAT_ATTACK, (wnd) =>
             {
                 Debug.Log("calling manage window Setup() for: RELOAD" + weapon.Name);
-                ((FFD_AttackWindow) wnd).Setup(UiEnums.AttackMode.OTHER, 0, new WeaponDM(weapon),
+                ((FFD_AttackWindow) wnd).Setup(0, 0, new WeaponDM(weapon),
                     () => mainScreen.RefreshPanels());
             }, ModalWindowMode.ON_TOP);
         }

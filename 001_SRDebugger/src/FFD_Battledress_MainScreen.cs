@@ -1,6 +1,4 @@
 using com.torbelio.Traveller.DataModel.Equipment;
-using _scripts.character_sheet;
-using _scripts.character_sheet.ffd;
 using _scripts.character_sheet.modal_windows;
 using _scripts.data_source.data_models;
 using UnityEngine;
@@ -137,11 +135,13 @@ public class FFD_Battledress_MainScreen : MonoBehaviour {
         UpdateGUI();
     }
 
-    public int GetEquipmentType() {
+    public enum EQUIPMENT_TYPE { UPGRADES = 0, WEAPONS = 1 }
+
+    public EQUIPMENT_TYPE GetEquipmentType() {
         //0 - hardware
         //1 - weapons
 
-        return installedListLink.tablink.index;
+        return (EQUIPMENT_TYPE) installedListLink.tablink.index;
     }
 
     public void OpenHardware() {

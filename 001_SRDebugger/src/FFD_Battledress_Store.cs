@@ -5,7 +5,6 @@ using System.Linq;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel.Equipment;
 using com.torbelio.Traveller.utility;
-using TorbeLio.Collections;
 
 /// <summary>
 /// Store screen for one piece of powered armour: tab 0 lists what can be bought, tab 1 lists what

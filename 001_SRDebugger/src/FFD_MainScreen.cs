@@ -1,8 +1,5 @@
 using System;
-using _scripts.character_sheet.screens;
-using _scripts.core.managers;
 using _scripts.data_source.data_models;
-using _scripts.ui;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;

@@ -1,6 +1,4 @@
-using _scripts.character_sheet.screens;
 using _scripts.data_source.data_models;
-using _scripts.ui;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;

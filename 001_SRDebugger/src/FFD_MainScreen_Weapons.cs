@@ -1,9 +1,6 @@
 using System;
 using _scripts.character_sheet.modal_windows.combat;
-using _scripts.character_sheet.screens;
-using _scripts.core.managers;
 using _scripts.data_source.data_models;
-using _scripts.ui;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;

@@ -1,8 +1,3 @@
-using _scripts.character_sheet.modal_windows.sheets.right_click;
-using _scripts.core.managers;
-using _scripts.data_source;
-using _scripts.ui;
-using _scripts.ui.modal_windows.character_sheet;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

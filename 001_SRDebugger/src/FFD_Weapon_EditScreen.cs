@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
 
-using DAS_Unity_Framework.com.torbelio.ffdev.screen.ComponentBindings;
 
 public class FFD_Weapon_EditScreen : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using DAS_Unity_Framework.com.torbelio.ffdev.screen.ComponentBindings;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -57,7 +57,7 @@ public class FreeVersionCanvasController : MonoBehaviour
         if (Application.platform != RuntimePlatform.WebGLPlayer && value == true)
         {
             //if they don't own the complete package, show the panel
-            if(dm.GetAsset<DataModel.ProductLicenseToken>(CompleteCorePackage_ProductLicenseTokenID, false) == null)
+            if(dm.GetAsset<com.torbelio.Traveller.DataModel.ProductLicenseToken>(CompleteCorePackage_ProductLicenseTokenID, false) == null)
             {
                 Debug.Log("You don't have the Core, so showing free version popup");
                 gameObject.SetActive(true);

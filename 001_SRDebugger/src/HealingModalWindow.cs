@@ -1,4 +1,3 @@
-using Shared.data;
 using UnityEngine;
 
 public class HealingModalWindow : ModalWindowInstant {
@@ -21,9 +20,9 @@ public class HealingModalWindow : ModalWindowInstant {
     public void OnApplyBtn() {
         // Each toggle's value is compared with the stored value, so only the difference is healed
         // or injured.
-        CheckAttribute(com.torbelio.Traveller.DataModel.Attr.End, _window.EndAttribute);
-        CheckAttribute(com.torbelio.Traveller.DataModel.Attr.Str, _window.StrAttribute);
-        CheckAttribute(com.torbelio.Traveller.DataModel.Attr.Dex, _window.DexAttribute);
+        CheckAttribute(Attr.End, _window.EndAttribute);
+        CheckAttribute(Attr.Str, _window.StrAttribute);
+        CheckAttribute(Attr.Dex, _window.DexAttribute);
         if (_window.Mode == HealingMode.FirstAid)
         {
             _dataModel.Character.RemoveState(com.torbelio.Traveller.DataModel.ManualHealthState.needsFirstAid);
@@ -42,7 +41,7 @@ public class HealingModalWindow : ModalWindowInstant {
         base.CloseWindow();
     }
 
-    private void CheckAttribute(com.torbelio.Traveller.DataModel.Attr type, AttributeToggleVC toggle) {
+    private void CheckAttribute(Attr type, AttributeToggleVC toggle) {
         // For example toggle 7 against stored 5 heals 2, and toggle 3 against 5 injures 2; equal
         // values do nothing.
         int value = toggle.RawValue - _dataModel.Character.FindAttribute(type).RawAttribute.Value;

@@ -214,12 +214,12 @@ public class ImageSelectionPanelVC : UpdatableVC
      private void SaveThumbnail(byte[] image)
      {
           Character charData = DataModel.Character.RawCharacter;
-          foreach (NonLicensedBinaryAsset child in charData.GetChildren<NonLicensedBinaryAsset>(AssetTag.Thumbnail, AssetTag.Image)){
+          foreach (NonLicensedBinaryAsset child in charData.GetChildren<NonLicensedBinaryAsset>(AssetTag.THUMBNAIL, AssetTag.IMAGE)){
                charData.RemoveChild(child);
           }
 
           RenderTexture.active = null;
-          NonLicensedBinaryAsset thumbAsset = NonLicensedBinaryAsset.CreateFrom(image, DataManager.UserID, AssetTag.Image, AssetTag.Thumbnail);
+          NonLicensedBinaryAsset thumbAsset = NonLicensedBinaryAsset.CreateFrom(image, DataManager.UserID, AssetTag.IMAGE, AssetTag.THUMBNAIL);
 
           charData.AddChild(thumbAsset);
      }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DAS_Unity_Components;
 using com.torbelio.Traveller.DataModel;
-using DAS_Unity_Utilities;
 
 /// <summary>
 /// Tab bar for the journal; the avatar and delete button show only on the list tab.
@@ -40,7 +38,7 @@ public class JournalTabBarVC : TabBarVC
 	protected override void ShowTab(Tabs nextOne)
 	{
 		base.ShowTab(nextOne);
-		bool listVisible = nextOne == Tabs.LOG;
+		bool listVisible = nextOne == Tabs.LOG_ENTRY;
 		_avatar.gameObject.SetActive(listVisible);
 		float y = listVisible ? BUTTONS_POS_BOTTOM : BUTTONS_POS_TOP;
 		_tabButtonHolder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, y);

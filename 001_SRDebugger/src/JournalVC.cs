@@ -1,4 +1,3 @@
-using DAS_Unity_Components;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

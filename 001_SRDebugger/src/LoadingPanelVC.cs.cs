@@ -53,6 +53,8 @@ public class LoadingPanelVC : MonoBehaviour
 
         // Each enable resets the label and the fill bar to zero.
         ShowPercentage(0f);        
+        // Starts the message cycle that OnDisable stops.
+        NextMessage();
     }
     
     /// <summary>

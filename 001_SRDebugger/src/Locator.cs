@@ -44,6 +44,10 @@ public class Locator
         }
     }
 
+    // One-argument forms for the two requests some callers make without type arguments.
+    public NavigationManager Request(ReqNavigationManager parameter) => Request<ReqNavigationManager, NavigationManager>(parameter);
+    public IDataModel Request(ReqSharedDataModel parameter) => Request<ReqSharedDataModel, IDataModel>(parameter);
+
     public void Register<T, R>(Func<T, R> function)
     {
         if (_functions.ContainsKey(typeof(T)))

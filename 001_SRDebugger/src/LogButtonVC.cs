@@ -1,4 +1,3 @@
-using DAS_Unity_Components;
 using UnityEngine;
 using UnityEngine.UI;
 

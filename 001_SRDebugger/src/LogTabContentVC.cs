@@ -1,4 +1,3 @@
-using DAS_Unity_Components;
 
 /// <summary>
 /// Tab content for the log list tab.

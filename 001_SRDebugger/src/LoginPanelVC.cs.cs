@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.torbelio.DCS.Data;
 using com.torbelio.DCS.UI;
 using UnityEngine;
 using UnityEngine.UI;

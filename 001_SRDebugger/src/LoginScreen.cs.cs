@@ -1,6 +1,6 @@
 using UnityEngine;
-using com.torbelio.DCS.Data;
 using com.torbelio.DCS.UI;
+using TorbeLio.NavigationStack;
 using DataModelManager = com.torbelio.Traveller.DataManager;
 
 /// <summary>

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using _scripts.data_source.data_models;
 using _scripts.character_sheet.modal_windows.combat;
-using scripts.ek_digital_arc_system.ui;
-using _scripts.character_sheet;
 
 
 

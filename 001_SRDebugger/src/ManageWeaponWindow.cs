@@ -198,6 +198,8 @@ public class ManageWeaponWindow : ModalWindowInstant {
 				if (wpn.IsCompatible (ammo)) {
 					var chip = wpn.LoadedAmmo ();
 					Debug.Log ((chip == null ? "null" : chip.RawAmmunition.InstanceID.ToString ()) + " -> removing this clip");
+					// With a clip in, the first LoadAmmo only unloads it.
+					if (chip != null) wpn.LoadAmmo (ammo);
 					wpn.LoadAmmo (ammo);
 					Debug.Log (wpn.LoadedAmmo ().RawAmmunition.InstanceID + " -> now loaded");
 					// The new clip leaves the inventory whether or not an old clip was swapped

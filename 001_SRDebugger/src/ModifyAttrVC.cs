@@ -119,7 +119,7 @@ public class ModifyAttrVC : MonoBehaviour {
         // Text is blue when not injured. Otherwise - red.
         var textIsBlue = !modifiedByInjure && attribute.Injury == 0;
         _actualValueField.color = UIColorValues.Color(
-            textIsBlue ? UIColor.BLUE : UIColor.RED);
+            textIsBlue ? UIColor.BLUE_DARK : UIColor.RED);
         
         // A value of zero marks both the value and modifier cells yellow; anything else leaves
         // them grey.

@@ -5,6 +5,7 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using TorbeLio.NavigationStack;
 
 public class NavigationManager : MonoBehaviour
 {

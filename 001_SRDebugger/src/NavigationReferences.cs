@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TorbeLio.NavigationStack;
 
 // implementing class should be a component of a scene object, which will know what screens it has
 //  (this info is not available in previous, and future, versions of scheme)

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using DAS_Unity_Components;
-using Attr = com.torbelio.Traveller.DataModel.Attr;
-using AttributeDM = com.torbelio.Traveller.DataModel.Attribute;
 using ManualHealthState = com.torbelio.Traveller.DataModel.ManualHealthState;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using DAS_Unity_Components;
 
 /// <summary>
 /// Loads the character's notes when shown and writes them back when hidden.

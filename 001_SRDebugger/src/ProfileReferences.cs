@@ -1,6 +1,5 @@
 using UnityEngine;
 using TorbeLio.NavigationStack;
-using TorbeLio.Profile;
 
 /// <summary>
 /// Registers the inspector-assigned screens under their ScreenID keys so navigation can look them

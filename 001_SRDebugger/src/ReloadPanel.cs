@@ -1,7 +1,5 @@
-using TCG.TravellerAssistantDatabase;
 using UnityEngine;
 using UnityEngine.UI;
-using _scripts.character_sheet;
 using _scripts.character_sheet.modal_windows;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using TCG.TravellerAssistantDatabase;
 using _scripts.character_sheet.modal_windows;
 
 /// <summary>

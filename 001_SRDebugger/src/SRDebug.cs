@@ -16,6 +16,7 @@ public static class SRDebug
     /// The console service is created before the debug service is requested. Calling again adds no
     /// second console while one is registered.
     /// </summary>
+    [RuntimeInitializeOnLoadMethod]
     public static void Init()
     {
         // Ensures the newer console service is loaded if it hasn't already been.

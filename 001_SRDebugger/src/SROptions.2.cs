@@ -1,4 +1,3 @@
-using SRF;
 using SRF.Service;
 using SRDebugger.Services;
 using SRDebugger.Services.Implementation;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using TCG.TravellerAssistantDatabase;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

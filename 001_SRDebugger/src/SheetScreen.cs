@@ -1,6 +1,7 @@
 using com.torbelio.Traveller.DataModel;
 using UnityEngine;
 using UnityEngine.UI;
+using TorbeLio.NavigationStack;
 
 public class SheetScreen : NavigationScreen
 {

@@ -41,11 +41,11 @@ public class SimpleRollPanelVC : RollingBaseVC
      }
 
      /// <summary>
-     /// The arbitrary modifier, plus the chosen attribute's modifier unless the attribute is Other.
+     /// The arbitrary modifier, plus the chosen attribute's modifier unless none (Non) is chosen.
      /// </summary>
      protected override int RollModifier() {
           int modifier = _arbitraryModifier.RawValue;
-          if(_attribute.Type != Attr.Other) {
+          if(_attribute.Type != Attr.Non) {
                modifier += DataModel.Character.FindAttribute(_attribute.Type).Modifier;
           }
           return modifier;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using TCG.TravellerAssistantDatabase;
 
 /// <summary>
 /// Popup with one input field; Save hands the typed text to the callback given in Setup.

@@ -14,8 +14,8 @@ public class SkillRollingDifficultyButtonVC : MonoBehaviour {
   public int Value { get { return (int)_rollDifficulty; } }
 
   private void OnEnable() {
-    // Auto pass shows X instead of its numeric value.
-    if (_rollDifficulty == RollDifficulty.AUTO_PASS) {
+    // Off (auto pass) shows X instead of its numeric value.
+    if (_rollDifficulty == RollDifficulty.Off) {
       _difficultyText.text = "X";
     } else {
       _difficultyText.text = Value.ToString();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.torbelio.Traveller.DataModel.Char_StatTypes;
 using com.torbelio.Traveller.DataModel.Equipment;
 using com.torbelio.DCS.UI;
 using System.Collections;
@@ -323,7 +322,7 @@ public class SkillRollingPanelVC : RollingBaseVC
     {
         int modifier = _actionModifier.RawValue + _arbitraryModifier.RawValue + _skillInfo.Modifier.RawValue;
 
-        if (_attribute.Type != Attr.None)
+        if (_attribute.Type != Attr.Non)
             modifier += DataModel.Character.FindAttribute(_attribute.Type).Modifier;
 
         modifier += _equipmentTotalBonus.RawValue;

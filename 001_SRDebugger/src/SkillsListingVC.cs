@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using com.torbelio.DCS.UI;
 using DG.Tweening;
 using com.torbelio.Traveller.DataModel;
-using com.torbelio.DCS.Log;
 
 /// <summary>
 /// Skill listing tab: filters by category, sorts, raises or lowers the selected skill's level and
@@ -91,7 +90,7 @@ public class SkillsListingVC : ListingBaseVC
             if (skill.attribute != Attr.Soc)
             {
                 AttributeDM att = DataModel.Character.FindAttribute(skill.attribute);
-                if (skill.attribute != Attr.None)
+                if (skill.attribute != Attr.Non)
                 {
                     if (att == null || !att.IsEnabled)
                     {
@@ -185,7 +184,7 @@ public class SkillsListingVC : ListingBaseVC
 
             // A learned basic skill that has children can't be raised from here. Powers can never
             // be raised or lowered.
-            bool isChildOfRoot = _selectedSkill != null && _selectedSkill.type == SkillType.BASIC && _selectedSkill.IsLearned && _selectedSkill.children.Count > 0;
+            bool isChildOfRoot = _selectedSkill != null && _selectedSkill.type == SkillType.SKILL && _selectedSkill.IsLearned && _selectedSkill.children.Count > 0;
             _plusBtn.SetDisabled(_selectedSkill == null || isChildOfRoot || (_selectedSkill.type == SkillType.POWER));
             _minusBtn.SetDisabled(_selectedSkill == null || _selectedSkill.type == SkillType.POWER);
         };
@@ -274,7 +273,7 @@ public class SkillsListingVC : ListingBaseVC
 
         // Show skill rolling modal.
         NavigationManager navManager = Locator.L.Request<ReqNavigationManager, NavigationManager>(new ReqNavigationManager());
-        if (_selectedSkill.type == SkillType.BASIC)
+        if (_selectedSkill.type == SkillType.SKILL)
         {
             Action<ModalWindow> initAction = delegate (ModalWindow window)
             {

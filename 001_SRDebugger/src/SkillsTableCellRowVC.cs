@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using com.torbelio.DCS.UI;
-using com.torbelio.DCS.Log;
 using com.torbelio.Traveller.DataModel;
 using UnityEngine.Events;
 
@@ -86,7 +85,7 @@ public class SkillsTableCellRowVC : SegmentedTableCellSubcellWithTextColumnsVC
             nameText = ("[" + nameText + "]");
         Columns[0].text = nameText;
 
-        if (isCategory && Skill.type == SkillType.BASIC)
+        if (isCategory && Skill.type == SkillType.SKILL)
         {
             // Basic category rows show only learned "+" or unlearned "-" instead of a level.
             Columns[1].text = (Skill.IsLearned ? "+" : "-");

@@ -1,7 +1,6 @@
 using com.torbelio.DCS.UI;
 using System.Collections.Generic;
 using com.torbelio.Traveller.DataModel;
-using com.torbelio.DCS.Log;
 
 public class SkillsTableCellVC : SegmentedTableCellWithTextColumnsVC
 {

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
-using com.torbelio.Traveller.Engine;
 using Newtonsoft.Json;
 using WooCommerceNET;
 using WooCommerceNET.WooCommerce.v1;
-using Screens.Store;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,4 +16,6 @@ public enum UIColor : int {
     BLACK = 11,
     GREEN = 12,
     GREEN_DARK = 13,
+    VIOLET = 14,
+    LIGHT_GREY = 15,
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TCG.TravellerAssistantDatabase;
 
 /// <summary>
 /// Describes the selected weapon part, or the whole weapon when nothing is selected, with ammo

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using com.torbelio.Traveller.DataModel.Equipment;
-using BESTv2;
-using com.torbelio.Traveller.DataModel.Skills;
 using UnityEngine;
 using UnityEngine.UI;
 

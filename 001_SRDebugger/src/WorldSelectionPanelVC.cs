@@ -389,9 +389,8 @@ public class WorldSelectionPanelVC : UpdatableVC
 
         _worldLocation = new TravellerLocation();
         _worldLocation.Sector = RawSectorName;
-        // The stored number is not padded, e.g. 3,7 gives 37 and 12,5 gives 125, so it can differ
-        // from the displayed hex.
-        _worldLocation.Hex = int.Parse(string.Format("{0}{1}", xCoord, yCoord));
+        // Stored as the hex number, e.g. 3,7 gives 307, which NameFromLocation pads back to "0307".
+        _worldLocation.Hex = xCoord * 100 + yCoord;
     }
     #endregion
 

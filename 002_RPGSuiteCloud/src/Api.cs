@@ -70,6 +70,7 @@ namespace RPGSuiteCloud
             {
                 case ApiProviderType.BestHTTP:
                     throw new System.Exception("BestHTTP Provider No Longer Supported");
+                case ApiProviderType.WordPress: // the shop-account sign-in calls through RestSharp, which also works off the main thread
                 case ApiProviderType.RestSharp:
                     _provider = new RestSharpProvider(_api[ApiTableIndices.ApiKey]);
                     break;

@@ -7,7 +7,8 @@ namespace RPGSuiteCloud
 	{
 		RestSharp,
 		BestHTTP,
-		UnityWebRequest
+		UnityWebRequest,
+		WordPress
 	}
 
 	/// <summary>

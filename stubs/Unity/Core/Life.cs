@@ -125,8 +125,8 @@ namespace UnityEngine
             public void Made(Object o) { if (!made.ContainsKey(o.GetType())) made[o.GetType()] = o; }
         }
         static Build build;
-        static bool BeginBuild() { if (build != null) return false; build = new Build(); return true; }
-        static void EndBuild()
+        internal static bool BeginBuild() { if (build != null) return false; build = new Build(); return true; }
+        internal static void EndBuild()
         {
             var b = build; build = null;
             foreach (var c in b.created) c.pendingBuild = false;

@@ -238,14 +238,20 @@ namespace UnityEngine
             var n = Path.GetFileName(file);
             if (n.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) n = n.Substring(0, n.Length - 7);
             var go = new GameObject(n, true);
-            foreach (var raw in lines)
+            // One build for the whole root, so a later line's references meet the earlier lines' components.
+            bool outer = Life.BeginBuild();
+            try
             {
-                var line = raw.Trim();
-                if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
-                var t = FindType(line);
-                if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("Prefab " + file + ": no component class named " + line); continue; }
-                go.AddComponent(t);
+                foreach (var raw in lines)
+                {
+                    var line = raw.Trim();
+                    if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
+                    var t = FindType(line);
+                    if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("Prefab " + file + ": no component class named " + line); continue; }
+                    go.AddComponent(t);
+                }
             }
+            finally { if (outer) Life.EndBuild(); }
             return go;
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorbeLio.Locator;
 using UIAGERTHRUST.Audio;
 
 namespace TorbeLio.NavigationStack

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorbeLio.Locator;
 
 namespace TorbeLio.NavigationStack
 {
@@ -99,63 +98,4 @@ namespace TorbeLio.NavigationStack
 		protected virtual void Cleanup()
 		{ }
 	}
-
-	public enum ScreenID
-	{
-		Profile,
-		Login,
-		Registration,
-		ForgotPassword,
-        ConfirmEmail,
-        DummyScreen,
-        CharacterSelection,
-        Sheet,
-        Year,
-        MennoianStrain,
-        Terms,
-	}
-
-    public enum ModalID
-    {
-        //Modal Windows
-        ALERT,
-        CHECK_ANSWER,
-        UPLOAD_ANSWER,
-        UPLOAD_CHOICE,
-        SUGGESTIONS,
-        SPECIALIZATIONS,
-        MENNOIAN_STRAIN,
-        MAX_RANK,
-        COMBAT,
-        COMBAT_ENDED,
-        COMBAT_EXIT,
-        COMBAT_RELOAD,
-        COMBAT_TRAUMA,
-        COMBAT_STATUS,
-        COMBAT_INITIATE,
-        PREGEN_CHARACTER,
-        SPECIALIST_BENEFIT_CHOICE,
-        MUSTERED_OUT_BENEFIT_CHOICE,
-        EVENT_STORY,
-        QUESTION,
-        CASH_BENEFITS,
-        PENSION,
-        ADVANCED_EDUCATION,
-        LEARNING_ACADEMY,
-        SKILL_ACADEMY,
-        MILITARY_ACADEMY,
-        EDUCATION,
-        GAIN_A_SKILL,
-        RESOLUTION_SETTINGS,
-        SKILL_CHOICE,
-        SKILL_ACQUIRED,
-        SKILL_ROLL,
-        SKILL_FAIL,
-        ANAGATHICS,
-        ANAGATHICS_RESULT,
-        AGING,
-        SKILL_TRAINING_ROLL,
-        CHARACTER_LIST_SAVE,
-        CHARACTER_LIST_OPEN
-    }
 }

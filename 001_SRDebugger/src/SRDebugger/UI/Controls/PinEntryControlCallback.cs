@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using SRDebugger.UI.Other;
-using SRF.UI;
 
 namespace SRDebugger.UI.Controls
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
-using com.torbelio.Traveller.DataModel.Race;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
@@ -18,12 +17,12 @@ using _scripts.data_source.data_models;
 /// Screen that lists a character's weapon groups and fire modes, rolls the chosen attack and, when
 /// the trackAmmo toggle is on, spends ammunition afterwards.
 /// </summary>
-public class ALDAREX_Attack_MainScreen : MonoBehaviour
+public class FFD_Attack_MainScreen : MonoBehaviour
 {
-    public ALDAREX_AttackWindow coreWindow;
-    public ALDAREX_Attack_Weapons weaponSubWindow;
-    public ALDAREX_Attack_Method methodSubWindow;
-    public ALDAREX_Attack_AttackDamage attackSubWindow;
+    public FFD_AttackWindow coreWindow;
+    public FFD_Attack_Weapons weaponSubWindow;
+    public FFD_Attack_Method methodSubWindow;
+    public FFD_Attack_AttackDamage attackSubWindow;
 
     [HideInInspector] public DataManager dataManager;
     [HideInInspector] public CharacterDM character;
@@ -83,7 +82,7 @@ public class ALDAREX_Attack_MainScreen : MonoBehaviour
         }
 
         // Reload mode spends nothing and just opens the reload dialog.
-        if (methodSubWindow.GetMode() == ALDAREX_Attack_Method.AttackModes.Reload)
+        if (methodSubWindow.GetMode() == FFD_Attack_Method.AttackModes.Reload)
         {
             Debug.Log("AMMO: Reload!");
 
@@ -150,7 +149,7 @@ public class ALDAREX_Attack_MainScreen : MonoBehaviour
 
     public void Reload()
     {
-        var modal = NavManager.ShowModalWindow(ModalID.RELOAD,
+        NavManager.ShowModalWindow(ModalID.RELOAD,
             (ModalWindow wnd) =>
             {
                 (wnd as ReloadWindow).Setup(EquipmentDM.Create(weaponitem), ReloadDone);
@@ -350,7 +349,7 @@ public class ALDAREX_Attack_MainScreen : MonoBehaviour
         weaponitem = _item;
      }
 
-    public void MethodClicked(ALDAREX_Attack_Method.AttackModes _mode)
+    public void MethodClicked(FFD_Attack_Method.AttackModes _mode)
     {
         if (weaponitem == null)
         {
@@ -362,7 +361,7 @@ public class ALDAREX_Attack_MainScreen : MonoBehaviour
             return;
         }
 
-        if (_mode == ALDAREX_Attack_Method.AttackModes.Reload)
+        if (_mode == FFD_Attack_Method.AttackModes.Reload)
         {
             Debug.Log("Reload options!");
 

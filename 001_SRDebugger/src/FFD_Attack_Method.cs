@@ -4,9 +4,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public class ALDAREX_Attack_Method : MonoBehaviour
+public class FFD_Attack_Method : MonoBehaviour
 {
-	public ALDAREX_Attack_MainScreen mainScreen;
+	public FFD_Attack_MainScreen mainScreen;
 	public List<ModeLinks> links;
 
 	/// <summary>
@@ -17,7 +17,8 @@ public class ALDAREX_Attack_Method : MonoBehaviour
 		Reload,
 		Single,
 		Burst,
-		Fullauto
+		Fullauto,
+		Unarmed
 	};
 
 	public AttackModes attackMode = AttackModes.Single;
@@ -113,7 +114,7 @@ public class ALDAREX_Attack_Method : MonoBehaviour
 	{
 		public AttackModes mode;
 		public Button button;
-		public ALDAREX_ChangeMeter meter;
+		public FFD_ChangeMeter meter;
 	}
 
 	[Serializable] public class ItemClickEvent : UnityEvent<AttackModes>
