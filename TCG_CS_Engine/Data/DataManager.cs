@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using com.torbelio.Traveller.DataModel;
 using com.torbelio.Traveller.DataModel.Equipment;
 using RPGSuiteCloud;
@@ -67,6 +68,7 @@ namespace com.torbelio.Traveller
         private readonly List<IAsset> _licensed = new List<IAsset>();
         private readonly List<IAsset> _user = new List<IAsset>();
         private int _pending;
+        private Task _cloud = Task.CompletedTask;
         private bool _closed;
 
         public static string DataRoot => Path.Combine(string.IsNullOrEmpty(CustomPath) ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) : CustomPath,
@@ -212,31 +214,34 @@ namespace com.torbelio.Traveller
         private void Upload(Guid id, byte[] bytes)
         {
             if (_api == null) return;
-            Interlocked.Increment(ref _pending);
-            try
+            InOrder(() =>
             {
-                _api.UploadUserAsset(id, bytes, (g, ok) =>
-                {
-                    if (!ok) EngineLog.Warning("Upload failed for " + g + "; it is retried at the next login.");
-                    Interlocked.Decrement(ref _pending);
-                });
-            }
-            catch (Exception e) { Interlocked.Decrement(ref _pending); EngineLog.Warning("Upload failed: " + e.Message); }
+                if (!Wait<bool>(done => _api.UploadUserAsset(id, bytes, (g, ok) => done(ok))))
+                    EngineLog.Warning("Upload failed for " + id + "; it is retried at the next login.");
+            });
         }
 
         private void DeleteInCloud(Guid id)
         {
             if (_api == null) return;
-            Interlocked.Increment(ref _pending);
-            try
+            InOrder(() =>
             {
-                _api.DeleteUserAsset(id, (g, ok) =>
+                if (Wait<bool>(done => _api.DeleteUserAsset(id, (g, ok) => done(ok))))
+                    lock (_lock) if (File.Exists(DeletedList)) File.WriteAllLines(DeletedList, File.ReadAllLines(DeletedList).Where(l => l != id.ToString()));
+            });
+        }
+
+        /// <summary>Runs the cloud calls one after another in the order asked, so a delete never overtakes an earlier upload.</summary>
+        private void InOrder(Action call)
+        {
+            Interlocked.Increment(ref _pending);
+            lock (_lock)
+                _cloud = _cloud.ContinueWith(_ =>
                 {
-                    if (ok) lock (_lock) if (File.Exists(DeletedList)) File.WriteAllLines(DeletedList, File.ReadAllLines(DeletedList).Where(l => l != g.ToString()));
-                    Interlocked.Decrement(ref _pending);
+                    try { call(); }
+                    catch (Exception e) { EngineLog.Warning("Cloud call failed: " + e.Message); }
+                    finally { Interlocked.Decrement(ref _pending); }
                 });
-            }
-            catch (Exception e) { Interlocked.Decrement(ref _pending); EngineLog.Warning("Delete failed: " + e.Message); }
         }
 
         // Asset access

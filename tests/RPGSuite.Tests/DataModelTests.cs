@@ -1,0 +1,369 @@
+// Tests of the app's data-model layer (CharacterDM, SkillDM, AttributeDM, EquipmentDM, WeaponDM, AmmoDM) over a DataManager
+// logged in to the stand-in cloud, joined as DataManagerAdapter joins them; plus the engine's export/import and PDF.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using com.torbelio.Traveller;
+using com.torbelio.Traveller.DataModel;
+using com.torbelio.Traveller.DataModel.Equipment;
+using com.torbelio.Traveller.utility;
+using RPGSuiteCloud;
+using TCG_CS_Engine.com.torbelio.Traveller;
+using UnityEngine;
+using Xunit;
+using static SkillChangeStatus;
+using CharacterDM = _scripts.data_source.data_models.CharacterDM;
+using Sex = _scripts.data_source.data_models.Gender;
+
+namespace RPGSuite.Tests
+{
+    [Collection("Cloud")]
+    public class DataModelTests : IDisposable
+    {
+        readonly List<string> _folders = new List<string>();
+        string _root;
+        DataManager _dm;
+
+        public DataModelTests()
+        {
+            _ = TestCloud.Server;
+            Api.SetProvider(ApiProviderType.RestSharp);
+            HeadlessPlayer.Reset(); HeadlessPlayer.Quiet = true;
+            LogIn(emptyFolder: true);
+        }
+
+        public void Dispose()
+        {
+            LogIn();   // closing waits for the uploads; then leave the shared cloud without characters
+            foreach (var c in _dm.Characters) _dm.Delete(c, true);
+            _dm.OnClosing(); HeadlessPlayer.Reset();
+            foreach (var f in _folders) try { Directory.Delete(f, true); } catch (IOException) { }
+        }
+
+        void LogIn(bool emptyFolder = false)
+        {
+            _dm?.OnClosing();
+            if (emptyFolder) _folders.Add(_root = Path.Combine(Path.GetTempPath(), "rpgsuite-dm-" + Guid.NewGuid().ToString("N")));
+            DataManager.CustomPath = _root;
+            DataManager got = null;
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password },
+                (dm, record, text) => got = dm);
+            Assert.NotNull(_dm = got);
+        }
+
+        // As DataManagerAdapter.CreateNewCharacter and CreateFakeCharacter make them.
+        CharacterDM Blank() => new CharacterDM(Character.BlankCharacter, _dm);
+
+        CharacterDM Random()
+        {
+            var alg = new RandomCharacterCreationAlgorithm();
+            var c = TravellerCharacterGenerator.produceCharacter(alg, alg);
+            _dm.Save(c); return new CharacterDM(c, _dm);
+        }
+
+        /// <summary>Runs the save (default Save(true), as the sheet menu does) and waits till its thread has written the
+        /// character here and in the cloud.</summary>
+        void Persist(CharacterDM c, Action save = null)
+        {
+            string id = c.RawCharacter.Id.ToString().ToLowerInvariant();
+            string local = Path.Combine(_root, "TorbeLio", "DigitalCharacterSheet", "users", TestCloud.UserId, id + ".json");
+            string cloud = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, id);
+            var before = Read(local);
+            (save ?? (() => c.Save(true)))();
+            for (var until = DateTime.UtcNow.AddSeconds(20); ; Thread.Sleep(20))
+            {
+                var now = Read(local);
+                if (now != null && (before == null || !now.SequenceEqual(before)) && now.SequenceEqual(Read(cloud) ?? new byte[0])) return;
+                Assert.True(DateTime.UtcNow < until, "the character was not saved");
+            }
+        }
+
+        static byte[] Read(string file) { try { return File.Exists(file) ? File.ReadAllBytes(file) : null; } catch (IOException) { return null; } }
+
+        /// <summary>Logs in again (over an emptied data folder when asked) and wraps the stored copy.</summary>
+        CharacterDM Reload(CharacterDM c, bool emptyFolder = false) { LogIn(emptyFolder); return new CharacterDM(_dm.Characters.Single(x => x.Id == c.RawCharacter.Id), _dm); }
+        CharacterDM Reloaded(CharacterDM c, Action save = null) { Persist(c, save); return Reload(c); }
+
+        static IEnumerable<SkillDM> All(IEnumerable<SkillDM> skills) => skills.SelectMany(s => new[] { s }.Concat(All(s.children ?? new List<SkillDM>())));
+        static SkillDM Skill(CharacterDM c, string title) => All(c.CategorySkills).First(s => s.title == title);
+
+        static string Summary(CharacterDM c) => string.Join("|", new object[] { c.Name, c.Age, c.Sex, c.Race.Name, c.Cash, c.HomeWorld?.Name }
+            .Concat(c.Attributes().Select(a => a.Type + " " + a.TotalValue + "/" + a.BaseValue))
+            .Concat(c.Terms().Select(t => t.Name + " " + t.Assignment + " " + t.Rank + " " + t.OutcomesAsText()))
+            .Concat(All(c.CategorySkills).Where(s => s.IsLearned).Select(s => s.title + " " + s.Level)));
+
+        IEquipment Catalogue(string name) => _dm.Equipment.Single(e => e.Name == name);
+
+        /// <summary>Buys the item into the inventory, as the equipment tab does, and returns the carried one.</summary>
+        WeaponDM CarryWeapon(CharacterDM c, string name)
+        {
+            c.AddEquipment(EquipmentDM.Create(Catalogue(name))); return (WeaponDM)c.Inventory().Single(e => e.Name == name);
+        }
+
+        // 1. create, save, reload, delete
+
+        [Fact] public void RandomCharacter_SavedAsCreateFakeCharacterDoes_ReloadsWhole()
+        {
+            var c = Random();
+            Assert.Contains(All(c.CategorySkills), s => s.IsLearned); Assert.NotEmpty(c.Terms());
+            Assert.Equal(Summary(c), Summary(Reload(c)));
+        }
+
+        [Fact] public void NewCharacter_SavedThroughCharacterDM_ReloadsHere_AndFromTheCloudIntoAnEmptyFolder()
+        {
+            var c = Blank();
+            c.OverwriteBasics("Jamison Vance", 30, "Human", Sex.MALE);
+            Persist(c);
+            Assert.Equal(Summary(c), Summary(Reload(c)));
+            Assert.Equal(Summary(c), Summary(Reload(c, emptyFolder: true)));
+        }
+
+        [Fact] public void Delete_RemovesTheCharacterHereAndInTheCloud()
+        {
+            var c = Reload(Random());   // stored in an earlier session: a delete right after a save can be overtaken by its upload
+            _dm.Delete(c.RawCharacter, true);
+            Assert.DoesNotContain(_dm.Characters, x => x.Id == c.RawCharacter.Id);
+            LogIn(emptyFolder: true);
+            Assert.DoesNotContain(_dm.Characters, x => x.Id == c.RawCharacter.Id);
+        }
+
+        // 2. CharacterDM edits survive a reload
+
+        [Fact] public void Basics_SurviveReload_AndANewRaceMovesTheRacialBonus()
+        {
+            var c = Blank();
+            c.OverwriteBasics("Kiraal", 34, "Aslan", Sex.FEMALE);
+            Assert.Equal(("Aslan", 7 + 2), (c.Race.Name, c.FindAttribute(Attr.Str).TotalValue));
+            var back = Reloaded(c);
+            Assert.Equal(("Kiraal", 34, "Aslan", Sex.FEMALE), (back.Name, back.Age, back.Race.Name, back.Sex));
+            Assert.Equal((7 + 2, 7 - 2), (back.FindAttribute(Attr.Str).TotalValue, back.FindAttribute(Attr.Dex).TotalValue));
+        }
+
+        [Fact] public void Finances_SurviveReload_AndAShortfallBecomesDebt()
+        {
+            var c = Blank();
+            c.OverwriteFinances(2000, 100, 500);
+            c.SubtractCredits(800); c.AddCredits(50);
+            var back = Reloaded(c);
+            Assert.Equal((2000, 100 + 300, 50), (back.Pension, back.Debt, back.Cash));
+        }
+
+        [Fact] public void Notes_AreWrittenAtOnce_AndSurviveReload()
+        {
+            var c = Random();
+            Assert.Equal("Owes Marcus a favour.", Reloaded(c, () => c.OverwriteNotes("Owes Marcus a favour.")).Notes);
+        }
+
+        [Fact] public void Contacts_AddedEditedAndRemoved_SurviveReload()
+        {
+            var c = Blank();
+            c.AddContact("Anya", ContactType.Ally, "Regina", "pilot");
+            c.AddContact("Dmitri", ContactType.Enemy, "Efate", "smuggler");
+            c.OverwriteContact(c.Contacts()[0], "Anya Larsen", ContactType.Rival, "Mora", "ex-pilot");
+            c.RemoveContact(c.Contacts()[1]);
+            var only = Assert.Single(Reloaded(c).Contacts());
+            Assert.Equal(("Anya Larsen", ContactType.Rival, "Mora", "ex-pilot"), (only.Name, only.Type, only.Location, only.Notes));
+        }
+
+        [Fact] public void Terms_AddedEditedAndRemoved_SurviveReload()
+        {
+            var c = Blank();
+            c.AddTerm("Scout", "Courier", null, "0", "", "", "");
+            c.AddTerm("Navy", "Line", "Ensign", "1", "Cr5000", "Boarding action", "first ship");
+            c.OverwriteTerm(c.Terms()[1], "Navy", "Flight", "Lieutenant", "2", "Cr5000, Weapon", "Boarding action", "second ship");
+            c.RemoveTerm(c.Terms()[0]);
+            var t = Assert.Single(Reloaded(c).Terms());
+            Assert.Equal(("Navy", "Flight", "Lieutenant", "2", "second ship"), (t.Name, t.Assignment, t.Title, t.Rank, t.Notes));
+            Assert.Equal(("Cr5000, Weapon", "Boarding action"), (t.OutcomesAsText(), t.EventsAsText()));
+        }
+
+        [Fact] public void JournalAndDate_SurviveReload()
+        {
+            var c = Blank();
+            var regina = _dm.Worlds.Single(w => w.Name == "Regina");
+            c.CurrentDate.SetDate(1106, 200);
+            c.AddJournalEntry(new JournalEntry(DataManager.UserID)
+            {
+                Title = "Landfall", Notes = "Refuelled at the highport.", EntryDate = new GameDate { ImperialDay = 199, ImperialYear = 1106 },
+                Location = new TravellerLocation { world = regina, Sector = regina.SectorName },
+            });
+            var back = Reloaded(c);
+            Assert.Equal((1106, 200), (back.CurrentDate.ImperialYear, back.CurrentDate.ImperialDay));
+            var e = Assert.Single(back.JournalEntries());
+            Assert.Equal(("Landfall", "Refuelled at the highport.", 199, "Regina"), (e.Title, e.Notes, e.EntryDate.ImperialDay, e.Location.world.Name));
+        }
+
+        [Fact] public void HomeWorld_SurvivesReload_AndAManualNameMakesACopyOfTheChosenWorld()
+        {
+            var c = Blank();
+            var regina = _dm.Worlds.Single(w => w.Name == "Regina");
+            c.OverwriteHomeworld(new TravellerLocation { world = regina });
+            var back = Reloaded(c);
+            Assert.Equal((regina.Name, regina.UWP), (back.HomeWorld.Name, back.HomeWorld.UWP));
+            back.OverwriteHomeworld(new TravellerLocation { world = regina, ManualName = "Regina Downport" });
+            Assert.Equal(("Regina Downport", regina.UWP, regina.techLevel), (back.HomeWorld.Name, back.HomeWorld.UWP, back.HomeWorld.techLevel));
+            Assert.Equal("Regina", regina.Name);
+        }
+
+        // 3. SkillDM level rules (SkillsListingVC steps levels through TryChangeLevel)
+
+        [Fact] public void SkillLevel_Runs0To15_AndNoLevelUnlearns()
+        {
+            var c = Blank();
+            var admin = Skill(c, "Admin");
+            Assert.Equal((WRONG_VALUE, WRONG_VALUE), (admin.TryChangeLevel(16), admin.TryChangeLevel(-1)));
+            Assert.False(c.RawCharacter.hasSkill("Admin"));
+            Assert.Equal(SUCCESS, admin.TryChangeLevel(15)); Assert.Equal(15, c.RawCharacter.getSkill("Admin").Level);
+            Assert.Equal(SUCCESS, admin.TryChangeLevel(null)); Assert.Equal((false, -3), (c.RawCharacter.hasSkill("Admin"), admin.Modifier));
+        }
+
+        [Fact] public void ParentSkill_StaysAt0_AndIsKeptWhileASpecialisationIsAbove0()
+        {
+            var c = Blank();
+            var gun = Skill(c, "Gun Combat");
+            Assert.Equal((PARENT_SKILL_LIMIT, SUCCESS), (gun.TryChangeLevel(1), gun.TryChangeLevel(0)));
+            Assert.Equal(SUCCESS, gun.children.Single(s => s.title == "Slug").TryChangeLevel(2));
+            Assert.Equal(PARENT_SKILL_REQUIRED, gun.TryChangeLevel(null));
+            var back = Reloaded(c);
+            var gunBack = Skill(back, "Gun Combat");
+            Assert.Equal((0, 2), (gunBack.Level, gunBack.children.Single(s => s.title == "Slug").Level));
+            Assert.Equal("Gun Combat", back.RawCharacter.getSkill("Slug").Parent.Name);
+        }
+
+        [Fact] public void JackOfAllTrades_IsTheOneMarkedSkill_UntrainedAtMinus3()
+        {
+            var c = Blank();
+            var jack = c.JackOfAllTradesSkill;
+            Assert.Same(jack, Assert.Single(All(c.CategorySkills), s => s.IsJackOfAllTrades));
+            Assert.Equal((null, -3), (jack.Level, jack.Modifier));
+            Assert.Equal(SUCCESS, jack.TryChangeLevel(2));
+            Assert.Equal((2, 2), (c.RawCharacter.getSkill(jack.title).Level, c.JackOfAllTradesSkill.Modifier));
+        }
+
+        [Fact] public void Talent_SetsItsPowersLevels_WhichCannotBeSetThemselves()
+        {
+            var c = Blank();
+            var telepathy = c.CategorySkills.Single(s => s.type == SkillType.TALENT && s.title == "Telepathy");
+            var read = telepathy.children.Single(p => p.title == "Read Surface Thoughts");   // difficulty 10
+            Assert.Equal((UNCHANGABLE, SUCCESS), (read.TryChangeLevel(1), telepathy.TryChangeLevel(4)));
+            Assert.Equal((4 + 8 - 10, 4), (read.Level, c.RawCharacter.Talents.Single(t => t.Name == "Telepathy").Level));
+            Assert.True(c.RawCharacter.hasTrait("Psionic"));
+        }
+
+        // 4. AttributeDM injury, heal, disable, death
+
+        [Fact] public void Injury_StopsAtZero_AndHealingAtTheUninjuredValue()
+        {
+            var str = Blank().FindAttribute(Attr.Str);
+            str.ApplyInjury(3); Assert.Equal((3, 4), (str.Injury, str.TotalValue));
+            str.ApplyInjury(50); Assert.Equal((7, 0), (str.Injury, str.TotalValue));
+            str.Heal(2); Assert.Equal(2, str.TotalValue);
+            str.Heal(50); Assert.Equal((0, 7), (str.Injury, str.TotalValue));
+        }
+
+        [Fact] public void Dead_WhenFewerThanTwoOfStrDexEndAreAbove0_AndThatSurvivesReload()
+        {
+            var c = Blank();
+            c.FindAttribute(Attr.End).ApplyInjury(7);
+            Assert.DoesNotContain(ManualHealthState.Dead, c.States());
+            c.FindAttribute(Attr.Str).Overwrite(7, 0);   // as the attributes window saves: Overwrite, then ForceModelUpdatedMessage
+            c.ForceModelUpdatedMessage();
+            Assert.Contains(ManualHealthState.Dead, c.States());
+            var back = Reloaded(c);
+            Assert.Contains(ManualHealthState.Dead, back.States());
+            Assert.Equal(7, back.FindAttribute(Attr.End).Injury);
+            back.FindAttribute(Attr.Str).Heal(1);
+            Assert.DoesNotContain(ManualHealthState.Dead, back.States());
+        }
+
+        [Fact] public void Psi_IsAddedWithItsTrait_DisabledAndEnabled_AndOnlyOptionalOnesAre()
+        {
+            var c = Blank();
+            Assert.Null(c.FindAttribute(Attr.Psi));
+            c.EnableOptionalAttribute(Attr.Psi, true);
+            Assert.Equal((true, 0, true), (c.FindAttribute(Attr.Psi).IsEnabled, c.FindAttribute(Attr.Psi).Injury, c.RawCharacter.hasTrait("Psionic")));
+            c.EnableOptionalAttribute(Attr.Psi, false);
+            c.EnableOptionalAttribute(Attr.Str, false);
+            Assert.Equal((true, 7), (c.FindAttribute(Attr.Str).IsEnabled, c.FindAttribute(Attr.Str).TotalValue));
+            var back = Reloaded(c);
+            Assert.False(back.FindAttribute(Attr.Psi).IsEnabled);
+            back.EnableOptionalAttribute(Attr.Psi, true);
+            Assert.Equal((true, 0), (back.FindAttribute(Attr.Psi).IsEnabled, back.FindAttribute(Attr.Psi).Injury));
+        }
+
+        // 5. EquipmentDM.Create
+
+        [Fact] public void Create_GivesEachKindOfItemItsWrapper()
+        {
+            var made = _dm.Equipment.Select(e => (raw: e, dm: EquipmentDM.Create(e))).ToList();
+            foreach (var (raw, dm) in made)
+                Assert.Equal(raw is IWeapon ? typeof(WeaponDM) : raw is IAmmunition ? typeof(AmmoDM) : typeof(EquipmentDM), dm.GetType());
+            Assert.Equal(3, made.Select(m => m.dm.GetType()).Distinct().Count());   // every kind is there
+        }
+
+        // 6. WeaponDM ammunition (the reload panel lists AmmoAllowed; the attack window spends rounds)
+
+        [Fact] public void LoadAmmo_TakesOnlyFittingAmmo_AndASecondLoadOnlyUnloads()
+        {
+            var rifle = CarryWeapon(Blank(), "Assault Rifle");
+            var allowed = rifle.AmmoAllowed();
+            Assert.Equal(new[] { "Assault Rifle Magazine", "Assault Rifle Magazine (Armour Piercing)" }, allowed.Select(a => a.Name).OrderBy(n => n));
+            Assert.All(allowed, a => Assert.Equal(a.MaxAmmount, a.CurrentAmount));
+            var pistolMagazine = (AmmoDM)EquipmentDM.Create(Catalogue("Autopistol Magazine"));
+            Assert.Equal((false, false), (rifle.IsCompatible(pistolMagazine), rifle.LoadAmmo(pistolMagazine)));
+            Assert.Null(rifle.LoadedAmmo());
+            Assert.True(rifle.LoadAmmo(allowed[0])); Assert.Equal(rifle.AmmoCapacity, rifle.AmmoLeft);
+            Assert.True(rifle.LoadAmmo(allowed[1])); Assert.Null(rifle.LoadedAmmo());   // with a magazine in, a load only unloads
+            Assert.True(rifle.LoadAmmo(allowed[1])); Assert.Equal(allowed[1].Name, rifle.LoadedAmmo().Name);
+        }
+
+        [Fact] public void UseAmmo_SpendsOneABurstOrThreeBursts_AndTheRoundsLeftSurviveReload()
+        {
+            var c = Blank();
+            WeaponDM rifle = CarryWeapon(c, "Assault Rifle"), pistol = CarryWeapon(c, "Autopistol");
+            rifle.LoadAmmo(rifle.AmmoAllowed()[0]); pistol.LoadAmmo(pistol.AmmoAllowed()[0]);
+            int burst = rifle.RoundsPerBurst, left = rifle.AmmoLeft, pistolFull = pistol.AmmoLeft;
+            Assert.True(burst > 1);
+            rifle.UseAmmo(AttackMode.SINGLE); Assert.Equal(left -= 1, rifle.AmmoLeft);
+            rifle.UseAmmo(AttackMode.BURST); Assert.Equal(left -= burst, rifle.AmmoLeft);
+            rifle.UseAmmo(AttackMode.AUTO); Assert.Equal(left -= 3 * burst, rifle.AmmoLeft);
+            pistol.UseAmmo(AttackMode.BURST); Assert.Equal(pistolFull, pistol.AmmoLeft);   // not automatic: nothing is spent
+            pistol.UseAmmo(AttackMode.SINGLE);
+            var back = Reloaded(c).Inventory().OfType<WeaponDM>().ToList();
+            Assert.Equal((left, pistolFull - 1), (back.Single(w => w.Name == "Assault Rifle").AmmoLeft, back.Single(w => w.Name == "Autopistol").AmmoLeft));
+        }
+
+        // 7. export / import
+
+        [Fact] public void ExportThenImport_AddsTheSameCharacterUnderANewId_AndAFileWithoutACharacterIsRefused()
+        {
+            var c = Random();
+            var path = Path.Combine(_root, "export");
+            Assert.True(Utility.ExportCharacter(c.RawCharacter, path));
+            Assert.True(Utility.ImportCharacter(_dm, path + ".tchjson"));
+            var copy = _dm.Characters.Single(x => x.Id != c.RawCharacter.Id && x.Name == c.Name);
+            Assert.Equal(Summary(c), Summary(new CharacterDM(copy, _dm)));
+            int count = _dm.Characters.Count;
+            File.WriteAllText(path + "-empty.tchjson", "{}");
+            Assert.False(Utility.ImportCharacter(_dm, path + "-empty.tchjson"));
+            Assert.Equal(count, _dm.Characters.Count);
+        }
+
+        // 8. PDF, as CharacterSheetSelectionScreen writes it (FreeBasic sheet, the avatar as a JPEG headshot)
+
+        [Fact] public void GenerateCharacterPDF_WritesAPdfWithTheHeadshot()
+        {
+            var c = Random();
+            CarryWeapon(c, "Assault Rifle"); c.AddContact("Anya", ContactType.Ally, "Regina", "");
+            var file = Path.Combine(_root, "TravellerCharacterSheets", "sheet.pdf");
+            PDFUtilities.GenerateCharacterPDF("TCG_CS_Engine.resources.CharacterSheets.FreeBasic", file, c.RawCharacter, new Texture2D(16, 16).EncodeToJPG());
+            var text = Encoding.ASCII.GetString(File.ReadAllBytes(file));
+            Assert.StartsWith("%PDF", text);
+            Assert.Contains("(" + c.Name + " - character sheet)", text);
+            Assert.Contains("/Subtype/Image", text);   // the headshot
+        }
+    }
+}
