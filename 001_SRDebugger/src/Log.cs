@@ -140,6 +140,7 @@ public class Log : MonoSingleton<Log>
 		if (file == null)
 		{
 			UnityEngine.Debug.Log("openinig log file: " + filePath);
+			Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
 			// The file is truncated on first open each session, so each run starts a fresh log.
 			if (isToBeClean || !wasOpenedInThisSesion)

@@ -284,6 +284,7 @@ public class LoginPanelVC : UpdatableVC
                 else
                 {
                     Debug.LogFormat(">>> appVersion: {0}, while minSupported: {1} ", currentAppVersion, record.minimum_game_version_supported);
+                    _dataManager.OnClosing();
                     _dataManager = null;
                     String obsoleteMessage = "Please update! Login at store.example to download a new version.";
                     ShowError(obsoleteMessage, HintIcon.Red);

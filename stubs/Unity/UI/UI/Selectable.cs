@@ -85,6 +85,8 @@ namespace UnityEngine.UI
             return true;
         }
 
+        // A control made with Unity's UI menu carries an Image for its target graphic; a blank one gets it here.
+        protected override void Awake() { if (GetComponent<Graphic>() == null) gameObject.AddComponent<Image>(); }
         protected override void OnEnable() { if (!s_all.Contains(this)) s_all.Add(this); }
 
         protected override void OnDisable()

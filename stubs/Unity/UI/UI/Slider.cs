@@ -57,12 +57,5 @@ namespace UnityEngine.UI
                 _onValueChanged.Invoke(v);
             }
         }
-
-        // The default Scrollbar object carries its background Image; the scripts look it up on the object.
-        protected override void Awake()
-        {
-            base.Awake();
-            if (GetComponent<Graphic>() == null) gameObject.AddComponent<Image>();
-        }
     }
 }

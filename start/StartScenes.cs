@@ -1,0 +1,80 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
+/// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
+/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// </summary>
+public static class StartScenes
+{
+    public const string First = "Profile";
+
+    /// <summary>The Login button of the login form, wired as the scene wires it.</summary>
+    public static Button LoginButton { get; private set; }
+    public static InputField LoginField { get; private set; }
+    public static InputField PasswordField { get; private set; }
+
+    public static void SetUp()
+    {
+        HeadlessPlayer.SceneNames.Clear();
+        HeadlessPlayer.SceneNames.AddRange(new[] { First, NavigationScheme.kLoadingScene, "Sheet", "AvatarEditor" });
+        HeadlessPlayer.BuildScene = Build;
+        HeadlessPlayer.Initialize();
+        SceneManager.LoadScene(First);
+    }
+
+    static void Build(string scene)
+    {
+        new GameObject("App Root").AddComponent<RootModelChecker>();
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.tag = "MainCamera";
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        if (scene == First)
+            BuildProfile();
+        else if (scene == "Sheet")
+            Set(new GameObject("Sheet").AddComponent<SheetReferences>(), "DefaultScreenId", ScreenID.Sheet);
+    }
+
+    static void BuildProfile()
+    {
+        new GameObject("Log").AddComponent<Log>();
+        new GameObject("Start Menu").AddComponent<StartMenuInitializer>();
+
+        var references = new GameObject("Profile");
+        references.SetActive(false);
+        var profile = references.AddComponent<ProfileReferences>();
+        profile.DefaultScreenId = ScreenID.Login;
+        var selection = references.GetComponentInChildren<CharacterSelectionScreen>(true);
+        new GameObject("Character Listing").AddComponent<CharacterSelectionListingVC>().transform.SetParent(selection.transform, false);
+        var panel = references.GetComponentInChildren<LoginPanelVC>(true);
+        LoginField = new GameObject("Login").AddComponent<InputField>();
+        PasswordField = new GameObject("Password").AddComponent<InputField>();
+        PasswordField.contentType = InputField.ContentType.Password;
+        LoginField.transform.SetParent(panel.transform, false);
+        PasswordField.transform.SetParent(panel.transform, false);
+        Set(panel, "_login", LoginField);
+        Set(panel, "_password", PasswordField);
+        LoginButton = new GameObject("Login Button").AddComponent<Button>();
+        LoginButton.transform.SetParent(panel.transform, false);
+        LoginButton.onClick.AddListener(panel.OnLoginBtn);
+        references.SetActive(true);
+    }
+
+    /// <summary>Types the user name and password into the login form as a keyboard would, then presses Login.</summary>
+    public static void TypeAndLogIn(string user, string password)
+    {
+        foreach (var (field, text) in new[] { (LoginField, user), (PasswordField, password) })
+        {
+            UnityEngine.EventSystems.StandInPointer.Click(field.gameObject);
+            field.StandInType(new string('\b', field.text.Length) + text);
+        }
+        UnityEngine.EventSystems.StandInPointer.Click(LoginButton.gameObject);
+    }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+}

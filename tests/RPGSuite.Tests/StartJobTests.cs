@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using com.torbelio.Traveller;
+using com.torbelio.Traveller.DataModel;
+using Newtonsoft.Json.Linq;
+using RPGSuiteCloud;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace RPGSuite.Tests
+{
+    /// <summary>
+    /// The jobs from start-up to the character selection screen, run from the start's scenes on the
+    /// stand-in frame loop against the in-process stand-in server.
+    /// </summary>
+    [Collection("Cloud")]
+    public class StartJobTests : IDisposable
+    {
+        // Left in the temp folder: a login thread may still be syncing into it.
+        readonly string _data = Path.Combine(Path.GetTempPath(), "rpgsuite-start-" + Guid.NewGuid().ToString("N"));
+
+        public StartJobTests()
+        {
+            var url = TestCloud.Server.Url;
+            Api.SetProvider(ApiProviderType.RestSharp);
+            Environment.SetEnvironmentVariable("RPGSUITE_SHOP_URL", url + "/wp-json/wc/v1/");
+            Environment.SetEnvironmentVariable("RPGSUITE_ASSETS_URL", url);
+            Environment.SetEnvironmentVariable("RPGSUITE_MAP_URL", url);
+            Environment.SetEnvironmentVariable("RPGSUITE_DATA", _data);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(_data, "config")).FullName);
+            Start();
+        }
+
+        public void Dispose()
+        {
+            Application.Quit();
+            HeadlessPlayer.RunFrames(2);
+            HeadlessPlayer.Reset();
+            var open = typeof(DataManager).GetProperty("Current", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) as DataManager;
+            open?.OnClosing();
+        }
+
+        static void Start()
+        {
+            HeadlessPlayer.Reset();
+            HeadlessPlayer.Quiet = true;
+            StartScenes.SetUp();
+            Assert.True(Run(() => StartScenes.LoginField != null && StartScenes.LoginField.gameObject.activeInHierarchy));
+        }
+
+        /// <summary>Runs frames, letting real time pass for the server and the login thread, until done.</summary>
+        static bool Run(Func<bool> done, int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < until)
+            {
+                HeadlessPlayer.Frame();
+                System.Threading.Thread.Sleep(1);
+            }
+            return done();
+        }
+
+        static NavigationManager Navigation => NavigationManager._instance;
+        static bool On(ScreenID id) => Navigation != null && Navigation.CurrentScreenId == id;
+        static string Logged() => string.Join("\n", HeadlessPlayer.LogEntries().Select(e => e.message));
+        static T Get<T>(object target, string field) =>
+            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+        static string HintShown()
+        {
+            Run(() => UnityEngine.Object.FindObjectOfType<HintModalWindow>() != null, 10);
+            var hint = UnityEngine.Object.FindObjectOfType<HintModalWindow>();
+            return hint == null ? null : Get<Text>(hint, "hintText").text;
+        }
+
+        static void LogIn(string user = TestCloud.User)
+        {
+            StartScenes.TypeAndLogIn(user, TestCloud.Password);
+            Assert.True(Run(() => On(ScreenID.CharacterSelection)), Logged());
+        }
+
+        /// <summary>A character saved in the user's cloud by the program's own DataManager.</summary>
+        void SeedCharacter(string name)
+        {
+            DataManager dm = null;
+            DataManager.CustomPath = Path.Combine(_data, "seed");
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => dm = d);
+            var character = Character.BlankCharacter;
+            character.Name = name;
+            dm.Save(character);
+            dm.OnClosing();
+        }
+
+        [Fact]
+        public void AppStartUpServesNavigationAudioAndTheDataModel()
+        {
+            var app = UnityEngine.Object.FindObjectOfType<App>();
+            Assert.NotNull(app.GetComponent<NavigationManager>());
+            Assert.NotNull(app.GetComponent<AudioManager>());
+            Assert.True(On(ScreenID.Login));
+            Assert.NotNull(StartMenuInitializer.Instance);
+            Assert.NotNull(FreeVersionCanvasController.Instance);
+            Assert.Null(Locator.L.Request<ReqSharedDataModel, IDataModel>(new ReqSharedDataModel()));
+            Assert.DoesNotContain("No registered function", Logged());
+        }
+
+        [Fact]
+        public void LauncherCheckerStartsTheLauncherOnlyWhenItsStampIsOld()
+        {
+            var apps = Path.Combine(_data, "config", "TorbeLio");
+            var launcher = Path.Combine(_data, "launcher");
+            Directory.CreateDirectory(Path.Combine(apps, "Apps"));
+            Directory.CreateDirectory(launcher);
+            var marker = Path.Combine(launcher, "ran");
+            var program = Path.Combine(launcher, "RPG Suite.app");
+            File.WriteAllText(program, "#!/bin/sh\necho ran >> '" + marker + "'\n");
+            File.SetUnixFileMode(program, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            File.WriteAllText(Path.Combine(apps, "LauncherPath.txt"), launcher);
+            var stamp = Path.Combine(apps, "Apps", "LastLauncherRun.txt");
+
+            File.WriteAllText(stamp, (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 61 * 60).ToString());
+            new LauncherChecker();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(marker), 5000));
+
+            File.Delete(marker);
+            File.WriteAllText(stamp, DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+            new LauncherChecker();
+            System.Threading.Thread.Sleep(500);
+            Assert.False(File.Exists(marker));
+        }
+
+        [Fact]
+        public void TooShortFieldsGiveAHintAndNoLogin()
+        {
+            StartScenes.TypeAndLogIn("t", TestCloud.Password);
+            Assert.Equal("Please enter username and password!", HintShown());
+            Assert.DoesNotContain("CUSTOM PATH", Logged());
+        }
+
+        [Fact]
+        public void WrongPasswordShowsTheFeedbackInARedHint()
+        {
+            StartScenes.TypeAndLogIn(TestCloud.User, "wrong password");
+            Assert.Equal("Login failed. Please check your username and password.", HintShown());
+            Assert.True(On(ScreenID.Login));
+            Assert.True(App.InputEnabled);
+        }
+
+        [Fact]
+        public void GoodLogInSyncsStoresTheCredentialsAndListsTheCharacters()
+        {
+            SeedCharacter("Jamison");
+            LogIn();
+            Assert.Equal("Almost done... Please purchase the DCS. Your support helps. Thank you!", HintShown());
+            Assert.Contains("http://store.example/shop/digital-character-sheet-dcs/", Application.StandInOpenedUrls);
+            Assert.Equal(new[] { "human" }, RemoteAddressableManager.Instance.Labels);
+            var listing = UnityEngine.Object.FindObjectOfType<CharacterSelectionListingVC>();
+            Assert.Equal(new[] { "Jamison" }, Get<List<Character>>(listing, "_characters").Select(c => c.Name));
+            Assert.True(FreeVersionCanvasController.Instance.gameObject.activeInHierarchy);
+
+            Start();
+            Assert.Equal(TestCloud.User, StartScenes.LoginField.text);
+            Assert.Equal(TestCloud.Password, StartScenes.PasswordField.text);
+        }
+
+        [Fact]
+        public void TooOldAppVersionIsRefusedAndForgetsTheCredentials()
+        {
+            var users = Path.Combine(TestCloud.Server.DataFolder, "users.json");
+            var list = JArray.Parse(File.ReadAllText(users));
+            if (!list.Any(u => (string)u["username"] == "veteran"))
+            {
+                list.Add(new JObject { ["id"] = "1002", ["username"] = "veteran", ["password"] = TestCloud.Password, ["minimum_game_version_supported"] = 9.0 });
+                File.WriteAllText(users, list.ToString());
+            }
+            StartScenes.TypeAndLogIn("veteran", TestCloud.Password);
+            Assert.Equal("Please update! Login at store.example to download a new version.", HintShown());
+            Assert.Contains("https://store.example/Download/", Application.StandInOpenedUrls);
+            Assert.True(On(ScreenID.Login));
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "credentials.dat")));
+        }
+
+        [Fact]
+        public void NavigationStacksModalsAndGoesThroughTheLoadingScene()
+        {
+            LogIn();
+            Run(() => UnityEngine.Object.FindObjectOfType<HintModalWindow>() != null, 5);
+            UnityEngine.Object.FindObjectOfType<HintModalWindow>().CloseWindow();
+            HeadlessPlayer.RunFrames(5);
+            int Hints() => UnityEngine.Object.FindObjectsOfType<HintModalWindow>().Length;
+            Assert.Equal(0, Hints());
+
+            Navigation.ShowModalWindow(ModalID.HINT);
+            Navigation.ShowModalWindow(ModalID.HINT, null, ModalWindowMode.NEXT);
+            Assert.Equal(1, Hints());
+            Navigation.ShowModalWindow(ModalID.HINT, null, ModalWindowMode.ON_TOP);
+            Assert.Equal(2, Hints());
+            Navigation.ShowModalWindow(ModalID.HINT, null, ModalWindowMode.CLOSE_PREVIOUS);
+            HeadlessPlayer.RunFrames(5);
+            Assert.Equal(2, Hints());
+            Input.StandInPress(KeyCode.Escape);
+            HeadlessPlayer.RunFrames(1);
+            Input.StandInRelease(KeyCode.Escape);
+            HeadlessPlayer.RunFrames(5);
+            Assert.Equal(1, Hints());
+            UnityEngine.Object.FindObjectOfType<HintModalWindow>().CloseWindow();
+            HeadlessPlayer.RunFrames(5);
+            Assert.Equal(0, Hints());
+
+            var scenes = new List<string>();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => scenes.Add(scene.name);
+            Navigation.GoTo(ScreenID.Sheet);
+            Assert.True(Run(() => On(ScreenID.Sheet)), Logged());
+            Assert.Equal(new[] { "Loading", "Sheet" }, scenes);
+        }
+
+        [Fact]
+        public void StoreListsTheShopsSoftwareWithNoneOwned()
+        {
+            LogIn();
+            var store = StartMenuInitializer.Instance.store;
+            store.Show();
+            Assert.Equal(new int?[] { 501, 502 }, store.productSquares.Select(s => s.product.id).OrderBy(i => i));
+            Assert.All(store.productSquares, s => Assert.False(s.purchasedMark.activeSelf));
+            Assert.False(store.infoPanelPurchased.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FileLoggerWritesItsFile()
+        {
+            Log.Debug("A line for the file");
+            HeadlessPlayer.RunFrames(3);
+            var file = Path.Combine(_data, "config", "TorbeLio", "DCSDebugLog.txt");
+            Application.Quit();
+            HeadlessPlayer.RunFrames(2);
+            Assert.Contains("A line for the file", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void ExitFromTheSelectionClosesTheDataManagerAndQuits()
+        {
+            LogIn();
+            UnityEngine.Object.FindObjectOfType<CharacterSelectionListingVC>().OnExitBtn();
+            HeadlessPlayer.RunFrames(2);
+            Assert.True(HeadlessPlayer.HasQuit);
+            DataManager again = null;
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => again = d);
+            Assert.NotNull(again);
+            again.OnClosing();
+        }
+    }
+}
