@@ -35,9 +35,7 @@ namespace com.torbelio.Traveller.DataModel
 
         public static readonly AssetTag AVATAR = new AssetTag("avatar");
         public static readonly AssetTag IMAGE = new AssetTag("image");
-        public static readonly AssetTag Image = IMAGE, image = IMAGE, Picture = IMAGE;
         public static readonly AssetTag THUMBNAIL = new AssetTag("thumbnail");
-        public static readonly AssetTag Thumbnail = THUMBNAIL, Portrait = THUMBNAIL;
         public static readonly AssetTag IMAGESOFT = new AssetTag("imagesoft");
         public static readonly AssetTag OVERRIDE_MESH = new AssetTag("override_mesh");
         public static readonly AssetTag PRIVATE = new AssetTag("private");
