@@ -8,7 +8,7 @@ url=http://127.0.0.1:8080
 dotnet stubs/CloudServer/bin/Debug/net10.0/CloudServer.dll 8080 &
 server=$!
 trap 'kill $server' EXIT
-until curl -s -o /dev/null "$url/"; do sleep 0.2; done
+until (exec 3<>/dev/tcp/127.0.0.1/8080) 2>/dev/null; do sleep 0.2; done
 export RPGSUITE_CLOUD_URL=$url RPGSUITE_SHOP_URL=$url/wp-json/wc/v1/ RPGSUITE_ASSETS_URL=$url RPGSUITE_MAP_URL=$url
 export RPGSUITE_DATA=${RPGSUITE_DATA:-/tmp/rpgsuite}
 dotnet start/bin/Debug/net10.0/Start.dll "$@"
