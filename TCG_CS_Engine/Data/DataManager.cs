@@ -161,8 +161,8 @@ namespace com.torbelio.Traveller
         private string DeletedList => Path.Combine(_folder, "deleted.txt");
 
         /// <summary>
-        /// Downloads the cloud copies that differ from the local files, retries pending cloud
-        /// deletes, uploads local-only assets, then loads every local asset.
+        /// Downloads the cloud copies that differ from the local files, uploads the local ones written
+        /// later, retries pending cloud deletes, uploads local-only assets, then loads every local asset.
         /// </summary>
         private void SynchronizeUserAssets()
         {
@@ -170,8 +170,12 @@ namespace com.torbelio.Traveller
             var list = Wait<IEnumerable<S3AssetMetadata>>(cb => _api.ListUserAssets(true, cb))?.ToList();
             if (list != null)
             {
-                var wanted = list.Where(m => !deleted.Contains(m.AssetGuid.ToString())
+                var changed = list.Where(m => !deleted.Contains(m.AssetGuid.ToString())
                                              && (!File.Exists(FileOf(m.AssetGuid)) || File.ReadAllBytes(FileOf(m.AssetGuid)).SHA1Hash() != m.SHA1)).ToList();
+                // A local copy written after the cloud's (a save whose upload never arrived) goes up; otherwise the cloud's comes down.
+                var newerHere = changed.Where(m => File.Exists(FileOf(m.AssetGuid)) && File.GetLastWriteTimeUtc(FileOf(m.AssetGuid)) > m.LastModified.ToUniversalTime()).ToList();
+                foreach (var meta in newerHere) Upload(meta.AssetGuid, File.ReadAllBytes(FileOf(meta.AssetGuid)));
+                var wanted = changed.Except(newerHere).ToList();
                 long total = wanted.Sum(m => m.Size), done = 0;
                 foreach (var meta in wanted)
                 {

@@ -121,6 +121,20 @@ namespace RPGSuite.Tests
             Assert.Equal(Summary(c), Summary(Reload(c, emptyFolder: true)));
         }
 
+        [Fact] public void ASaveWhoseUploadNeverArrived_WinsOverTheCloudAtTheNextLogin()
+        {
+            var c = Blank();
+            c.OverwriteBasics("Jamison Vance", 30, "Human", Sex.MALE);
+            Persist(c);
+            _dm.OnClosing();
+            string id = c.RawCharacter.Id.ToString().ToLowerInvariant();   // a rename written here at quit, never uploaded
+            string local = Path.Combine(_root, "TorbeLio", "DigitalCharacterSheet", "users", TestCloud.UserId, id + ".json");
+            File.WriteAllText(local, File.ReadAllText(local).Replace("\"Jamison Vance\"", "\"Jamison Vance II\""));
+            File.SetLastWriteTimeUtc(local, DateTime.UtcNow.AddMinutes(1));
+            Assert.Equal("Jamison Vance II", Reload(c).Name);
+            Assert.Equal("Jamison Vance II", Reload(c, emptyFolder: true).Name);
+        }
+
         [Fact] public void Delete_RemovesTheCharacterHereAndInTheCloud()
         {
             var c = Reload(Random());   // stored in an earlier session: a delete right after a save can be overtaken by its upload
