@@ -49,15 +49,12 @@ public static class StartScenes
         var profile = references.AddComponent<ProfileReferences>();
         profile.DefaultScreenId = ScreenID.Login;
         var selection = references.GetComponentInChildren<CharacterSelectionScreen>(true);
-        new GameObject("Character Listing").AddComponent<CharacterSelectionListingVC>().transform.SetParent(selection.transform, false);
+        selection.gameObject.SetActive(false);
+        Object.Instantiate(Resources.Load<GameObject>("scenes/Profile/Character Listing"), selection.transform).name = "Character Listing";
         var panel = references.GetComponentInChildren<LoginPanelVC>(true);
-        LoginField = new GameObject("Login").AddComponent<InputField>();
-        PasswordField = new GameObject("Password").AddComponent<InputField>();
+        LoginField = Get<InputField>(panel, "_login");
+        PasswordField = Get<InputField>(panel, "_password");
         PasswordField.contentType = InputField.ContentType.Password;
-        LoginField.transform.SetParent(panel.transform, false);
-        PasswordField.transform.SetParent(panel.transform, false);
-        Set(panel, "_login", LoginField);
-        Set(panel, "_password", PasswordField);
         LoginButton = new GameObject("Login Button").AddComponent<Button>();
         LoginButton.transform.SetParent(panel.transform, false);
         LoginButton.onClick.AddListener(panel.OnLoginBtn);
@@ -74,6 +71,9 @@ public static class StartScenes
         }
         UnityEngine.EventSystems.StandInPointer.Click(LoginButton.gameObject);
     }
+
+    static T Get<T>(object target, string field) =>
+        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
     static void Set(object target, string field, object value) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);

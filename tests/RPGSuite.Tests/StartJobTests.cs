@@ -18,84 +18,8 @@ namespace RPGSuite.Tests
     /// The jobs from start-up to the character selection screen, run from the start's scenes on the
     /// stand-in frame loop against the in-process stand-in server.
     /// </summary>
-    [Collection("Cloud")]
-    public class StartJobTests : IDisposable
+    public class StartJobTests : StartSession
     {
-        // Left in the temp folder: a login thread may still be syncing into it.
-        readonly string _data = Path.Combine(Path.GetTempPath(), "rpgsuite-start-" + Guid.NewGuid().ToString("N"));
-
-        public StartJobTests()
-        {
-            var url = TestCloud.Server.Url;
-            Api.SetProvider(ApiProviderType.RestSharp);
-            Environment.SetEnvironmentVariable("RPGSUITE_SHOP_URL", url + "/wp-json/wc/v1/");
-            Environment.SetEnvironmentVariable("RPGSUITE_ASSETS_URL", url);
-            Environment.SetEnvironmentVariable("RPGSUITE_MAP_URL", url);
-            Environment.SetEnvironmentVariable("RPGSUITE_DATA", _data);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(_data, "config")).FullName);
-            Start();
-        }
-
-        public void Dispose()
-        {
-            Application.Quit();
-            HeadlessPlayer.RunFrames(2);
-            HeadlessPlayer.Reset();
-            var open = typeof(DataManager).GetProperty("Current", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) as DataManager;
-            open?.OnClosing();
-        }
-
-        static void Start()
-        {
-            HeadlessPlayer.Reset();
-            HeadlessPlayer.Quiet = true;
-            StartScenes.SetUp();
-            Assert.True(Run(() => StartScenes.LoginField != null && StartScenes.LoginField.gameObject.activeInHierarchy));
-        }
-
-        /// <summary>Runs frames, letting real time pass for the server and the login thread, until done.</summary>
-        static bool Run(Func<bool> done, int seconds = 30)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done() && DateTime.UtcNow < until)
-            {
-                HeadlessPlayer.Frame();
-                System.Threading.Thread.Sleep(1);
-            }
-            return done();
-        }
-
-        static NavigationManager Navigation => NavigationManager._instance;
-        static bool On(ScreenID id) => Navigation != null && Navigation.CurrentScreenId == id;
-        static string Logged() => string.Join("\n", HeadlessPlayer.LogEntries().Select(e => e.message));
-        static T Get<T>(object target, string field) =>
-            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-
-        static string HintShown()
-        {
-            Run(() => UnityEngine.Object.FindObjectOfType<HintModalWindow>() != null, 10);
-            var hint = UnityEngine.Object.FindObjectOfType<HintModalWindow>();
-            return hint == null ? null : Get<Text>(hint, "hintText").text;
-        }
-
-        static void LogIn(string user = TestCloud.User)
-        {
-            StartScenes.TypeAndLogIn(user, TestCloud.Password);
-            Assert.True(Run(() => On(ScreenID.CharacterSelection)), Logged());
-        }
-
-        /// <summary>A character saved in the user's cloud by the program's own DataManager.</summary>
-        void SeedCharacter(string name)
-        {
-            DataManager dm = null;
-            DataManager.CustomPath = Path.Combine(_data, "seed");
-            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => dm = d);
-            var character = Character.BlankCharacter;
-            character.Name = name;
-            dm.Save(character);
-            dm.OnClosing();
-        }
-
         [Fact]
         public void AppStartUpServesNavigationAudioAndTheDataModel()
         {

@@ -42,6 +42,9 @@ namespace UnityEngine
         public static (LogType type, string message)[] LogEntries() => Debug.Snapshot();
         public static void ClearLog() => Debug.Reset();
 
+        /// The active component of that type (or a subclass) whose OnEnable ran last, as a user sees the newest one.
+        public static Component LastEnabled(Type type) => Life.LastEnabled(type);
+
         internal static bool OnMainThread => mainThread == null || Thread.CurrentThread == mainThread;
 
         /// Thread-safe: runs the action on the frame loop's thread at the start of the next frame.

@@ -107,10 +107,13 @@ namespace UnityEngine
                 liveGo = IsLive(c.go);
             }
             bool want = liveGo && c.awoken && c.LifeEnabled;
-            if (want && !c.enableCalled) { c.enableCalled = true; if (!c.started) pendingStart.Add(c); Call(c, "OnEnable"); }
+            if (want && !c.enableCalled) { c.enableCalled = true; c.enableSerial = ++enableCount; if (!c.started) pendingStart.Add(c); Call(c, "OnEnable"); }
             else if (!want && c.enableCalled) { c.enableCalled = false; Call(c, "OnDisable"); }
             if (!liveGo && c is MonoBehaviour mb) Coroutines.StopAll(mb);
         }
+        static int enableCount;
+        /// The active component of that type whose OnEnable ran last.
+        internal static Component LastEnabled(Type t) => FindLive(t, false).OfType<Component>().OrderBy(c => c.enableSerial).LastOrDefault();
         internal static void RefreshTree(GameObject g)
         {
             foreach (var x in g.Tree(true))
@@ -157,6 +160,7 @@ namespace UnityEngine
                 build.created.Add(c);
                 build.Made(c);
                 Fill(c, go, 0);
+                Assets.AddParts(c);
                 return c;
             }
             finally { if (outer) EndBuild(); }
@@ -215,20 +219,39 @@ namespace UnityEngine
             }
         }
 
+        /// A field of one of the app's own classes takes that class's component from the same build; a field of a
+        /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
+        /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
+        /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
-            if (build.made.TryGetValue(ft, out var o)) return o;
+            bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
-                var g = new GameObject(fieldName);
-                g.tr.SetParent(host.tr, false);
-                if (ft == typeof(GameObject)) { build.made[ft] = g; return g; }
-                if (typeof(Transform).IsAssignableFrom(ft)) { build.made[ft] = g.tr; return g.tr; }
-                return AddComponent(g, ft);
+                var g = host.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go;
+                if (prefab)
+                {
+                    if (g != null) g.tr.SetParent(null, false);
+                    g ??= new GameObject(fieldName);
+                    g.isAsset = true;
+                    var outer = build;
+                    build = null;
+                    try { return ft == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(ft) ? g.tr : g.GetComponent(ft) ?? AddComponent(g, ft); }
+                    finally { build = outer; }
+                }
+                if (g == null)
+                {
+                    g = new GameObject(fieldName) { activeFlag = fieldName.IndexOf("template", StringComparison.OrdinalIgnoreCase) < 0 };
+                    g.tr.SetParent(host.tr, false);
+                }
+                if (ft == typeof(GameObject)) return g;
+                if (typeof(Transform).IsAssignableFrom(ft)) return g.tr;
+                return g.GetComponent(ft) ?? AddComponent(g, ft);
             }
             var a = Assets.Blank(ft);
-            if (a != null) { a.name = fieldName; build.made[ft] = a; }
+            if (a != null) a.name = fieldName;
             return a;
         }
 

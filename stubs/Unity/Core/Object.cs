@@ -179,7 +179,7 @@ namespace UnityEngine
     {
         internal GameObject go;
         internal bool awoken, started, enableCalled, pendingBuild;
-        internal int order;
+        internal int order, enableSerial;
         internal Action[] perFrame;
 
         public GameObject gameObject => go;

@@ -246,13 +246,70 @@ namespace UnityEngine
                 {
                     var line = raw.Trim();
                     if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("//")) continue;
-                    var t = FindType(line);
-                    if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("Prefab " + file + ": no component class named " + line); continue; }
-                    go.AddComponent(t);
+                    Add(go, line, file);
                 }
             }
             finally { if (outer) Life.EndBuild(); }
             return go;
+        }
+
+        /// A prefab or parts line: "Class, Class" adds those components to the object, "child/path: Class, Class"
+        /// to the child at that path (made when missing).
+        internal static void Add(GameObject go, string line, string source)
+        {
+            int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
+            if (eq > 0 && (colon < 0 || eq < colon))
+            {
+                // "child/path = words": the text that child's Text or InputField shows.
+                var text = line.Substring(eq + 3);
+                go = Child(go, line.Substring(0, eq));
+                if (go.GetComponent<UI.InputField>() is UI.InputField f) f.text = text;
+                else (go.GetComponent<UI.Text>() ?? go.AddComponent<UI.Text>()).text = text;
+                return;
+            }
+            if (colon >= 0)
+            {
+                go = Child(go, line.Substring(0, colon));
+                line = line.Substring(colon + 1);
+            }
+            foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
+            {
+                var t = FindType(n);
+                if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogError(source + ": no component class named " + n);
+                else if (go.GetComponent(t) == null) go.AddComponent(t);
+            }
+        }
+        static GameObject Child(GameObject go, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                var name = part.Trim();
+                var child = go.tr.children.FirstOrDefault(t => t.go.name == name)?.go;
+                if (child == null) { child = new GameObject(name, go.isAsset); child.tr.SetParent(go.tr, false); }
+                go = child;
+            }
+            return go;
+        }
+        static List<(Type type, string line)> parts;
+        /// The parts that the missing prefabs gave every object of a class (and its subclasses), read from
+        /// Resources/parts.txt: "Class => [child/path:] Class, Class".
+        internal static void AddParts(Component c)
+        {
+            if (parts == null)
+            {
+                parts = new List<(Type, string)>();
+                var f = Resources.StandInRoot == null ? null : Path.Combine(Resources.StandInRoot, "parts.txt");
+                if (f != null && File.Exists(f))
+                    foreach (var raw in File.ReadAllLines(f))
+                    {
+                        int arrow = raw.IndexOf("=>", StringComparison.Ordinal);
+                        if (raw.TrimStart().StartsWith("#") || arrow < 0) continue;
+                        var t = FindType(raw.Substring(0, arrow).Trim());
+                        if (t != null) parts.Add((t, raw.Substring(arrow + 2).Trim()));
+                    }
+            }
+            foreach (var (t, line) in parts)
+                if (t.IsInstanceOfType(c)) Add(c.gameObject, line, "parts.txt");
         }
 
         internal static void Reset()
