@@ -36,7 +36,12 @@ public static class StartScenes
         if (scene == First)
             BuildProfile();
         else if (scene == "Sheet")
-            Set(new GameObject("Sheet").AddComponent<SheetReferences>(), "DefaultScreenId", ScreenID.Sheet);
+        {
+            var sheet = new GameObject("Sheet");
+            sheet.SetActive(false);
+            sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
+            sheet.SetActive(true);
+        }
     }
 
     static void BuildProfile()
