@@ -80,7 +80,7 @@ public static class Commands
             {
                 case InputField f: parts.Add("input \"" + f.text + "\""); break;
                 case TMPro.TMP_InputField f: parts.Add("input \"" + f.text + "\""); break;
-                case Text t: parts.Add("\"" + t.text + "\""); break;
+                case Text t when t.text.Length > 0: parts.Add("\"" + t.text + "\""); break;
                 case Toggle t: parts.Add("toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : " disabled")); break;
                 case Dropdown d:
                     parts.Add("dropdown " + d.value + " [" + string.Join(" | ", d.options.Select(o => o.text)) + "]"); break;

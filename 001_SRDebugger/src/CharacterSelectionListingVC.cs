@@ -274,9 +274,9 @@ public class CharacterSelectionListingVC : UpdatableVC, ITableDataSource
     {
         FileBrowser.SetDefaultFilter(".tchjson");
         FileBrowser.SetFilters(false, ".tchjson");
-        // An empty cancel callback leaves the screen as it was; the chosen path is exported
-        // directly.
-        FileBrowser.ShowSaveDialog(paths => isCharExported(paths[0]),
+        // An empty cancel callback leaves the screen as it was; the chosen path is exported and
+        // the result shown.
+        FileBrowser.ShowSaveDialog(OnCharacterExport,
         () => { }, false, false, InitialPathForCurrentOS(), "Export Character", "Save");
     }
 

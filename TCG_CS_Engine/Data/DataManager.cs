@@ -303,6 +303,8 @@ namespace com.torbelio.Traveller
             }
             WriteFile(character.Id, bytes);
             Upload(character.Id, bytes);
+            // A save that comes after closing (the quit's last save, on its own thread) waits for its upload itself.
+            if (_closed) _cloud.Wait(CloudTimeout);
         }
 
         /// <summary>Removes the character here and, with fromCloud, in the cloud too.</summary>

@@ -206,8 +206,18 @@ namespace UnityEngine
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+                    else if (ft.IsArray || IsList(ft))
+                    {
+                        if (v != null && ((ICollection)v).Count > 0) continue;
+                        // A list of objects takes those on the children of the child named after the field (a prefab file's), in order.
+                        var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+                        var items = host?.tr.children.FirstOrDefault(t => t.go.name == f.Name)?.children
+                            .Select(t => et == typeof(GameObject) ? t.go : typeof(Component).IsAssignableFrom(et) ? (object)t.go.GetComponent(et) : null)
+                            .Where(x => !ReferenceEquals(x, null) && !(x is Object o && o.destroyed)).ToList() ?? new List<object>();
+                        var list = ft.IsArray ? (IList)Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(ft);
+                        for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }
+                        if (v == null || items.Count > 0) f.SetValue(target, list);
+                    }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

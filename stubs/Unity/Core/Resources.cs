@@ -254,7 +254,7 @@ namespace UnityEngine
         }
 
         /// A prefab or parts line: "Class, Class" adds those components to the object, "child/path: Class, Class"
-        /// to the child at that path (made when missing).
+        /// to the child at that path (made when missing); "inactive" among them leaves that object inactive, "size W H" sets its size.
         internal static void Add(GameObject go, string line, string source)
         {
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
@@ -274,6 +274,9 @@ namespace UnityEngine
             }
             foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
             {
+                if (n == "inactive") { go.SetActive(false); continue; }
+                var size = n.Split(' ');
+                if (size.Length == 3 && size[0] == "size") { ((RectTransform)go.transform).sizeDelta = new Vector2(float.Parse(size[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(size[2], System.Globalization.CultureInfo.InvariantCulture)); continue; }
                 var t = FindType(n);
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogError(source + ": no component class named " + n);
                 else if (go.GetComponent(t) == null) go.AddComponent(t);
