@@ -39,7 +39,13 @@ public static class Commands
                 default: return "unknown command: " + words[0];
             }
         }
-        catch (Exception e) when (!(e is TargetInvocationException))
+        catch (TargetInvocationException e)
+        {
+            // A handler that throws is logged, as Unity logs it, and the app goes on.
+            Debug.LogException(e.InnerException);
+            result = words[0] + " " + words[1] + " threw " + e.InnerException?.GetType().Name;
+        }
+        catch (Exception e)
         {
             result = words[0] + " failed: " + e.Message;
         }

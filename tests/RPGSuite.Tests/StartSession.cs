@@ -85,15 +85,28 @@ namespace RPGSuite.Tests
         }
 
         /// <summary>A character saved in the user's cloud by the program's own DataManager.</summary>
-        protected void SeedCharacter(string name)
+        protected void SeedCharacter(string name, string user = TestCloud.User, Action<DataManager, Character> shape = null)
         {
             DataManager dm = null;
             DataManager.CustomPath = Path.Combine(_data, "seed");
-            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => dm = d);
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = user, WordPressPassword = TestCloud.Password }, (d, r, f) => dm = d);
             var character = Character.BlankCharacter;
             character.Name = name;
+            shape?.Invoke(dm, character);
             dm.Save(character);
             dm.OnClosing();
+        }
+
+        static int _users;
+        /// <summary>A user of its own in the stand-in server's users file, with no characters yet; returns its name and id.</summary>
+        protected static (string name, string id) NewUser()
+        {
+            var users = Path.Combine(TestCloud.Server.DataFolder, "users.json");
+            var list = JArray.Parse(File.ReadAllText(users));
+            var id = (2000 + list.Count + ++_users).ToString();
+            list.Add(new JObject { ["id"] = id, ["username"] = "user" + id, ["password"] = TestCloud.Password, ["minimum_game_version_supported"] = 3.0 });
+            File.WriteAllText(users, list.ToString());
+            return ("user" + id, id);
         }
 
         /// <summary>A command typed into the start, as the user types it (see Commands); returns what it printed.</summary>
