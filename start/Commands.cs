@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's side of the host: screen, pointer, keyboard and the prefabs' event wiring, as typed commands
-/// (show, click, type, call, wait, quit). Each runs between frames and returns what it printed.
+/// (show, click, type, call, wait, set, quit). Each runs between frames and returns what it printed.
 /// </summary>
 public static class Commands
 {
@@ -35,6 +35,7 @@ public static class Commands
                 case "type": result = Type(words[1], Rest(words, 2)); break;
                 case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
+                case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "quit": Application.Quit(); HeadlessPlayer.RunUntilQuit(600, false); return "quit";
                 default: return "unknown command: " + words[0];
             }
@@ -86,6 +87,7 @@ public static class Commands
                     parts.Add("dropdown " + d.value + " [" + string.Join(" | ", d.options.Select(o => o.text)) + "]"); break;
                 case Slider s: parts.Add("slider " + s.value.ToString(CultureInfo.InvariantCulture) + " (" + s.minValue + "-" + s.maxValue + ")"); break;
                 case Button b: parts.Add("button" + (b.interactable ? "" : " disabled")); break;
+                case DASUnityFramework.VectorMathDebugger.VectorModel v: parts.Add("currentValue " + v.currentValue); break;
             }
         return string.Join(", ", parts);
     }
@@ -95,15 +97,21 @@ public static class Commands
         var sb = new StringBuilder();
         var nav = NavigationManager._instance;
         sb.AppendLine("screen: " + (nav != null ? nav.CurrentScreenId.ToString() : "none"));
+        bool noScreen = nav == null || nav.CurrentScreenId == ScreenID.None;
         foreach (var m in UnityEngine.Object.FindObjectsOfType<ModalWindow>())
             sb.AppendLine("modal: " + m.name + " (" + m.GetType().Name + ")");
         foreach (var (path, go) in Objects())
         {
             var d = Describe(go);
+            // A scene without a screen (the makers' test scenes) shows every object where it is.
+            if (noScreen) d = Placed(go.transform) + (d.Length > 0 ? ", " + d : "");
             if (d.Length > 0) sb.AppendLine(path + ": " + d);
         }
         return sb.ToString().TrimEnd();
     }
+
+    static string Placed(Transform t) =>
+        "position " + t.localPosition + ", rotation " + t.localEulerAngles + ", scale " + t.localScale;
 
     /// <summary>The active object whose path ends with PATH; the last one (drawn on top) when several do.</summary>
     static GameObject Find(string path)
@@ -161,8 +169,25 @@ public static class Commands
         return "called " + type.Name + "." + name + (method.ReturnType == typeof(void) ? "" : " -> " + r);
     }
 
+    /// <summary>What the inspector does: sets the public or serialized FIELD on the active CLASS enabled last.</summary>
+    static string Set(string target, string text)
+    {
+        int dot = target.LastIndexOf('.');
+        var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
+        var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        var field = type.GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            ?? throw new ArgumentException("no field " + target.Substring(dot + 1) + " on " + type.Name);
+        field.SetValue(instance, Convert(text, field.FieldType));
+        return "set " + type.Name + "." + field.Name + " = " + field.GetValue(instance);
+    }
+
     internal static object Convert(string text, System.Type type)
     {
+        if (type == typeof(Vector3))
+        {
+            var v = text.Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            return new Vector3(v[0], v[1], v[2]);
+        }
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(string)) return text;
         return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);

@@ -6,16 +6,18 @@ using UnityEngine;
 /// <summary>
 /// Starts the app headless: sets up the stand-in player, loads the first scene and runs the frame
 /// loop until the app quits. Given a user name and a password, it types them into the login form
-/// and presses Login. Then it reads the user's commands (see Commands), one a line, from standard
-/// input; the end of the input closes the app as closing its window does.
+/// and presses Login; given --scene NAME, it loads that scene instead of the first. Then it reads
+/// the user's commands (see Commands), one a line, from standard input; the end of the input
+/// closes the app as closing its window does.
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
-        StartScenes.SetUp();
-        HeadlessPlayer.RunUntil(() => StartScenes.LoginField != null && StartScenes.LoginField.gameObject.activeInHierarchy, 600);
-        if (args.Length >= 2)
+        string scene = args.Length >= 2 && args[0] == "--scene" ? args[1] : null;
+        StartScenes.SetUp(scene ?? StartScenes.First);
+        if (scene == null) HeadlessPlayer.RunUntil(() => StartScenes.LoginField != null && StartScenes.LoginField.gameObject.activeInHierarchy, 600);
+        if (scene == null && args.Length >= 2)
             StartScenes.TypeAndLogIn(args[0], args[1]);
         var lines = new BlockingCollection<string>();
         new Thread(() =>
