@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Reflection;
+using DASUnityFramework.VectorMathDebugger;
+using RPGSuiteUnityFramework.CharacterAvatars.Testing;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -7,7 +10,8 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// start menu and the login and character selection screens; "Sheet" adds the sheet screen; the
+/// makers' test scenes hold the vector-math debugger and the avatar manager test.
 /// </summary>
 public static class StartScenes
 {
@@ -18,13 +22,16 @@ public static class StartScenes
     public static InputField LoginField { get; private set; }
     public static InputField PasswordField { get; private set; }
 
-    public static void SetUp()
+    /// <summary>The makers' test scenes, opened from the start by name (Program: --scene NAME).</summary>
+    public const string VectorMathDebugger = "VectorMathDebugger", AvatarManagerTest = "AvatarManagerTest";
+
+    public static void SetUp(string scene = First)
     {
         HeadlessPlayer.SceneNames.Clear();
-        HeadlessPlayer.SceneNames.AddRange(new[] { First, NavigationScheme.kLoadingScene, "Sheet", "AvatarEditor" });
+        HeadlessPlayer.SceneNames.AddRange(new[] { First, NavigationScheme.kLoadingScene, "Sheet", "AvatarEditor", VectorMathDebugger, AvatarManagerTest });
         HeadlessPlayer.BuildScene = Build;
         HeadlessPlayer.Initialize();
-        SceneManager.LoadScene(First);
+        SceneManager.LoadScene(scene);
     }
 
     static void Build(string scene)
@@ -42,6 +49,22 @@ public static class StartScenes
             sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
             sheet.SetActive(true);
         }
+        else if (scene == VectorMathDebugger)
+            BuildVectorMathDebugger();
+        else if (scene == AvatarManagerTest)
+            new GameObject("Avatar Manager Test").AddComponent<AvatarManagerTestController>();
+    }
+
+    /// <summary>The controller with a simple source and a limited one fed from it, both in its list; its arrow prefab's renderers.</summary>
+    static void BuildVectorMathDebugger()
+    {
+        var root = Object.Instantiate(Resources.Load<GameObject>("scenes/VectorMathDebugger/Vector Debugger"));
+        root.name = "Vector Debugger";
+        var controller = root.GetComponent<VectorDebuggerController>();
+        var simple = root.GetComponentInChildren<SimpleVectorSourceBehaviour>();
+        root.GetComponentInChildren<LimitY_MaintainMagnitude>().inputVectorSource = simple;
+        controller.vectors.AddRange(root.GetComponentsInChildren<VectorSourceBehaviour>());
+        controller.vectorPrefab.renderers = new List<Renderer>(controller.vectorPrefab.GetComponentsInChildren<Renderer>(true));
     }
 
     static void BuildProfile()
