@@ -1,3 +1,4 @@
+using System.Collections;
 using DASUnityFramework.Scripts.ExtensionMethods;
 using RPGSuiteCharacterAvatars.Testing;
 using RPGSuiteUnityFramework.Scripts.RPGSuiteCore;
@@ -18,8 +19,12 @@ namespace RPGSuiteUnityFramework.CharacterAvatars.Testing
         /// Spawns one manager per sample. Omitted genders fall back to Male for races whose prefab
         /// names include gender.
         /// </summary>
-        void Start()
+        IEnumerator Start()
         {
+            // Opened on its own, without a login: the content every user has is loaded first.
+            var addressables = RemoteAddressableManager.Instance;
+            addressables.Initialize(AvatarManager.Human);
+            yield return new WaitUntil(() => addressables.isProcessingComplete);
             CreateModel("Chokari", "Male");
             CreateModel("Human", "Male", "Rogue");
             CreateModel("Hiver");
