@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's side of the host: screen, pointer, keyboard and the prefabs' event wiring, as typed commands
-/// (show, click, type, call, wait, quit). Each runs between frames and returns what it printed.
+/// (show, click, type, call, wait, drag, quit). Each runs between frames and returns what it printed.
 /// </summary>
 public static class Commands
 {
@@ -35,6 +35,7 @@ public static class Commands
                 case "type": result = Type(words[1], Rest(words, 2)); break;
                 case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
+                case "drag": result = Drag(words[1], Rest(words, 2)); break;
                 case "quit": Application.Quit(); HeadlessPlayer.RunUntilQuit(600, false); return "quit";
                 default: return "unknown command: " + words[0];
             }
@@ -132,6 +133,35 @@ public static class Commands
         }
         else throw new ArgumentException(path + " is no input field");
         return "typed \"" + text + "\" into " + path;
+    }
+
+    /// <summary>Presses on PATH, moves the pointer to TARGET's centre over a frame and releases there.</summary>
+    static string Drag(string path, string target)
+    {
+        var go = Find(path);
+        var to = Centre(Find(target));
+        Input.mousePosition = Centre(go);
+        var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+        var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? Wired(go, "OnPointerDown");
+        HeadlessPlayer.Frame();
+        Input.mousePosition = to;
+        data.position = to;
+        HeadlessPlayer.Frame();
+        if (pressed != null && !ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler)) Wired(pressed, "OnPointerUp");
+        return pressed == null ? "dragged " + path + " (nothing there takes a press)" : "dragged " + path + " to " + target;
+    }
+
+    static Vector3 Centre(GameObject go) =>
+        go.transform is RectTransform r ? r.TransformPoint(r.rect.center) : go.transform.position;
+
+    /// <summary>A pointer handler wired by the missing prefab's event trigger: the public parameterless method of
+    /// that name on the object or a parent; the object it was found on.</summary>
+    static GameObject Wired(GameObject go, string name)
+    {
+        for (var t = go.transform; t != null; t = t.parent)
+            foreach (var c in t.GetComponents<MonoBehaviour>())
+                if (c.GetType().GetMethod(name, System.Type.EmptyTypes) is MethodInfo m) { m.Invoke(c, null); return t.gameObject; }
+        return null;
     }
 
     static System.Type FindClass(string name) =>

@@ -207,7 +207,7 @@ namespace UnityEngine
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
                     else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+                    else if (IsList(ft)) { if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft)); Items((System.Collections.IList)v, ft.GetGenericArguments()[0], f.Name, host); }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -219,14 +219,25 @@ namespace UnityEngine
             }
         }
 
-        /// A field of one of the app's own classes takes that class's component from the same build; a field of a
+        /// An empty list of components takes them, in order, from the children of the child named after the field
+        /// (the prefab file's), as the prefab's list held them.
+        static void Items(System.Collections.IList list, Type t, string fieldName, GameObject host)
+        {
+            var g = host?.tr.children.FirstOrDefault(c => c.go.name == fieldName)?.go;
+            if (list.Count > 0 || g == null || !typeof(Component).IsAssignableFrom(t)) return;
+            foreach (var ch in g.tr.children) if (ch.go.GetComponent(t) is Component c) list.Add(c);
+        }
+
+        /// A field of one of the app's own classes takes that class's component from the same build (unless the
+        /// prefab file names a child after the field carrying it); a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft) == null
+                && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
