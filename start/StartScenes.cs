@@ -7,7 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// start menu and the login and character selection screens; "Sheet" adds the sheet screen and the parts in
+/// scenes/Sheet.
 /// </summary>
 public static class StartScenes
 {
@@ -40,6 +41,8 @@ public static class StartScenes
             var sheet = new GameObject("Sheet");
             sheet.SetActive(false);
             sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
+            foreach (var part in Resources.LoadAll<GameObject>("scenes/Sheet"))
+                Object.Instantiate(part, sheet.transform).name = part.name;
             sheet.SetActive(true);
         }
     }

@@ -200,14 +200,27 @@ namespace UnityEngine
                 {
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (!ReferenceEquals(v, null) || ft.IsAbstract || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
+                        if (!ReferenceEquals(v, null) || ft.IsAbstract && Named(host, f.Name)?.GetComponent(ft) == null || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
                         var made = MakeFor(ft, f.Name, host);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft)); Items((System.Collections.IList)v, ft.GetGenericArguments()[0], f.Name, host); }
+                    else if (ft.IsArray)
+                    {
+                        if (v == null || ((Array)v).Length == 0)
+                        {
+                            var items = Items(ft.GetElementType(), f.Name, host);
+                            var a = Array.CreateInstance(ft.GetElementType(), items.Count);
+                            for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+                            f.SetValue(target, a);
+                        }
+                    }
+                    else if (IsList(ft))
+                    {
+                        if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft));
+                        if (((System.Collections.IList)v).Count == 0) foreach (var c in Items(ft.GetGenericArguments()[0], f.Name, host)) ((System.Collections.IList)v).Add(c);
+                    }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -219,14 +232,15 @@ namespace UnityEngine
             }
         }
 
-        /// An empty list of components takes them, in order, from the children of the child named after the field
+        /// An empty list or array of components takes them, in order, from the children of the child named after the field
         /// (the prefab file's), as the prefab's list held them.
-        static void Items(System.Collections.IList list, Type t, string fieldName, GameObject host)
+        static List<Component> Items(Type t, string fieldName, GameObject host)
         {
-            var g = host?.tr.children.FirstOrDefault(c => c.go.name == fieldName)?.go;
-            if (list.Count > 0 || g == null || !typeof(Component).IsAssignableFrom(t)) return;
-            foreach (var ch in g.tr.children) if (ch.go.GetComponent(t) is Component c) list.Add(c);
+            var g = Named(host, fieldName);
+            if (g == null || !typeof(Component).IsAssignableFrom(t)) return new List<Component>();
+            return g.tr.children.Select(ch => ch.go.GetComponent(t)).Where(c => !ReferenceEquals(c, null)).ToList();
         }
+        static GameObject Named(GameObject host, string fieldName) => host?.tr.children.FirstOrDefault(c => c.go.name == fieldName)?.go;
 
         /// A field of one of the app's own classes takes that class's component from the same build (unless the
         /// prefab file names a child after the field carrying it); a field of a
@@ -236,7 +250,7 @@ namespace UnityEngine
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft) == null
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && Named(host, fieldName)?.GetComponent(ft) == null
                 && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {

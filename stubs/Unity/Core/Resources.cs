@@ -260,9 +260,34 @@ namespace UnityEngine
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
             if (eq > 0 && (colon < 0 || eq < colon))
             {
-                // "child/path = words": the text that child's Text or InputField shows.
+                // "child/path = words": the text that child's Text or InputField shows; "child/path.member = value":
+                // that member (a property or a serialized field) of the child's component that has it; an object
+                // member's value is the path of another child of the prefab.
                 var text = line.Substring(eq + 3);
-                go = Child(go, line.Substring(0, eq));
+                var left = line.Substring(0, eq);
+                int dot = left.LastIndexOf('.');
+                if (dot > left.LastIndexOf('/'))
+                {
+                    var root = go;
+                    go = Child(go, left.Substring(0, dot));
+                    var name = left.Substring(dot + 1).Trim();
+                    const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+                    foreach (var c in go.comps)
+                        for (var ct = c.GetType(); ct != null; ct = ct.BaseType)
+                        {
+                            var p = ct.GetProperty(name, all);
+                            var fi = p == null ? ct.GetField(name, all) : null;
+                            if (p?.CanWrite != true && fi == null) continue;
+                            var mt = p?.PropertyType ?? fi.FieldType;
+                            object v = typeof(Object).IsAssignableFrom(mt) ? mt == typeof(GameObject) ? Child(root, text) : (object)Child(root, text).GetComponent(mt)
+                                : mt.IsEnum ? Enum.Parse(mt, text) : Convert.ChangeType(text, mt, System.Globalization.CultureInfo.InvariantCulture);
+                            if (p != null) p.SetValue(c, v); else fi.SetValue(c, v);
+                            return;
+                        }
+                    Debug.LogError(source + ": no component of " + left + " has " + name);
+                    return;
+                }
+                go = Child(go, left);
                 if (go.GetComponent<UI.InputField>() is UI.InputField f) f.text = text;
                 else (go.GetComponent<UI.Text>() ?? go.AddComponent<UI.Text>()).text = text;
                 return;
