@@ -280,7 +280,8 @@ namespace UnityEngine
                             if (p?.CanWrite != true && fi == null) continue;
                             var mt = p?.PropertyType ?? fi.FieldType;
                             object v = typeof(Object).IsAssignableFrom(mt) ? mt == typeof(GameObject) ? Child(root, text) : (object)Child(root, text).GetComponent(mt)
-                                : mt.IsEnum ? Enum.Parse(mt, text) : Convert.ChangeType(text, mt, System.Globalization.CultureInfo.InvariantCulture);
+                                : mt.IsEnum ? Enum.Parse(mt, text) : mt == typeof(Vector2) ? Vector2Of(text)
+                                : Convert.ChangeType(text, mt, System.Globalization.CultureInfo.InvariantCulture);
                             if (p != null) p.SetValue(c, v); else fi.SetValue(c, v);
                             return;
                         }
@@ -303,6 +304,12 @@ namespace UnityEngine
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogError(source + ": no component class named " + n);
                 else if (go.GetComponent(t) == null) go.AddComponent(t);
             }
+        }
+        /// "x y": a size or position.
+        static Vector2 Vector2Of(string text)
+        {
+            var xy = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            return new Vector2(xy[0], xy[1]);
         }
         static GameObject Child(GameObject go, string path)
         {
