@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using _scripts.data_source.data_models;
+using com.torbelio.DCS.UI;
+using Xunit;
+
+namespace RPGSuite.Tests
+{
+    /// <summary>
+    /// Rolls and health (J22-J26), run from the start's Sheet scene on a new character, as the user drives them.
+    /// </summary>
+    public class RollJobTests : StartSession
+    {
+        static CharacterDM Character => Locator.L.Request<ReqSharedDataModel, IDataModel>(new ReqSharedDataModel()).Character;
+        static T Shown<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+        static int Value(object panel, string field) => Get<ColoredValueTextVC>(panel, field).RawValue;
+        static int[] Dice(object panel) => Get<List<DieHexVC>>(panel, "_dice").Where(d => d.Active && d.LastRoll.HasValue).Select(d => d.LastRoll.Value).ToArray();
+        static SkillDM Skill(string title) => Character.CategorySkills.SelectMany(s => new[] { s }.Concat(s.children)).First(s => s.title == title);
+
+        void OpenSheet()
+        {
+            LogIn();
+            Assert.NotNull(HintShown());
+            Do("call HintModalWindow.CloseWindow");
+            Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
+            Assert.True(Run(() => Shown<SkillsListingVC>() != null && Shown<AttributeListVC>() != null), Logged());
+        }
+
+        /// <summary>Shows every skill of one category (the dropdown's option), then selects the row titled so.</summary>
+        static void Select(int category, string title)
+        {
+            Do("call SkillsListingVC.OnDisplayOnlyPosessedBtn false");
+            Do("call UnityEngine.UI.Dropdown.set_value " + category);
+            Do("call SkillsListingVC.OnCategoryDropdownChanged");
+            var row = UnityEngine.Object.FindObjectsOfType<SkillsTableCellRowVC>().First(r => r.Columns[0].text == "[" + title.ToUpper() + "]" || r.Columns[0].text == title);
+            var cell = row.transform.parent.parent;
+            var cells = Enumerable.Range(0, cell.parent.childCount).Select(cell.parent.GetChild).Where(t => t.gameObject.activeSelf && t.name == cell.name).ToList();
+            Do("click " + cell.name + (cells.Count > 1 ? "#" + (cells.IndexOf(cell) + 1) : "") + "/_subcells/" + row.name);
+        }
+
+        /// <summary>Quits (the app saves) and waits for the character's copy in the user's cloud to hold the text.</summary>
+        void AssertSaved(string text)
+        {
+            var file = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, Character.rawCharacter.Id.ToString().ToLowerInvariant());
+            UnityEngine.Application.Quit();
+            UnityEngine.HeadlessPlayer.RunFrames(2);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { try { return File.ReadAllText(file).Contains(text); } catch (IOException) { return false; } }, 20000), text);
+        }
+
+        [Fact]
+        public void SimpleRollTotalsTheDiceTheModifierAndADroppedAttribute()
+        {
+            OpenSheet();
+            Do("call SheetScreen.OnRollBtn");
+            Do("click Die 3");
+            Do("call SimpleRollPanelVC.OnArbitraryModifierBtns true");
+            Assert.StartsWith("dragged", Do("drag attrViewTemplate(Clone)#2 _attributeDropBox"));
+            Do("call SimpleRollPanelVC.OnRollBtn");
+            var panel = Shown<SimpleRollPanelVC>();
+            Assert.Equal("DEX", Get<AttributeVC>(panel, "_attribute").Abbreviature.text);
+            Assert.Equal(3, Dice(panel).Length);
+            Assert.Equal(Dice(panel).Sum() + 1 + Character.FindAttribute(Attr.Dex).Modifier, Value(panel, "_rollResult"));
+
+            Do("click _boonToggle");
+            Do("call SimpleRollPanelVC.OnBoonBaneBtns true");
+            Do("call SimpleRollPanelVC.OnRollBtn");
+            var kept = Dice(panel);
+            Assert.Equal(2, kept.Length);
+            Assert.Equal(Get<List<DieHexVC>>(panel, "_dice").Take(3).Select(d => d.LastRoll.Value).OrderByDescending(r => r).Take(2), kept);
+            Assert.Equal(kept.Sum() + 1 + Character.FindAttribute(Attr.Dex).Modifier, Value(panel, "_rollResult"));
+        }
+
+        [Fact]
+        public void SkillsTabRaisesSkillsUnderTheParentRulesAndAddsACustomSkill()
+        {
+            OpenSheet();
+            Select(4, "Dexterity");
+            Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
+            Assert.Equal(0, Skill("Athletics").Level);
+            Select(4, "Dexterity");
+            Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
+            Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
+            Select(4, "Athletics");
+            Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn false");
+            Assert.Equal("Decrease child skill values before decreasing the root skill value!", HintShown());
+            Do("call HintModalWindow.CloseWindow");
+            Assert.Equal(0, Skill("Athletics").Level);
+
+            Select(2, "Custom Skill");
+            Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
+            Do("type _customSkill Starship Cook");
+            Do("call CustomSkillModalWindow.OnApplyBtn");
+            Assert.Contains("\"Starship Cook\"", Do("show"));
+            Assert.Equal(1, Skill("Dexterity").Level);
+            AssertSaved("Starship Cook");
+        }
+
+        [Fact]
+        public void SkillCheckFallsBackOnJackOfAllTradesAndGivesTheEffect()
+        {
+            OpenSheet();
+            Select(2, "Jack-of-all-Trades");
+            for (int i = 0; i < 3; i++) Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
+            Select(2, "Profession");
+            Do("call SkillsListingVC.OnRollBtn");
+            Do("click Difficult");
+            Do("call SkillRollingPanelVC.OnDifficultyToggles");
+            Do("call SkillRollingPanelVC.OnArbitraryModifierBtns true");
+            Do("call SkillRollingPanelVC.OnRollBtn");
+            var panel = Shown<SkillRollingPanelVC>();
+            Assert.Equal("Jack-of-all-Trades 2", Get<SkillInfoVC>(panel, "_skillInfo").Name.text);
+            int total = Dice(panel).Sum() + 1 + (2 - 3) + Character.FindAttribute(Attr.Int).Modifier;
+            Assert.Equal(total, Value(panel, "_rollResult"));
+            Assert.Equal(total - 10, Value(panel, "_effectValue"));
+        }
+
+        [Fact]
+        public void PsionicRollPaysWhatPsiCanAndTheRestHurtsHealth()
+        {
+            OpenSheet();
+            Do("call AttributeListVC.OnShowAttributeModalBtn");
+            Do("click templateAttributeVC(Clone)#7/_toggle");
+            Do("call AttributesModalWindow.OnApplyBtn");
+            Do("call AttributeListVC.OnShowAttributeModalBtn");
+            for (int i = Character.FindAttribute(Attr.Psi).BaseValue; i > 2; i--) Do("call EditableAttributeVC.OnPlusMinusBtns false");
+            Do("call AttributesModalWindow.OnApplyBtn");
+            Select(0, "Regeneration");
+            Do("call SkillsListingVC.OnRollBtn");
+            var panel = Shown<PsiRollPanelVC>();
+            Assert.Equal(2, Value(panel, "_psiCostField"));
+            Assert.Equal(1, Value(panel, "_healthCostField"));
+            Do("click Roll/_rollBtn");
+            var roll = Shown<RollPanel>();
+            int result = Dice(roll).Sum() + Character.FindAttribute(Attr.Psi).Modifier + Skill("Awareness").Modifier;
+            Assert.Equal(result, Value(roll, "_rollResult"));
+            Assert.Equal(result - 8, Value(Shown<RollResultPanel>(), "_effectValue"));
+
+            Do("click Psionic Roll Modal Window(Clone)/_applyBtn");
+            Do("click STR/_minusBtn");
+            Do("click Damage/_applyBtn");
+            Assert.Null(Shown<PsiRollModalWindow>());
+            Assert.Equal(0, Character.FindAttribute(Attr.Psi).TotalValue);
+            Assert.Equal(1, Character.FindAttribute(Attr.Str).Injury);
+        }
+
+        [Fact]
+        public void SkillLevelsKeepTheirLimitsAndTheParentRules()
+        {
+            OpenSheet();
+            var admin = Skill("Admin");
+            Assert.Equal(SkillChangeStatus.WRONG_VALUE, admin.TryChangeLevel(16));
+            Assert.Equal(SkillChangeStatus.WRONG_VALUE, admin.TryChangeLevel(-1));
+            Assert.Equal(SkillChangeStatus.SUCCESS, admin.TryChangeLevel(15));
+            Assert.Equal(SkillChangeStatus.PARENT_SKILL_LIMIT, Skill("Drive").TryChangeLevel(1));
+            Assert.Equal(SkillChangeStatus.SUCCESS, Skill("Drive").TryChangeLevel(0));
+            Assert.Equal(SkillChangeStatus.SUCCESS, Skill("Wheel").TryChangeLevel(2));
+            Assert.Equal(SkillChangeStatus.PARENT_SKILL_REQUIRED, Skill("Drive").TryChangeLevel(null));
+            Assert.Equal(SkillChangeStatus.UNCHANGABLE, Skill("Regeneration").TryChangeLevel(1));
+        }
+
+        [Fact]
+        public void AnUntrainedSkillWithoutJackOfAllTradesRollsAtMinusThree()
+        {
+            OpenSheet();
+            Select(6, "Medic");
+            Do("call SkillsListingVC.OnRollBtn");
+            var panel = Shown<SkillRollingPanelVC>();
+            Assert.Equal("Medic -", Get<SkillInfoVC>(panel, "_skillInfo").Name.text);
+            Assert.Equal(-3, Get<SkillInfoVC>(panel, "_skillInfo").Modifier.RawValue);
+            Do("call SkillRollingPanelVC.OnRollBtn");
+            Assert.Equal(Dice(panel).Sum() - 3 + Character.FindAttribute(Attr.Edu).Modifier, Value(panel, "_rollResult"));
+        }
+    }
+}
