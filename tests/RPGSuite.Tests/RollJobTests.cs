@@ -131,9 +131,10 @@ namespace RPGSuite.Tests
             var panel = Shown<PsiRollPanelVC>();
             Assert.Equal(2, Value(panel, "_psiCostField"));
             Assert.Equal(1, Value(panel, "_healthCostField"));
+            for (int i = 0; i < 5; i++) Do("click Roll/_modifierPlus");
             Do("click Roll/_rollBtn");
             var roll = Shown<RollPanel>();
-            int result = Dice(roll).Sum() + Character.FindAttribute(Attr.Psi).Modifier + Skill("Awareness").Modifier;
+            int result = Dice(roll).Sum() + 5 + Character.FindAttribute(Attr.Psi).Modifier + Skill("Awareness").Modifier;
             Assert.Equal(result, Value(roll, "_rollResult"));
             Assert.Equal(result - 8, Value(Shown<RollResultPanel>(), "_effectValue"));
 
@@ -171,6 +172,60 @@ namespace RPGSuite.Tests
             Assert.Equal(-3, Get<SkillInfoVC>(panel, "_skillInfo").Modifier.RawValue);
             Do("call SkillRollingPanelVC.OnRollBtn");
             Assert.Equal(Dice(panel).Sum() - 3 + Character.FindAttribute(Attr.Edu).Modifier, Value(panel, "_rollResult"));
+        }
+        static AttributeDM Health(Attr a) => Character.FindAttribute(a);
+
+        [Fact]
+        public void HealthStatesFollowTheInjuriesAndSurgeryHealsTheToggledAttributes()
+        {
+            OpenSheet();
+            foreach (var a in new[] { Attr.Str, Attr.End, Attr.Dex }) Health(a).ApplyInjury(1);
+            Character.ForceModelUpdatedMessage();
+            UnityEngine.HeadlessPlayer.RunFrames(2);
+            var states = Shown<CharacterStatesVC>();
+            Assert.Equal("need surgery", Get<UnityEngine.UI.Text>(states, "_stateText").text);
+            Do("call CharacterStatesVC.OnEnterExitSwitch");
+            Do("call HealingPanelModalVC.OnHealModifierBtns true");
+            Do("call HealingPanelModalVC.OnHealModifierBtns true");
+            Do("click StrAttribute");
+            Do("click EndAttribute");
+            Do("call HealingModalWindow.OnApplyBtn");
+            Assert.Equal(new[] { 0, 0, 1 }, new[] { Attr.Str, Attr.End, Attr.Dex }.Select(a => Health(a).Injury));
+            Assert.Equal("natural healing required", Get<UnityEngine.UI.Text>(states, "_stateText").text);
+            Assert.Equal("rest", Get<UnityEngine.UI.Text>(states, "_switchText").text);
+
+            Do("click _fatigueToggle");
+            Do("call CharacterStatesVC.OnFatigueToggle");
+            Do("click _unconsciousToggle");
+            Do("call CharacterStatesVC.OnUnconsciousToggle");
+            AssertSaved("\"States\":[8,2]");
+        }
+
+        [Fact]
+        public void HealingGoesToTheToggledAttributesInTurnAndCareStoresTheDaysValue()
+        {
+            OpenSheet();
+            Health(Attr.Str).ApplyInjury(3);
+            Health(Attr.End).ApplyInjury(1);
+            void Open(HealingMode mode) => Navigation.ShowModalWindow(ModalID.HEALING, w => ((HealingModalWindow)w).Setup(mode), ModalWindowMode.NEXT);
+            Open(HealingMode.FirstAid);
+            for (int i = 0; i < 3; i++) Do("call HealingPanelModalVC.OnHealModifierBtns true");
+            Do("click EndAttribute");
+            Do("click StrAttribute");
+            Do("call HealingModalWindow.OnApplyBtn");
+            Assert.Equal(1, Health(Attr.Str).Injury);
+            Assert.Equal(0, Health(Attr.End).Injury);
+
+            int end = Character.rawCharacter.getAttributeModifier("END");
+            Open(HealingMode.MedicalCare);
+            Do("call HealingPanelModalVC.OnMedicModifierBtns true");
+            Do("call HealingModalWindow.CloseWindow");
+            Assert.Equal(2 + 3 + end, Character.TodayHealingValue);
+            Open(HealingMode.Natural);
+            Do("click _hex");
+            int die = Get<DieHexVC>(Shown<HealingPanelModalVC>(), "_hex").LastRoll.Value;
+            Do("call HealingModalWindow.CloseWindow");
+            Assert.Equal(end + die, Character.TodayHealingValue);
         }
     }
 }
