@@ -98,9 +98,11 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void SkillCheckFallsBackOnJackOfAllTradesAndGivesTheEffect()
+        public void SkillCheckFallsBackOnJackOfAllTradesPresetsTheBaneAndGivesTheEffect()
         {
             OpenSheet();
+            Do("click _fatigueToggle");
+            Do("call CharacterStatesVC.OnFatigueToggle");
             Select(2, "Jack-of-all-Trades");
             for (int i = 0; i < 3; i++) Do("call SkillsListingVC.OnChangeSelectedSkillValueBtn true");
             Select(2, "Profession");
@@ -111,6 +113,8 @@ namespace RPGSuite.Tests
             Do("call SkillRollingPanelVC.OnRollBtn");
             var panel = Shown<SkillRollingPanelVC>();
             Assert.Equal("Jack-of-all-Trades 2", Get<SkillInfoVC>(panel, "_skillInfo").Name.text);
+            Assert.Equal("BANE: fatigued", Get<UnityEngine.UI.Toggle>(panel, "_baneToggle").GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Assert.Equal(2, Dice(panel).Length);
             int total = Dice(panel).Sum() + 1 + (2 - 3) + Character.FindAttribute(Attr.Int).Modifier;
             Assert.Equal(total, Value(panel, "_rollResult"));
             Assert.Equal(total - 10, Value(panel, "_effectValue"));
