@@ -135,6 +135,11 @@ namespace RPGSuite.Tests
             var panel = Shown<PsiRollPanelVC>();
             Assert.Equal(2, Value(panel, "_psiCostField"));
             Assert.Equal(1, Value(panel, "_healthCostField"));
+            Do("click _rangePlusBtn");
+            Assert.Equal("CLOSE", Get<UnityEngine.UI.Text>(panel, "_rangeTitleLablel").text);
+            Assert.Equal(6 - 2, Value(panel, "_healthCostField"));
+            Do("click _rangeMinusBtn");
+            Assert.Equal(1, Value(panel, "_healthCostField"));
             for (int i = 0; i < 5; i++) Do("click Roll/_modifierPlus");
             Do("click Roll/_rollBtn");
             var roll = Shown<RollPanel>();
@@ -177,6 +182,19 @@ namespace RPGSuite.Tests
             Do("call SkillRollingPanelVC.OnRollBtn");
             Assert.Equal(Dice(panel).Sum() - 3 + Character.FindAttribute(Attr.Edu).Modifier, Value(panel, "_rollResult"));
         }
+        [Fact]
+        public void CombatSkillUseListsTheSkillsFirstAndAddsTheActionModifier()
+        {
+            OpenSheet();
+            Navigation.ShowModalWindow(ModalID.COMBAT_USE_SKILL, w => ((SkillRollingModalWindow)w).SetupSelection(() => { }, -2), ModalWindowMode.NEXT);
+            Select(5, "Broker");
+            Do("call SkillsListingVC.OnRollBtn");
+            var panel = Shown<SkillRollingPanelVC>();
+            Assert.Equal("Broker -", Get<SkillInfoVC>(panel, "_skillInfo").Name.text);
+            Do("call SkillRollingPanelVC.OnRollBtn");
+            Assert.Equal(Dice(panel).Sum() - 2 - 3 + Character.FindAttribute(Attr.Int).Modifier, Value(panel, "_rollResult"));
+        }
+
         static AttributeDM Health(Attr a) => Character.FindAttribute(a);
 
         [Fact]
