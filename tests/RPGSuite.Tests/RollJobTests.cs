@@ -94,7 +94,17 @@ namespace RPGSuite.Tests
             Do("call CustomSkillModalWindow.OnApplyBtn");
             Assert.Contains("\"Starship Cook\"", Do("show"));
             Assert.Equal(1, Skill("Dexterity").Level);
+            var id = Character.rawCharacter.Id;
             AssertSaved("Starship Cook");
+
+            com.torbelio.Traveller.DataManager dm = null;
+            com.torbelio.Traveller.DataManager.CustomPath = Path.Combine(_data, "again");
+            com.torbelio.Traveller.DataManager.LogIn(new com.torbelio.Traveller.ClientSettings { LogonType = RPGSuiteCloud.LogonType.WordPress,
+                WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => dm = d);
+            var again = new CharacterDM(dm.Characters.Single(c => c.Id == id), dm).CategorySkills.SelectMany(s => new[] { s }.Concat(s.children)).ToList();
+            dm.OnClosing();
+            Assert.Equal(1, again.First(s => s.title == "Dexterity").Level);
+            Assert.Equal("Profession", again.First(s => s.title == "Starship Cook").parent.title);
         }
 
         [Fact]
