@@ -200,23 +200,26 @@ namespace UnityEngine
                 {
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (!ReferenceEquals(v, null) || ft.IsAbstract || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
+                        if (!ReferenceEquals(v, null) || ft.IsAbstract && Named(host, f.Name)?.GetComponent(ft) == null || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
                         var made = MakeFor(ft, f.Name, host);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray || IsList(ft))
+                    else if (ft.IsArray)
                     {
-                        if (v != null && ((ICollection)v).Count > 0) continue;
-                        // A list of objects takes those on the children of the child named after the field (a prefab file's), in order.
-                        var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
-                        var items = host?.tr.children.FirstOrDefault(t => t.go.name == f.Name)?.children
-                            .Select(t => et == typeof(GameObject) ? t.go : typeof(Component).IsAssignableFrom(et) ? (object)t.go.GetComponent(et) : null)
-                            .Where(x => !ReferenceEquals(x, null) && !(x is Object o && o.destroyed)).ToList() ?? new List<object>();
-                        var list = ft.IsArray ? (IList)Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(ft);
-                        for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }
-                        if (v == null || items.Count > 0) f.SetValue(target, list);
+                        if (v == null || ((Array)v).Length == 0)
+                        {
+                            var items = Items(ft.GetElementType(), f.Name, host);
+                            var a = Array.CreateInstance(ft.GetElementType(), items.Count);
+                            for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+                            f.SetValue(target, a);
+                        }
+                    }
+                    else if (IsList(ft))
+                    {
+                        if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft));
+                        if (((System.Collections.IList)v).Count == 0) foreach (var c in Items(ft.GetGenericArguments()[0], f.Name, host)) ((System.Collections.IList)v).Add(c);
                     }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
@@ -229,14 +232,26 @@ namespace UnityEngine
             }
         }
 
-        /// A field of one of the app's own classes takes that class's component from the same build; a field of a
+        /// An empty list or array of components takes them, in order, from the children of the child named after the field
+        /// (the prefab file's), as the prefab's list held them.
+        static List<Component> Items(Type t, string fieldName, GameObject host)
+        {
+            var g = Named(host, fieldName);
+            if (g == null || !typeof(Component).IsAssignableFrom(t)) return new List<Component>();
+            return g.tr.children.Select(ch => ch.go.GetComponent(t)).Where(c => !ReferenceEquals(c, null)).ToList();
+        }
+        static GameObject Named(GameObject host, string fieldName) => host?.tr.children.FirstOrDefault(c => c.go.name == fieldName)?.go;
+
+        /// A field of one of the app's own classes takes that class's component from the same build (unless the
+        /// prefab file names a child after the field carrying it); a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && Named(host, fieldName)?.GetComponent(ft) == null
+                && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
