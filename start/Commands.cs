@@ -165,6 +165,8 @@ public static class Commands
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(string)) return text;
+        // A component argument (a handler wired with the sender) is the one on the object at that path.
+        if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
         return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
     }
 

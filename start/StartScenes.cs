@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// start menu and the login and character selection screens; "Sheet" is its scene file, scenes/Sheet/Sheet.
 /// </summary>
 public static class StartScenes
 {
@@ -37,10 +37,10 @@ public static class StartScenes
             BuildProfile();
         else if (scene == "Sheet")
         {
-            var sheet = new GameObject("Sheet");
-            sheet.SetActive(false);
-            sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
-            sheet.SetActive(true);
+            // The scene file is read as a prefab; once built it is no asset that a search would find.
+            var file = Resources.Load<GameObject>("scenes/Sheet/Sheet");
+            Object.Instantiate(file).name = "Sheet";
+            Object.DestroyImmediate(file, true);
         }
     }
 

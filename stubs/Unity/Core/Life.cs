@@ -125,13 +125,16 @@ namespace UnityEngine
         {
             public readonly List<Component> created = new List<Component>();
             public readonly Dictionary<Type, Object> made = new Dictionary<Type, Object>();
+            public readonly List<Action> late = new List<Action>();
             public void Made(Object o) { if (!made.ContainsKey(o.GetType())) made[o.GetType()] = o; }
         }
         static Build build;
         internal static bool BeginBuild() { if (build != null) return false; build = new Build(); return true; }
         internal static void EndBuild()
         {
-            var b = build; build = null;
+            var b = build;
+            for (int i = 0; i < b.late.Count; i++) b.late[i]();
+            build = null;
             foreach (var c in b.created) c.pendingBuild = false;
             foreach (var c in b.created) RefreshComponent(c);
         }
@@ -206,8 +209,24 @@ namespace UnityEngine
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+                    else if (ft.IsArray || IsList(ft))
+                    {
+                        if (v == null) f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        // An empty list of components takes, once the build is whole, those of the children of the child
+                        // named after the field.
+                        var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+                        if ((v == null || ((IList)v).Count == 0) && host != null && typeof(Component).IsAssignableFrom(et))
+                            build.late.Add(() =>
+                            {
+                                var holder = host.tr.children.FirstOrDefault(t => t.go.name == f.Name);
+                                if (holder == null) return;
+                                var items = holder.children.Select(t => t.go.GetComponent(et)).Where(c => c != null).ToList();
+                                var list = (IList)Activator.CreateInstance(ft.IsArray ? typeof(List<>).MakeGenericType(et) : ft);
+                                foreach (var c in items) list.Add(c);
+                                if (!ft.IsArray) f.SetValue(target, list);
+                                else { var a = Array.CreateInstance(et, list.Count); list.CopyTo(a, 0); f.SetValue(target, a); }
+                            });
+                    }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -219,13 +238,16 @@ namespace UnityEngine
             }
         }
 
-        /// A field of one of the app's own classes takes that class's component from the same build; a field of a
+        /// A field takes the component of its kind on the child named after it, when there is one; else a field of one
+        /// of the app's own classes takes that class's component from the same build; a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            var named = typeof(Component).IsAssignableFrom(ft) ? host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft) : null;
+            if (!prefab && named != null) return named;
             if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {

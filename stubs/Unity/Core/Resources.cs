@@ -257,6 +257,26 @@ namespace UnityEngine
         /// to the child at that path (made when missing).
         internal static void Add(GameObject go, string line, string source)
         {
+            // "[child/path:] Class.field = value": a serialized value of that component (added when missing); "@path" is
+            // the object at that path from the root, as the field's type takes it.
+            var set = System.Text.RegularExpressions.Regex.Match(line, @"^(?:([^:=]+):)?\s*([\w.]+)\.(\w+) = (.*)$");
+            if (set.Success && FindType(set.Groups[2].Value) is Type ct && typeof(Component).IsAssignableFrom(ct))
+            {
+                var host = set.Groups[1].Success ? Child(go, set.Groups[1].Value.Trim()) : go;
+                var c = host.GetComponent(ct) ?? host.AddComponent(ct);
+                System.Reflection.FieldInfo fi = null;
+                for (var t = ct; fi == null && t != null; t = t.BaseType)
+                    fi = t.GetField(set.Groups[3].Value, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                var value = set.Groups[4].Value;
+                if (fi == null) Debug.LogError(source + ": no field " + set.Groups[3].Value + " on " + ct.Name);
+                else if (value.StartsWith("@"))
+                {
+                    var target = Child(go.tr.root.go, value.Substring(1));
+                    fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && fi.FieldType.IsInstanceOfType(x)));
+                }
+                else fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, value, true) : Convert.ChangeType(value, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                return;
+            }
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
             if (eq > 0 && (colon < 0 || eq < colon))
             {
