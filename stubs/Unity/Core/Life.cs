@@ -215,14 +215,16 @@ namespace UnityEngine
                         // An empty list of components takes, once the build is whole, those of the children of the child
                         // named after the field.
                         var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
-                        if ((v == null || ((IList)v).Count == 0) && host != null && typeof(Component).IsAssignableFrom(et))
+                        // A plain element is made for each child, filled from it; its enum field takes the child's name.
+                        bool plain = depth < 6 && IsPlainSerializable(et);
+                        if ((v == null || ((IList)v).Count == 0) && host != null && (typeof(Component).IsAssignableFrom(et) || plain))
                             build.late.Add(() =>
                             {
                                 var holder = host.tr.children.FirstOrDefault(t => t.go.name == f.Name);
                                 if (holder == null) return;
-                                var items = holder.children.Select(t => t.go.GetComponent(et)).Where(c => c != null).ToList();
+                                var items = holder.children.Select(t => plain ? Element(et, t.go, depth) : t.go.GetComponent(et)).Where(c => c != null).ToList();
                                 var list = (IList)Activator.CreateInstance(ft.IsArray ? typeof(List<>).MakeGenericType(et) : ft);
-                                foreach (var c in items) list.Add(c);
+                                foreach (var x in items) list.Add(x);
                                 if (!ft.IsArray) f.SetValue(target, list);
                                 else { var a = Array.CreateInstance(et, list.Count); list.CopyTo(a, 0); f.SetValue(target, a); }
                             });
@@ -236,6 +238,15 @@ namespace UnityEngine
                 }
                 catch (Exception e) { Debug.LogWarning("Stand-in fill of " + target.GetType().Name + "." + f.Name + " failed: " + e.Message); }
             }
+        }
+
+        static object Element(Type et, GameObject from, int depth)
+        {
+            var e = Activator.CreateInstance(et, true);
+            foreach (var ef in SerializedFields(et))
+                if (ef.FieldType.IsEnum && Enum.TryParse(ef.FieldType, from.name, out var ev)) ef.SetValue(e, ev);
+            Fill(e, from, depth + 1);
+            return e;
         }
 
         /// A field takes the component of its kind on the child named after it, when there is one; else a field of one

@@ -275,7 +275,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+        public static void InitState(int seed) { lock (typeof(Random)) rng = new System.Random(seed); }
         /// Max exclusive.
         public static int Range(int min, int max) { lock (typeof(Random)) return max <= min ? min : rng.Next(min, max); }
         /// Max inclusive.

@@ -258,7 +258,7 @@ namespace UnityEngine
         internal static void Add(GameObject go, string line, string source)
         {
             // "[child/path:] Class.field = value": a serialized value of that component (added when missing); "@path" is
-            // the object at that path from the root, as the field's type takes it.
+            // the object at that path from the root, as the field's type takes it; an event's value is a persistent call.
             var set = System.Text.RegularExpressions.Regex.Match(line, @"^(?:([^:=]+):)?\s*([\w.]+)\.(\w+) = (.*)$");
             if (set.Success && FindType(set.Groups[2].Value) is Type ct && typeof(Component).IsAssignableFrom(ct))
             {
@@ -269,10 +269,23 @@ namespace UnityEngine
                     fi = t.GetField(set.Groups[3].Value, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
                 var value = set.Groups[4].Value;
                 if (fi == null) Debug.LogError(source + ": no field " + set.Groups[3].Value + " on " + ct.Name);
+                else if (typeof(Events.UnityEventBase).IsAssignableFrom(fi.FieldType))
+                {
+                    // "@path -> Class.Method [argument]": a persistent call of that object's component.
+                    var to = value.Substring(1).Split(new[] { " -> " }, 2, StringSplitOptions.None);
+                    var call = to[1].Split(new[] { ' ' }, 2);
+                    int dot = call[0].LastIndexOf('.');
+                    var target = Child(go.tr.root.go, to[0]);
+                    var tt = FindType(call[0].Substring(0, dot));
+                    var ev = (Events.UnityEventBase)fi.GetValue(c) ?? (Events.UnityEventBase)Activator.CreateInstance(fi.FieldType);
+                    fi.SetValue(c, ev);
+                    ev.AddPersistent(target.GetComponent(tt) ?? target.AddComponent(tt), call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
+                }
                 else if (value.StartsWith("@"))
                 {
                     var target = Child(go.tr.root.go, value.Substring(1));
-                    fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && fi.FieldType.IsInstanceOfType(x)));
+                    fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(fi.FieldType) ? target.transform
+                        : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && fi.FieldType.IsInstanceOfType(x)));
                 }
                 else fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, value, true) : Convert.ChangeType(value, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 return;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect: normalized positions in 0..1 (vertical 1 = top, horizontal
-// 0 = left) raise onValueChanged and move the content by the part hidden behind the viewport; a missing
+// 0 = left) raise onValueChanged and move the content by the part hidden behind the viewport (its top at the viewport's
+// top when scrolled up, kept each frame); a missing
 // Viewport/Content pair is made as the default control has it. Nothing is dragged.
 using System;
 using UnityEngine.Events;
@@ -31,7 +32,15 @@ namespace UnityEngine.UI
 
         public RectTransform content
         {
-            get { return _content ? (RectTransform)_content : (RectTransform)(_content = Child(viewport, "Content")); }
+            get
+            {
+                if (_content) return (RectTransform)_content;
+                bool made = viewport.Find("Content") == null;
+                var c = Child(viewport, "Content");
+                // As the default control makes it: hung from the viewport's top.
+                if (made) { c.anchorMin = c.anchorMax = c.pivot = new Vector2(0.5f, 1f); }
+                return (RectTransform)(_content = c);
+            }
             set { _content = value; }
         }
 
@@ -57,10 +66,24 @@ namespace UnityEngine.UI
                 _normalized = v;
                 var c = content;
                 var hidden = c.rect.size - viewport.rect.size;
-                c.anchoredPosition = new Vector2(-v.x * Mathf.Max(0f, hidden.x), (1f - v.y) * Mathf.Max(0f, hidden.y));
+                c.anchoredPosition = new Vector2(-v.x * Mathf.Max(0f, hidden.x), c.anchoredPosition.y);
+                Place();
                 _onValueChanged.Invoke(v);
             }
         }
+
+        // The content's top sits at the viewport's top, lowered by the scrolled part of what the viewport hides; kept so
+        // each frame, as the content's size changes.
+        private void Place()
+        {
+            var c = content;
+            var vp = viewport.rect;
+            var h = c.rect.height;
+            var y = vp.yMax - (1f - c.pivot.y) * h + (1f - _normalized.y) * Mathf.Max(0f, h - vp.height);
+            c.localPosition = new Vector3(c.localPosition.x, y, c.localPosition.z);
+        }
+
+        protected virtual void LateUpdate() { Place(); }
 
         public float horizontalNormalizedPosition
         {

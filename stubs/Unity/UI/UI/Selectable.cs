@@ -129,7 +129,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        private ButtonClickedEvent _onClick = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return _onClick; } set { _onClick = value; } }
 
