@@ -61,10 +61,10 @@ public class CombatInitiativeRollTacticsPopoverVC : RollingBaseVC
                 _baneToggle.isOn = false;
             }
 
-            // Points the result display at the modifier field, so the replayed tactics effect
-            // appears as the tactics value.
+            // Points the result display at the modifier field, so the replayed tactics roll, with its
+            // modifiers, appears as the tactics value.
             _rollResult = _arbitraryModifier;
-            _lastRoll = new DiceRollFake(savedInitiative.tacticsEffect);
+            _lastRoll = new DiceRollFake(savedInitiative.ownTacticsRoll.rawResult);
         }
         else
         {
@@ -118,7 +118,7 @@ public class CombatInitiativeRollTacticsPopoverVC : RollingBaseVC
                 rollParam.rollType = RollType.Standard;
             }
 
-            saveTarget.ownTacticsRoll = new RollEffect(rollParam, _arbitraryModifier.RawValue);
+            saveTarget.ownTacticsRoll = new RollEffect(rollParam, _lastRoll.Result);
             saveTarget.tacticsEffect = _lastRoll.Result + RollModifier();
         }
         else

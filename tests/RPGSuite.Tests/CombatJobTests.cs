@@ -184,6 +184,9 @@ namespace RPGSuite.Tests
             Do("call CombatInitiativeRollPanelVC.OnApplyBtn");
             Assert.Equal("\"" + (d[0] + d[1] + 2 + tactics) + "\"", Shown("_initiativeValue/_value"));
             Assert.Equal("\"-1\"", Shown("_actionModifierValue/_value"));
+            Do("call CombatPanelVC.OnInitiativeBtn");
+            Do("call CombatInitiativeRollPanelVC.OnShowTacticsPopover");
+            Assert.Equal("\"" + tactics.ToString("+0;-0;+0") + "\"", Shown("_tacticsPopover/_arbitraryModifier/_value"));
         }
 
         [Fact]
