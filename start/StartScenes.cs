@@ -10,8 +10,8 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen and the parts in
-/// scenes/Sheet; the makers' test scenes hold the vector-math debugger and the avatar manager test.
+/// start menu and the login and character selection screens; "Sheet" is its scene file, scenes/Sheet/Sheet; the
+/// makers' test scenes hold the vector-math debugger and the avatar manager test.
 /// </summary>
 public static class StartScenes
 {
@@ -44,12 +44,10 @@ public static class StartScenes
             BuildProfile();
         else if (scene == "Sheet")
         {
-            var sheet = new GameObject("Sheet");
-            sheet.SetActive(false);
-            sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
-            foreach (var part in Resources.LoadAll<GameObject>("scenes/Sheet"))
-                Object.Instantiate(part, sheet.transform).name = part.name;
-            sheet.SetActive(true);
+            // The scene file is read as a prefab; once built it is no asset that a search would find.
+            var file = Resources.Load<GameObject>("scenes/Sheet/Sheet");
+            Object.Instantiate(file).name = "Sheet";
+            Object.DestroyImmediate(file, true);
         }
         else if (scene == VectorMathDebugger)
             BuildVectorMathDebugger();

@@ -125,13 +125,16 @@ namespace UnityEngine
         {
             public readonly List<Component> created = new List<Component>();
             public readonly Dictionary<Type, Object> made = new Dictionary<Type, Object>();
+            public readonly List<Action> late = new List<Action>();
             public void Made(Object o) { if (!made.ContainsKey(o.GetType())) made[o.GetType()] = o; }
         }
         static Build build;
         internal static bool BeginBuild() { if (build != null) return false; build = new Build(); return true; }
         internal static void EndBuild()
         {
-            var b = build; build = null;
+            var b = build;
+            for (int i = 0; i < b.late.Count; i++) b.late[i]();
+            build = null;
             foreach (var c in b.created) c.pendingBuild = false;
             foreach (var c in b.created) RefreshComponent(c);
         }
@@ -200,26 +203,31 @@ namespace UnityEngine
                 {
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (!ReferenceEquals(v, null) || ft.IsAbstract && Named(host, f.Name)?.GetComponent(ft) == null || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
+                        if (!ReferenceEquals(v, null) || ft.IsAbstract && host?.tr.children.FirstOrDefault(c => c.go.name == f.Name)?.go.GetComponent(ft) == null || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
                         var made = MakeFor(ft, f.Name, host);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray)
+                    else if (ft.IsArray || IsList(ft))
                     {
-                        if (v == null || ((Array)v).Length == 0)
-                        {
-                            var items = Items(ft.GetElementType(), f.Name, host);
-                            var a = Array.CreateInstance(ft.GetElementType(), items.Count);
-                            for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
-                            f.SetValue(target, a);
-                        }
-                    }
-                    else if (IsList(ft))
-                    {
-                        if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft));
-                        if (((System.Collections.IList)v).Count == 0) foreach (var c in Items(ft.GetGenericArguments()[0], f.Name, host)) ((System.Collections.IList)v).Add(c);
+                        if (v == null) f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        // An empty list of components takes, once the build is whole, those of the children of the child
+                        // named after the field.
+                        var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+                        // A plain element is made for each child, filled from it; its enum field takes the child's name.
+                        bool plain = depth < 6 && IsPlainSerializable(et);
+                        if ((v == null || ((IList)v).Count == 0) && host != null && (typeof(Component).IsAssignableFrom(et) || plain))
+                            build.late.Add(() =>
+                            {
+                                var holder = host.tr.children.FirstOrDefault(t => t.go.name == f.Name);
+                                if (holder == null) return;
+                                var items = holder.children.Select(t => plain ? Element(et, t.go, depth) : t.go.GetComponent(et)).Where(c => c != null).ToList();
+                                var list = (IList)Activator.CreateInstance(ft.IsArray ? typeof(List<>).MakeGenericType(et) : ft);
+                                foreach (var x in items) list.Add(x);
+                                if (!ft.IsArray) f.SetValue(target, list);
+                                else { var a = Array.CreateInstance(et, list.Count); list.CopyTo(a, 0); f.SetValue(target, a); }
+                            });
                     }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
@@ -232,26 +240,26 @@ namespace UnityEngine
             }
         }
 
-        /// An empty list or array of components takes them, in order, from the children of the child named after the field
-        /// (the prefab file's), as the prefab's list held them.
-        static List<Component> Items(Type t, string fieldName, GameObject host)
+        static object Element(Type et, GameObject from, int depth)
         {
-            var g = Named(host, fieldName);
-            if (g == null || !typeof(Component).IsAssignableFrom(t)) return new List<Component>();
-            return g.tr.children.Select(ch => ch.go.GetComponent(t)).Where(c => !ReferenceEquals(c, null)).ToList();
+            var e = Activator.CreateInstance(et, true);
+            foreach (var ef in SerializedFields(et))
+                if (ef.FieldType.IsEnum && Enum.TryParse(ef.FieldType, from.name, out var ev)) ef.SetValue(e, ev);
+            Fill(e, from, depth + 1);
+            return e;
         }
-        static GameObject Named(GameObject host, string fieldName) => host?.tr.children.FirstOrDefault(c => c.go.name == fieldName)?.go;
 
-        /// A field of one of the app's own classes takes that class's component from the same build (unless the
-        /// prefab file names a child after the field carrying it); a field of a
+        /// A field takes the component of its kind on the child named after it, when there is one; else a field of one
+        /// of the app's own classes takes that class's component from the same build; a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && Named(host, fieldName)?.GetComponent(ft) == null
-                && build.made.TryGetValue(ft, out var o)) return o;
+            var named = typeof(Component).IsAssignableFrom(ft) ? host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft) : null;
+            if (!prefab && named != null) return named;
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
