@@ -165,6 +165,7 @@ public static class Commands
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(string)) return text;
+        if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
         return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
     }
 

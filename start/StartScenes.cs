@@ -40,6 +40,12 @@ public static class StartScenes
             var sheet = new GameObject("Sheet");
             sheet.SetActive(false);
             sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
+            var screen = sheet.GetComponentInChildren<SheetScreen>(true).transform;
+            foreach (var part in Resources.LoadAll<GameObject>("scenes/Sheet"))
+            {
+                Object.Instantiate(part, screen).name = part.name;
+                Object.DestroyImmediate(part, true); // a scene's part is no asset that stays loaded
+            }
             sheet.SetActive(true);
         }
     }

@@ -131,6 +131,7 @@ namespace UnityEngine
         internal static bool BeginBuild() { if (build != null) return false; build = new Build(); return true; }
         internal static void EndBuild()
         {
+            foreach (var c in build.created.ToArray()) FillFromChildren(c);
             var b = build; build = null;
             foreach (var c in b.created) c.pendingBuild = false;
             foreach (var c in b.created) RefreshComponent(c);
@@ -216,6 +217,29 @@ namespace UnityEngine
                     }
                 }
                 catch (Exception e) { Debug.LogWarning("Stand-in fill of " + target.GetType().Name + "." + f.Name + " failed: " + e.Message); }
+            }
+        }
+
+        /// What a scene or prefab held in a child named after the field: an empty list or array of objects takes the
+        /// children of that child (each one's object of the element type), an unset field of an abstract type the
+        /// child's component of that type.
+        static void FillFromChildren(Component c)
+        {
+            foreach (var f in SerializedFields(c.GetType()))
+            {
+                var holder = c.go.tr.children.FirstOrDefault(t => t.go.name == f.Name)?.go;
+                if (holder == null) continue;
+                var ft = f.FieldType;
+                var et = ft.IsArray ? ft.GetElementType() : IsList(ft) ? ft.GetGenericArguments()[0] : null;
+                if (et != null && typeof(Object).IsAssignableFrom(et) && f.GetValue(c) is ICollection { Count: 0 })
+                {
+                    var items = holder.tr.children.Select(t => et == typeof(GameObject) ? t.go : (object)t.go.GetComponent(et)).Where(x => x != null).ToList();
+                    var v = ft.IsArray ? Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(ft);
+                    for (int i = 0; i < items.Count; i++) if (ft.IsArray) ((Array)v).SetValue(items[i], i); else v.Add(items[i]);
+                    f.SetValue(c, v);
+                }
+                else if (ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && Object.IsNull(f.GetValue(c) as Object) && holder.GetComponent(ft) != null)
+                    f.SetValue(c, MakeFor(ft, f.Name, c.go));
             }
         }
 

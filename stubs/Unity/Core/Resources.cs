@@ -254,7 +254,7 @@ namespace UnityEngine
         }
 
         /// A prefab or parts line: "Class, Class" adds those components to the object, "child/path: Class, Class"
-        /// to the child at that path (made when missing).
+        /// to the child at that path (made when missing), "child/path: Class.member = value" sets a member there.
         internal static void Add(GameObject go, string line, string source)
         {
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
@@ -267,10 +267,31 @@ namespace UnityEngine
                 else (go.GetComponent<UI.Text>() ?? go.AddComponent<UI.Text>()).text = text;
                 return;
             }
+            var root = go;
             if (colon >= 0)
             {
                 go = Child(go, line.Substring(0, colon));
                 line = line.Substring(colon + 1);
+                if (eq > colon)
+                {
+                    // "child/path: Class.member = value": a value the scene set (a number, an enum member, a string,
+                    // or the path of the object it refers to, from the prefab's root).
+                    var target = line.Substring(0, line.IndexOf(" = ", StringComparison.Ordinal)).Trim();
+                    var value = line.Substring(line.IndexOf(" = ", StringComparison.Ordinal) + 3).Trim();
+                    int dot = target.LastIndexOf('.');
+                    var ct = FindType(target.Substring(0, dot));
+                    var c = go.GetComponent(ct) ?? go.AddComponent(ct);
+                    var name = target.Substring(dot + 1);
+                    System.Reflection.FieldInfo f = null;
+                    for (var t = ct; f == null && t != null; t = t.BaseType)
+                        f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    var p = f == null ? ct.GetProperty(name) : null;
+                    var vt = f?.FieldType ?? p.PropertyType;
+                    object v = vt == typeof(GameObject) ? Child(root, value) : typeof(Component).IsAssignableFrom(vt) ? Child(root, value).GetComponent(vt) ?? Child(root, value).AddComponent(vt)
+                        : vt.IsEnum ? Enum.Parse(vt, value, true) : Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
+                    if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
+                    return;
+                }
             }
             foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
             {
@@ -284,6 +305,7 @@ namespace UnityEngine
             foreach (var part in path.Split('/'))
             {
                 var name = part.Trim();
+                if (name.Length == 0) continue;
                 var child = go.tr.children.FirstOrDefault(t => t.go.name == name)?.go;
                 if (child == null) { child = new GameObject(name, go.isAsset); child.tr.SetParent(go.tr, false); }
                 go = child;
