@@ -305,7 +305,7 @@ namespace UnityEngine
                 }
                 if (pos.HasValue) { root.tr.position = pos.Value; root.tr.rotation = rot; }
                 foreach (var (s, d) in pairs) CopyFields(s, d, map, 0);
-                foreach (var (_, d) in pairs) Fill(d, d.go, 0);
+                // A copy keeps its original's references, an empty one too, as Unity's copies do: no fill.
                 return map[original];
             }
             finally { if (outer) EndBuild(); }

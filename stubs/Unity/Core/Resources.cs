@@ -275,7 +275,7 @@ namespace UnityEngine
                 if (eq > colon)
                 {
                     // "child/path: Class.member = value": a value the scene set (a number, an enum member, a string,
-                    // or the path of the object it refers to, from the prefab's root).
+                    // the path of the object it refers to, from the prefab's root, or none).
                     var target = line.Substring(0, line.IndexOf(" = ", StringComparison.Ordinal)).Trim();
                     var value = line.Substring(line.IndexOf(" = ", StringComparison.Ordinal) + 3).Trim();
                     int dot = target.LastIndexOf('.');
@@ -287,7 +287,10 @@ namespace UnityEngine
                         f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
                     var p = f == null ? ct.GetProperty(name) : null;
                     var vt = f?.FieldType ?? p.PropertyType;
-                    object v = vt == typeof(GameObject) ? Child(root, value) : typeof(Component).IsAssignableFrom(vt) ? Child(root, value).GetComponent(vt) ?? Child(root, value).AddComponent(vt)
+                    // "none": a reference the scene left empty; the fill's object for it goes.
+                    if (value == "none" && (f?.GetValue(c) ?? p.GetValue(c)) is Component made && made.gameObject.name == name)
+                        Object.DestroyImmediate(made.gameObject, true);
+                    object v = value == "none" ? null : vt == typeof(GameObject) ? Child(root, value) : typeof(Component).IsAssignableFrom(vt) ? Child(root, value).GetComponent(vt) ?? Child(root, value).AddComponent(vt)
                         : vt.IsEnum ? Enum.Parse(vt, value, true) : Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
                     if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
                     return;
