@@ -48,9 +48,9 @@ public class TabsCtrl : MonoBehaviour
 
 			case Tabs.LOG_ENTRY:
 			case Tabs.LOG_EDIT:
-				// The parent tab is opened first so that the nested bar's page is shown before
-				// that bar switches.
-				GoToTab(Tabs.LOG);
+				// The parent tab is opened first, unless it is open (LOG again opens the date editor), so
+				// that the nested bar's page is shown before that bar switches.
+				if (FindVC<TopTabBarVC>().CurrentTab()?.tab != Tabs.LOG) GoToTab(Tabs.LOG);
 				FindVC<JournalTabBarVC>().SwitchToTab(goTo);
 				break;
 
