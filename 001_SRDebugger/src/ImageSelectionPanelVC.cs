@@ -185,9 +185,8 @@ public class ImageSelectionPanelVC : UpdatableVC
      }
 
      /// <summary>
-     /// Single-file load dialog. On success only the first selected path is read. The list is
-     /// replaced by a one-entry list holding the raw file bytes, which are not re-encoded. Those
-     /// bytes become the thumbnail.
+     /// Single-file load dialog. On success only the first selected path is read. The raw file
+     /// bytes, not re-encoded, go to the active tab's slot; a single image also becomes the thumbnail.
      /// </summary>
      IEnumerator ShowLoadDialogCoroutine()
      {
@@ -200,9 +199,9 @@ public class ImageSelectionPanelVC : UpdatableVC
           if(FileBrowser.Success)
           {
                var data = FileBrowserHelpers.ReadBytesFromFile( FileBrowser.Result[0] );
-               CurrentPngBytes = new List<byte[]>{data};
+               CurrentPngBytes[FindTabIndex()] = data;
                ShowForTab(FindTabIndex());
-               SaveThumbnail(data);
+               if (CurrentPngBytes.Count == 1) SaveThumbnail(data);
           }
      }
 
