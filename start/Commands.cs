@@ -31,6 +31,9 @@ public static class Commands
             switch (words[0])
             {
                 case "show": result = Show(); break;
+                case "click" when words.Length > 4 && words[words.Length - 3] == "at":
+                    result = Click(Rest(words.Take(words.Length - 3).ToArray(), 1), new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)));
+                    break;
                 case "click": result = Click(Rest(words, 1)); break;
                 case "type": result = Type(words[1], Rest(words, 2)); break;
                 case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
@@ -113,10 +116,11 @@ public static class Commands
         return hits[hits.Count - 1].go;
     }
 
-    static string Click(string path)
+    /// <summary>A click on the object at PATH, at a point of it (its own coordinates) when given.</summary>
+    static string Click(string path, Vector2? at = null)
     {
         var go = Find(path);
-        return StandInPointer.Click(go) ? "clicked " + path : "clicked " + path + " (nothing there takes a click)";
+        return StandInPointer.Click(go, at.HasValue ? (Vector2)go.transform.TransformPoint(at.Value) : default) ? "clicked " + path : "clicked " + path + " (nothing there takes a click)";
     }
 
     static string Type(string path, string text)
