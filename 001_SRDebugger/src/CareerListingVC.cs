@@ -169,6 +169,7 @@ public class CareerListingVC : ListingBaseVC
 		if (_selectedTerm != null)
 		{
 			DataModel.Character.RemoveTerm(_selectedTerm);
+			Unselect();
 		}
 
 		// The view refreshes even when no term was selected.

@@ -132,6 +132,7 @@ public class ContactsListingVC : ListingBaseVC
         if (_selectedContact != null)
         {
             DataModel.Character.RemoveContact(_selectedContact);
+            Unselect();
         }
         UpdateView();
     }
