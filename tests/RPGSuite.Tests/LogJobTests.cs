@@ -198,7 +198,7 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void TheWorldTabPicksAHexOrASearchedWorldForTheHomeworld()
+        public void TheWorldTabPicksAHexASearchedOrACustomWorldForTheHomeworld()
         {
             Do("click WORLD");
             Assert.True(Run(() => UnityEngine.Object.FindObjectOfType<WorldSelectionScrollableSector>() != null), "no map");
@@ -214,7 +214,16 @@ namespace RPGSuite.Tests
             Assert.Contains("WORLD/world: \"Efate\"", shown);
             Assert.Contains("WORLD/summary: \"Tech D • Law 0 • Pop 9\"", shown);
             Assert.True(File.Exists(Path.Combine(UnityEngine.Application.persistentDataPath, "Spinward Marches.png")));
-            Assert.Equal("Efate", (string)JObject.Parse(Saved("Efate"))["HomeWorld"]["Name"]);
+            Do("click WORLD");
+            Do("click _customInputBtn");
+            Do("call WorldSelectionPanelVC.OnTypeToggles");
+            Type("_customWorldNameInput", "Haven", "_customWorldHexInput", "1811");
+            var planet = UnityEngine.Object.FindObjectOfType<PlanetModelVC>();
+            Do("call WorldSelectionModalWindow.OnApplyBtn");
+            Assert.Contains("WORLD/summary: \"Tech C • Law 4 • Pop 9\"", Do("show"));
+            Assert.Equal("earthworld", Get<UnityEngine.Renderer>(planet, "_globe").materials[0].mainTexture.name);
+            var home = JObject.Parse(Saved("Haven"))["HomeWorld"];
+            Assert.Equal(new object[] { "A786954-C", 1811, true }, new object[] { (string)home["UWP"], (int)home["hexNumber"], (bool)home["isCustomWorld"] });
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI.InputField: text (cut to characterLimit, filtered by contentType) raises
-// onValueChanged; focus comes from a click or selection; leaving the field or Enter raises onEndEdit.
+// Stand-in for Unity's UnityEngine.UI.InputField: text (cut to characterLimit, filtered by contentType) shows in
+// textComponent and raises onValueChanged; focus comes from a click or selection; leaving the field or Enter raises onEndEdit.
 // StandInType types characters as a keyboard would (for the start and the tests).
 using System;
 using System.Text;
@@ -19,6 +19,8 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         private string _text = "";
+        // Typed Object so the stand-in fill leaves it unset; the Text that shows what is typed.
+        [SerializeField] private Object _textComponent;
         private int _characterLimit;
         private bool _focused;
         private OnChangeEvent _onValueChanged = new OnChangeEvent();
@@ -42,6 +44,8 @@ namespace UnityEngine.UI
 
         public bool isFocused { get { return _focused; } }
 
+        public Text textComponent { get { return _textComponent as Text; } set { _textComponent = value; } }
+
         public string text
         {
             get { return _text; }
@@ -54,6 +58,7 @@ namespace UnityEngine.UI
                 if (_characterLimit > 0 && v.Length > _characterLimit) v = v.Substring(0, _characterLimit);
                 if (v == _text) return;
                 _text = v;
+                if (textComponent != null) textComponent.text = _text;
                 _onValueChanged.Invoke(_text);
             }
         }
