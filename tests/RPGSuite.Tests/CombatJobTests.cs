@@ -23,7 +23,7 @@ namespace RPGSuite.Tests
             Do("call HintModalWindow.CloseWindow");
             Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
             Do("wait switching tab to: SKILLS");
-            Do("click Combat");
+            Do("click COMBAT");
         }
 
         /// <summary>What show prints for the object whose path ends with PATH (its last line when several do).</summary>
@@ -128,7 +128,7 @@ namespace RPGSuite.Tests
             Do("click _majorSwitches/SKILL");
             Assert.Contains("modal: Skill Roll Modal Window(Clone)", Do("wait Skill Roll Modal Window") + Do("show"));
             Do("call SkillRollingModalWindow.CloseWindow");
-            Do("click Skills");
+            Do("click SKILLS");
 
             var file = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, Model.Character.GetCharacter().Id.ToString());
             Do("quit");
@@ -213,7 +213,7 @@ namespace RPGSuite.Tests
             Do("call CombatDamageModalWindow.OnApplyBtn");
             Assert.Equal(new[] { 7, 5, 0 }, new[] { Attr.Str, Attr.Dex, Attr.End }.Select(a => character.FindAttribute(a).RawAttribute.Value));
             Assert.Contains(com.torbelio.Traveller.DataModel.ManualHealthState.Wounded, character.States());
-            Assert.Equal("toggle on", Shown("_buttons/Combat"));
+            Assert.Equal("toggle on", Shown("_buttons/COMBAT"));
         }
 
         [Fact]
@@ -229,8 +229,8 @@ namespace RPGSuite.Tests
             Assert.Contains("Character State:\nUnconscious", Do("show"));
             Do("call CombatDamageModalWindow.OnApplyBtn");
             Assert.Contains(com.torbelio.Traveller.DataModel.ManualHealthState.Unconscious, Model.Character.States());
-            Do("click Skills");
-            Assert.Equal("toggle off disabled", Shown("_buttons/Combat"));
+            Do("click SKILLS");
+            Assert.Equal("toggle off disabled", Shown("_buttons/COMBAT"));
         }
     }
 }

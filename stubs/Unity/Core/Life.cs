@@ -203,8 +203,18 @@ namespace UnityEngine
                 {
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (!ReferenceEquals(v, null) || ft.IsAbstract && host?.tr.children.FirstOrDefault(c => c.go.name == f.Name)?.go.GetComponent(ft) == null || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
+                        if (!ReferenceEquals(v, null) || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
+                        if (ft.IsAbstract)
+                        {
+                            // An abstract field takes, once the build is whole, the component on the child named after it.
+                            if (host != null) build.late.Add(() =>
+                            {
+                                if (Object.IsNull(f.GetValue(target) as Object) && host.tr.children.FirstOrDefault(c => c.go.name == f.Name)?.go.GetComponent(ft) != null)
+                                    f.SetValue(target, MakeFor(ft, f.Name, host));
+                            });
+                            continue;
+                        }
                         var made = MakeFor(ft, f.Name, host);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
@@ -314,7 +324,7 @@ namespace UnityEngine
                 }
                 if (pos.HasValue) { root.tr.position = pos.Value; root.tr.rotation = rot; }
                 foreach (var (s, d) in pairs) CopyFields(s, d, map, 0);
-                foreach (var (_, d) in pairs) Fill(d, d.go, 0);
+                // A copy keeps its original's references, an empty one too, as Unity's copies do: no fill.
                 return map[original];
             }
             finally { if (outer) EndBuild(); }

@@ -257,19 +257,23 @@ namespace UnityEngine
         /// to the child at that path (made when missing); "inactive" among them leaves that object inactive, "size W H" sets its size.
         internal static void Add(GameObject go, string line, string source)
         {
-            // "[child/path:] Class.field = value": a serialized value of that component (added when missing); "@path" is
-            // the object at that path from the root, as the field's type takes it; an event's value is a persistent call.
+            // "[child/path:] Class.member = value": a value of that component (added when missing) that the scene set: a
+            // number, an enum member, "x y", "@path" or a path (the object at that path from the root, as the member's type
+            // takes it), "none" (a reference left empty: the fill's object for it goes); an event's value is a persistent call.
             var set = System.Text.RegularExpressions.Regex.Match(line, @"^(?:([^:=]+):)?\s*([\w.]+)\.(\w+) = (.*)$");
             if (set.Success && FindType(set.Groups[2].Value) is Type ct && typeof(Component).IsAssignableFrom(ct))
             {
                 var host = set.Groups[1].Success ? Child(go, set.Groups[1].Value.Trim()) : go;
                 var c = host.GetComponent(ct) ?? host.AddComponent(ct);
+                var name = set.Groups[3].Value;
                 System.Reflection.FieldInfo fi = null;
                 for (var t = ct; fi == null && t != null; t = t.BaseType)
-                    fi = t.GetField(set.Groups[3].Value, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                var value = set.Groups[4].Value;
-                if (fi == null) Debug.LogError(source + ": no field " + set.Groups[3].Value + " on " + ct.Name);
-                else if (typeof(Events.UnityEventBase).IsAssignableFrom(fi.FieldType))
+                    fi = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                var pi = fi == null ? ct.GetProperty(name) : null;
+                var vt = fi?.FieldType ?? pi?.PropertyType;
+                var value = set.Groups[4].Value.Trim();
+                if (vt == null) Debug.LogError(source + ": no field " + name + " on " + ct.Name);
+                else if (typeof(Events.UnityEventBase).IsAssignableFrom(vt))
                 {
                     // "@path -> Class.Method [argument]": a persistent call of that object's component.
                     var to = value.Substring(1).Split(new[] { " -> " }, 2, StringSplitOptions.None);
@@ -281,13 +285,23 @@ namespace UnityEngine
                     fi.SetValue(c, ev);
                     ev.AddPersistent(target.GetComponent(tt) ?? target.AddComponent(tt), call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
                 }
-                else if (value.StartsWith("@"))
+                else
                 {
-                    var target = Child(go.tr.root.go, value.Substring(1));
-                    fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(fi.FieldType) ? target.transform
-                        : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && fi.FieldType.IsInstanceOfType(x)));
+                    object v;
+                    if (value == "none")
+                    {
+                        if ((fi?.GetValue(c) ?? pi.GetValue(c)) is Component made && made.gameObject.name == name) Object.DestroyImmediate(made.gameObject, true);
+                        v = null;
+                    }
+                    else if (typeof(Object).IsAssignableFrom(vt))
+                    {
+                        var target = Child(go.tr.root.go, value.TrimStart('@'));
+                        v = vt == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(vt) ? target.transform
+                            : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x)) ?? target.AddComponent(vt);
+                    }
+                    else v = vt.IsEnum ? Enum.Parse(vt, value, true) : vt == typeof(Vector2) ? Vector2Of(value) : Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
+                    if (fi != null) fi.SetValue(c, v); else pi.SetValue(c, v);
                 }
-                else fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, value, true) : Convert.ChangeType(value, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 return;
             }
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
@@ -352,6 +366,7 @@ namespace UnityEngine
             foreach (var part in path.Split('/'))
             {
                 var name = part.Trim();
+                if (name.Length == 0) continue;
                 var child = go.tr.children.FirstOrDefault(t => t.go.name == name)?.go;
                 if (child == null) { child = new GameObject(name, go.isAsset); child.tr.SetParent(go.tr, false); }
                 go = child;
