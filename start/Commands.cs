@@ -235,14 +235,16 @@ public static class Commands
         return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Runs frames in real time until TEXT is logged (since the command before began) or shown, up to 30 s.</summary>
+    /// <summary>Runs frames in real time until TEXT is logged (since the command before began), shown, or the path of an
+    /// active object ends with it, up to 30 s.</summary>
     static string Wait(string text, int logged)
     {
         var until = DateTime.UtcNow.AddSeconds(30);
         for (int i = 0; DateTime.UtcNow < until; i++)
         {
             var log = HeadlessPlayer.LogEntries();
-            if (log.Skip(Math.Min(logged, log.Length)).Any(e => e.message.Contains(text)) || i % 10 == 0 && Show().Contains(text))
+            if (log.Skip(Math.Min(logged, log.Length)).Any(e => e.message.Contains(text))
+                || i % 10 == 0 && (Show().Contains(text) || Objects().Any(o => o.path.EndsWith(text))))
                 return "saw \"" + text + "\"";
             HeadlessPlayer.Frame();
             System.Threading.Thread.Sleep(10);
