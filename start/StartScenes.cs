@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// start menu and the login and character selection screens; "Sheet" adds the sheet (scenes/Sheet).
 /// </summary>
 public static class StartScenes
 {
@@ -36,12 +36,7 @@ public static class StartScenes
         if (scene == First)
             BuildProfile();
         else if (scene == "Sheet")
-        {
-            var sheet = new GameObject("Sheet");
-            sheet.SetActive(false);
-            sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
-            sheet.SetActive(true);
-        }
+            Resources.StandInBuildInScene("scenes/Sheet/Sheet");
     }
 
     static void BuildProfile()

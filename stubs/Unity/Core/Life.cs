@@ -125,6 +125,7 @@ namespace UnityEngine
         {
             public readonly List<Component> created = new List<Component>();
             public readonly Dictionary<Type, Object> made = new Dictionary<Type, Object>();
+            public readonly List<Action> lists = new List<Action>();
             public void Made(Object o) { if (!made.ContainsKey(o.GetType())) made[o.GetType()] = o; }
         }
         static Build build;
@@ -132,6 +133,7 @@ namespace UnityEngine
         internal static void EndBuild()
         {
             var b = build; build = null;
+            foreach (var fill in b.lists) fill();
             foreach (var c in b.created) c.pendingBuild = false;
             foreach (var c in b.created) RefreshComponent(c);
         }
@@ -207,7 +209,21 @@ namespace UnityEngine
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
                     else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+                    else if (IsList(ft))
+                    {
+                        if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft));
+                        // A list of components: those of the children of the child named after the field, in order, as the
+                        // build ends (when every line of a prefab file has added its components).
+                        var el = ft.GetGenericArguments()[0];
+                        var list = (IList)v;
+                        if (list.Count == 0 && host != null && typeof(Component).IsAssignableFrom(el))
+                            build.lists.Add(() =>
+                            {
+                                var holder = host.tr.children.FirstOrDefault(t => t.go.name == f.Name);
+                                if (list.Count == 0 && holder != null)
+                                    foreach (var ch in holder.children) if (ch.go.GetComponent(el) is Component c) list.Add(c);
+                            });
+                    }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -219,6 +235,7 @@ namespace UnityEngine
             }
         }
 
+        static readonly Stack<Build> holders = new Stack<Build>();
         /// A field of one of the app's own classes takes that class's component from the same build; a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
@@ -227,6 +244,8 @@ namespace UnityEngine
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
+            // A prefab asset cannot refer to the scene objects that hold it: such a field stays empty.
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && holders.Any(b => b != null && b.made.ContainsKey(ft))) return null;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
@@ -237,9 +256,10 @@ namespace UnityEngine
                     g ??= new GameObject(fieldName);
                     g.isAsset = true;
                     var outer = build;
+                    holders.Push(outer);
                     build = null;
                     try { return ft == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(ft) ? g.tr : g.GetComponent(ft) ?? AddComponent(g, ft); }
-                    finally { build = outer; }
+                    finally { build = outer; holders.Pop(); }
                 }
                 if (g == null)
                 {
@@ -281,7 +301,6 @@ namespace UnityEngine
                 }
                 if (pos.HasValue) { root.tr.position = pos.Value; root.tr.rotation = rot; }
                 foreach (var (s, d) in pairs) CopyFields(s, d, map, 0);
-                foreach (var (_, d) in pairs) Fill(d, d.go, 0);
                 return map[original];
             }
             finally { if (outer) EndBuild(); }

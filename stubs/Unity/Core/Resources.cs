@@ -107,6 +107,11 @@ namespace UnityEngine
             return r.ToArray();
         }
 
+        /// The stand-in's scenes: the prefab file at that path built straight into the active scene (no asset left
+        /// behind), its objects waking as a loaded scene's do.
+        public static GameObject StandInBuildInScene(string path) =>
+            Candidates(path.Replace('\\', '/')).Select(f => Assets.BuildPrefab(f, false)).FirstOrDefault(g => g != null);
+
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Life.FindAll(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfTypeAll(Type type) => Life.FindAll(type).ToArray();
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.MarkDone(); return op; }
@@ -231,13 +236,13 @@ namespace UnityEngine
         }
 
         /// A template GameObject (not in the scene, never updated) carrying the listed components, filled.
-        internal static GameObject BuildPrefab(string file)
+        internal static GameObject BuildPrefab(string file, bool asset = true)
         {
             string[] lines;
             try { lines = File.ReadAllLines(file); } catch (Exception) { return null; }
             var n = Path.GetFileName(file);
             if (n.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) n = n.Substring(0, n.Length - 7);
-            var go = new GameObject(n, true);
+            var go = new GameObject(n, asset);
             // One build for the whole root, so a later line's references meet the earlier lines' components.
             bool outer = Life.BeginBuild();
             try
@@ -258,6 +263,7 @@ namespace UnityEngine
         internal static void Add(GameObject go, string line, string source)
         {
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
+            var root = go;
             if (eq > 0 && (colon < 0 || eq < colon))
             {
                 // "child/path = words": the text that child's Text or InputField shows.
@@ -271,6 +277,7 @@ namespace UnityEngine
             {
                 go = Child(go, line.Substring(0, colon));
                 line = line.Substring(colon + 1);
+                if (eq > colon) { Set(root, go, line.Substring(0, eq - colon - 1).Trim(), line.Substring(eq - colon + 2).Trim(), source); return; }
             }
             foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
             {
@@ -279,9 +286,33 @@ namespace UnityEngine
                 else if (go.GetComponent(t) == null) go.AddComponent(t);
             }
         }
+        /// "child/path: member = value": a field or property of that child's components (an enum member, a number,
+        /// words; for an object or component, the path of that object from the root; for an asset, the name of the
+        /// asset class whose blank object it holds); "active = false" sets the child inactive, as the scene saved it.
+        static void Set(GameObject root, GameObject go, string member, string value, string source)
+        {
+            if (member == "active") { go.SetActive(bool.Parse(value)); return; }
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (var c in go.comps)
+                for (var t = c.GetType(); t != null; t = t.BaseType)
+                {
+                    var f = t.GetField(member, all | System.Reflection.BindingFlags.DeclaredOnly);
+                    var p = f == null ? t.GetProperty(member, all | System.Reflection.BindingFlags.DeclaredOnly) : null;
+                    var type = f?.FieldType ?? (p != null && p.CanWrite ? p.PropertyType : null);
+                    if (type == null) continue;
+                    var at = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Child(root, value) : null;
+                    object v = at != null ? (type == typeof(GameObject) ? at : (object)at.GetComponent(type))
+                        : typeof(Object).IsAssignableFrom(type) ? Blank(FindAsset(value)) : type.IsEnum ? Enum.Parse(type, value, true)
+                        : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+                    if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
+                    return;
+                }
+            Debug.LogError(source + ": no member " + member + " on " + go.name);
+        }
+        static Type FindAsset(string name) => typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t));
         static GameObject Child(GameObject go, string path)
         {
-            foreach (var part in path.Split('/'))
+            foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
                 var name = part.Trim();
                 var child = go.tr.children.FirstOrDefault(t => t.go.name == name)?.go;

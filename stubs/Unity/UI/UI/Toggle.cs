@@ -46,8 +46,12 @@ namespace UnityEngine.UI
         private void Set(bool value, bool sendCallback)
         {
             if (_isOn == value) return;
-            // A group that allows no switch-off keeps its last toggle on.
-            if (!value && InGroup && !group.allowSwitchOff && !group.ActiveToggles().Any(t => t != this)) return;
+            // A group that allows no switch-off keeps its last toggle on, and still tells that it was clicked.
+            if (!value && InGroup && !group.allowSwitchOff && !group.ActiveToggles().Any(t => t != this))
+            {
+                if (sendCallback) _onValueChanged.Invoke(true);
+                return;
+            }
             _isOn = value;
             if (value && InGroup) group.NotifyToggleOn(this, sendCallback);
             if (sendCallback) _onValueChanged.Invoke(_isOn);
