@@ -33,7 +33,9 @@ public static class Commands
                 case "show": result = Show(); break;
                 case "click": result = Click(Rest(words, 1)); break;
                 case "type": result = Type(words[1], Rest(words, 2)); break;
-                case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
+                case "call":
+                    result = words[1].Contains('.') ? Call(words[1], words.Skip(2).ToArray()) : Call(words[2], words.Skip(3).ToArray(), Find(words[1]));
+                    break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "quit": Application.Quit(); HeadlessPlayer.RunUntilQuit(600, false); return "quit";
                 default: return "unknown command: " + words[0];
@@ -139,11 +141,12 @@ public static class Commands
             .Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
         ?? typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
 
-    static string Call(string target, string[] args)
+    /// <summary>Calls the handler on the active CLASS enabled last, or on the one of the object at PATH.</summary>
+    static string Call(string target, string[] args, GameObject at = null)
     {
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
-        var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        var instance = (at != null ? at.GetComponent(type) : HeadlessPlayer.LastEnabled(type)) ?? throw new ArgumentException("no active " + type.Name);
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))
