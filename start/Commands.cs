@@ -88,6 +88,7 @@ public static class Commands
                     parts.Add("dropdown " + d.value + " [" + string.Join(" | ", d.options.Select(o => o.text)) + "]"); break;
                 case Slider s: parts.Add("slider " + s.value.ToString(CultureInfo.InvariantCulture) + " (" + s.minValue + "-" + s.maxValue + ")"); break;
                 case Button b: parts.Add("button" + (b.interactable ? "" : " disabled")); break;
+                case RawImage r when r.texture != null: parts.Add("image " + r.texture.width + "x" + r.texture.height); break;
             }
         return string.Join(", ", parts);
     }
