@@ -336,7 +336,7 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 			{
 				try
 				{
-					Process.Start(fileLocation);
+					Application.OpenURL(fileLocation);
 				}
 				catch (Exception e) 
 				{
@@ -345,7 +345,7 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 				finally
 				{
 					// The output folder opens even if opening the file itself throws.
-					Process.Start(savedFilesFilePath);
+					Application.OpenURL(savedFilesFilePath);
 				}
 			}
 		}, () => saveInProgress == false));
