@@ -382,7 +382,7 @@ public class AutocompleteSearch : MonoBehaviour
                     if (buttonNumber >= buttons.Count)
                         break;
                     
-                    buttons[buttonNumber].GetComponentsInChildren<Text>()[0].text = myAsset.Name;
+                    buttons[buttonNumber].GetComponentsInChildren<Text>(true)[0].text = myAsset.Name;
                     buttonNumber++;
                     currentAssets.Add(myAsset);
                 } //end foreach
