@@ -195,6 +195,8 @@ namespace RPGSuite.Tests
             OpenSheet();
             Assert.True(Named("_sheetScreen/_avatar/modelAvatar").activeSelf);
             Assert.Contains("AssetBundle--PrefabName: Human_", Logged());
+            var manager = UnityEngine.Object.FindObjectOfType<RPGSuiteUnityFramework.CharacterAvatars.AvatarManager>();
+            Assert.True(Run(() => manager.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("Human_"))));
             Assert.True(Run(() => Logged().Contains("thumbnail changed")));
             Assert.DoesNotContain("Unable to obtain select image", Logged());
             Do("call SheetScreen.OnMenuBtn");   // saves
@@ -212,10 +214,14 @@ namespace RPGSuite.Tests
             Assert.False(Named("_sheetScreen/_avatar/modelAvatar").activeSelf);
             Assert.True(Saved("[null,\"avatar\"]"));
 
-            Character.OverwriteBasics(Character.Name, 30, "Vargr", Character.Sex);
-            Character.SaveAvatar(null);
-            UnityEngine.Object.FindObjectOfType<AvatarVC>().ChangeImage = true;
-            Assert.True(Run(() => Logged().Contains("PrefabName: Vargr_Male") || Logged().Contains("PrefabName: Vargr_Female")));
+            // A race the stand-in's catalogue has no model for: the model view shows, empty; the load's errors are logged.
+            MenuOption(1, true);
+            Get<Dropdown>(UnityEngine.Object.FindObjectOfType<BasicInfoPanelVC>(), "_raceDropdown").value = 2;   // Vargr
+            Do("call BasicInfoPanelVC.OnApplyBtn");
+            Assert.True(Run(() => Logged().Contains("PrefabName: Vargr_")));
+            Assert.True(Named("_sheetScreen/_avatar/modelAvatar").activeSelf);
+            Assert.True(Run(() => Logged().Contains("The Object you want to instantiate is null")));   // no location, no model
+            Assert.DoesNotContain(manager.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("Human_") || t.name.StartsWith("Vargr_"));
         }
 
         [Fact]
