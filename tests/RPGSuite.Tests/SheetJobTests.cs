@@ -118,6 +118,7 @@ namespace RPGSuite.Tests
             Do("call AttributesDamageModalWindow.OnDamageModifierBtns true");
             Do("call AttributesDamageModalWindow.OnDamageModifierBtns true");
             Do("call AttributesDamageModalWindow.OnApplyBtn");
+            Assert.Contains("templateAttributeVC(Clone)#3/_totalDamage/_value: \"2\"", Shown());
             Do("click templateAttributeVC(Clone)#7/_toggle");
             Do("call AttributesModalWindow.OnApplyBtn");
 

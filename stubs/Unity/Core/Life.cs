@@ -204,7 +204,7 @@ namespace UnityEngine
                     {
                         if (!ReferenceEquals(v, null) || ft.IsAbstract || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
-                        var made = MakeFor(ft, f.Name, host);
+                        var made = MakeFor(ft, f.Name, host, target);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
@@ -240,10 +240,12 @@ namespace UnityEngine
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
-        static Object MakeFor(Type ft, string fieldName, GameObject host)
+        static Object MakeFor(Type ft, string fieldName, GameObject host, object owner)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
+            // ... unless another field of the same component holds it already: two fields are two objects.
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)
+                && !SerializedFields(owner.GetType()).Any(f => f.Name != fieldName && ReferenceEquals(f.GetValue(owner), o))) return o;
             // A prefab asset cannot refer to the scene objects that hold it: such a field stays empty.
             if (!prefab && ft.Assembly != typeof(Object).Assembly && holders.Any(b => b != null && b.made.ContainsKey(ft))) return null;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
