@@ -120,7 +120,7 @@ namespace UnityEngine
                 foreach (var c in x.comps.ToArray()) RefreshComponent(c);
         }
 
-        // ---- builds: AddComponent / Instantiate, fill, then Awake/OnEnable for all ----
+        // ---- builds: AddComponent (with its fill) / Instantiate (a copy, as Unity makes it), then Awake/OnEnable for all ----
         sealed class Build
         {
             public readonly List<Component> created = new List<Component>();
