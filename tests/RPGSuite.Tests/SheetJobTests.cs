@@ -83,6 +83,7 @@ namespace RPGSuite.Tests
             Assert.Contains("_summary: \"" + c.Age + " years • " + c.Sex + " • " + c.Race.Name + "\"", show);
             Assert.Contains("_homeworldInfo: \"Homeworld: None\"", show);
             Assert.Contains("_equipmentInfo: \"Weapon: ", show);
+            Assert.Contains("_tabs/CHARACTER/Finances/Text: \"FINANCES\"", show);
             string[] tabs = { "SKILLS", "WEAPONS", "EQUIPMENT", "CONTACTS", "CAREER", "COMBAT" };
             foreach (var tab in tabs.Skip(1).Append("SKILLS").Prepend(null))
             {
