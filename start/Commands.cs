@@ -36,7 +36,9 @@ public static class Commands
                     break;
                 case "click": result = Click(Rest(words, 1)); break;
                 case "type": result = Type(words[1], Rest(words, 2)); break;
-                case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
+                case "call":
+                    result = words[1].Contains('.') ? Call(words[1], words.Skip(2).ToArray()) : Call(words[2], words.Skip(3).ToArray(), Find(words[1]));
+                    break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "drag": result = Drag(words[1], Rest(words, 2)); break;
@@ -98,6 +100,7 @@ public static class Commands
                 case Slider s: parts.Add("slider " + s.value.ToString(CultureInfo.InvariantCulture) + " (" + s.minValue + "-" + s.maxValue + ")"); break;
                 case Button b: parts.Add("button" + (b.interactable ? "" : " disabled")); break;
                 case DASUnityFramework.VectorMathDebugger.VectorModel v: parts.Add("currentValue " + v.currentValue); break;
+                case RawImage r when r.texture != null: parts.Add("image " + r.texture.width + "x" + r.texture.height); break;
             }
         return string.Join(", ", parts);
     }
@@ -187,11 +190,12 @@ public static class Commands
             .Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
         ?? typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
 
-    static string Call(string target, string[] args)
+    /// <summary>Calls the handler on the active CLASS enabled last, or on the one of the object at PATH.</summary>
+    static string Call(string target, string[] args, GameObject at = null)
     {
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
-        var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        var instance = (at != null ? at.GetComponent(type) : HeadlessPlayer.LastEnabled(type)) ?? throw new ArgumentException("no active " + type.Name);
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))

@@ -23,7 +23,7 @@ namespace RPGSuite.Tests
             Do("call HintModalWindow.CloseWindow");
             Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
             Do("wait switching tab to: SKILLS");
-            Do("click COMBAT");
+            Do("click _buttons/COMBAT");
         }
 
         /// <summary>What show prints for the object whose path ends with PATH (its last line when several do).</summary>
@@ -128,7 +128,7 @@ namespace RPGSuite.Tests
             Do("click _majorSwitches/SKILL");
             Assert.Contains("modal: Skill Roll Modal Window(Clone)", Do("wait Skill Roll Modal Window") + Do("show"));
             Do("call SkillRollingModalWindow.CloseWindow");
-            Do("click SKILLS");
+            Do("click _buttons/SKILLS");
 
             var file = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, Model.Character.GetCharacter().Id.ToString());
             Do("quit");
@@ -229,7 +229,7 @@ namespace RPGSuite.Tests
             Assert.Contains("Character State:\nUnconscious", Do("show"));
             Do("call CombatDamageModalWindow.OnApplyBtn");
             Assert.Contains(com.torbelio.Traveller.DataModel.ManualHealthState.Unconscious, Model.Character.States());
-            Do("click SKILLS");
+            Do("click _buttons/SKILLS");
             Assert.Equal("toggle off disabled", Shown("_buttons/COMBAT"));
         }
     }

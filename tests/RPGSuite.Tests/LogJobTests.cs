@@ -40,7 +40,7 @@ namespace RPGSuite.Tests
         [Fact]
         public void CareerTermsAreAddedEditedDeletedAndReadInFull()
         {
-            Do("click CAREER");
+            Do("click _buttons/CAREER");
             Do("call CareerListingVC.OnAddBtn");
             Type("_nameInput", "Navy", "_titleInput", "Ensign", "_rankInput", "1");
             Do("call CareerEditorModalWindow.OnApplyBtn");
@@ -66,7 +66,7 @@ namespace RPGSuite.Tests
         [Fact]
         public void ContactsAreListedByNameEditedAndTheirNotesRead()
         {
-            Do("click CONTACTS");
+            Do("click _buttons/CONTACTS");
             foreach (var (name, type, place) in new[] { ("Zed", "Rival", "Regina"), ("Anna", "Ally", "Efate") })
             {
                 Do("call ContactsListingVC.OnAddBtn");
@@ -94,8 +94,8 @@ namespace RPGSuite.Tests
         public void JournalEntryKeepsItsPlaceAndPhotosAndTheNotesAreKept()
         {
             Environment.SetEnvironmentVariable("RPGSUITE_PICK", Path.Combine(TestCloud.Server.DataFolder, "blank.png"));
-            Do("click LOG");
-            Do("click LOG_EDIT");
+            Do("click _buttons/LOG");
+            Do("click _buttons/LOG_EDIT");
             Type("_entryTitle", "Arrival", "_entryDay", "12", "_entryYear", "1105", "_notesInput", "Landed.");
             Do("call EntryEditorTabContentVC.OnLocationBtn");
             Assert.True(Run(() => UnityEngine.Object.FindObjectOfType<WorldSelectionScrollableSector>() != null), "no map");
@@ -107,13 +107,13 @@ namespace RPGSuite.Tests
             Do("call ImageSelectionPanelVC.OnPickFileFromDiskBtn");
             Do("call ImageSelectionModalWindow.OnApplyBtn");
             Do("call EntryEditorTabContentVC.Save");
-            Do("click LOG_ENTRY");
+            Do("click _buttons/LOG_ENTRY");
             var shown = Do("show");
             Assert.Contains("_entries: dropdown 0 [012–1105  Arrival]", shown);
             Assert.Contains("_entryText: \"LOCATION: Regina (Spinward Marches)\nLanded.\"", shown);
-            Do("click NOTES");
+            Do("click _buttons/NOTES");
             Type("_input", "Owes the broker.");
-            Do("click LOG");
+            Do("click _buttons/LOG");
             var entry = JObject.Parse(Saved("Owes the broker."))["Journal"].Single();
             Assert.Equal("Regina", (string)entry["Location"]["world"]["Name"]);
             var photos = entry["Children"].Single(c => c["Tags"].Any(t => (string)t == "private"))["Contents"];
@@ -124,8 +124,8 @@ namespace RPGSuite.Tests
         public void TheJournalTakesFivePhotosAndNoSixth()
         {
             Environment.SetEnvironmentVariable("RPGSUITE_PICK", Path.Combine(TestCloud.Server.DataFolder, "blank.png"));
-            Do("click LOG");
-            Do("click LOG_EDIT");
+            Do("click _buttons/LOG");
+            Do("click _buttons/LOG_EDIT");
             Do("call EntryEditorTabContentVC.OnAttachmentBtn");
             for (int tab = 1; tab <= 5; tab++)
             {
@@ -157,8 +157,8 @@ namespace RPGSuite.Tests
         [Fact]
         public void TheDateWindowRefusesDaysPast356AndYearsPast99999()
         {
-            Do("click LOG");
-            Do("click LOG");
+            Do("click _buttons/LOG");
+            Do("click _buttons/LOG");
             Type("_dayInput", "357");
             Do("click _apply");
             Assert.Equal("Wrong day value, Imperial Years are 356 days long.", HintShown());
@@ -200,7 +200,7 @@ namespace RPGSuite.Tests
         [Fact]
         public void TheWorldTabPicksAHexASearchedOrACustomWorldForTheHomeworld()
         {
-            Do("click WORLD");
+            Do("click _buttons/WORLD");
             Assert.True(Run(() => UnityEngine.Object.FindObjectOfType<WorldSelectionScrollableSector>() != null), "no map");
             Do("click Map at 1041 -616");
             Assert.Contains("_panel/_worldName: \"Regina\"", Do("show"));
@@ -214,7 +214,7 @@ namespace RPGSuite.Tests
             Assert.Contains("WORLD/world: \"Efate\"", shown);
             Assert.Contains("WORLD/summary: \"Tech D • Law 0 • Pop 9\"", shown);
             Assert.True(File.Exists(Path.Combine(UnityEngine.Application.persistentDataPath, "Spinward Marches.png")));
-            Do("click WORLD");
+            Do("click _buttons/WORLD");
             Do("click _customInputBtn");
             Do("call WorldSelectionPanelVC.OnTypeToggles");
             Type("_customWorldNameInput", "Haven", "_customWorldHexInput", "1811");

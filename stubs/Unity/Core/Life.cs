@@ -120,7 +120,7 @@ namespace UnityEngine
                 foreach (var c in x.comps.ToArray()) RefreshComponent(c);
         }
 
-        // ---- builds: AddComponent / Instantiate, fill, then Awake/OnEnable for all ----
+        // ---- builds: AddComponent (with its fill) / Instantiate (a copy, as Unity makes it), then Awake/OnEnable for all ----
         sealed class Build
         {
             public readonly List<Component> created = new List<Component>();
@@ -211,11 +211,11 @@ namespace UnityEngine
                             if (host != null) build.late.Add(() =>
                             {
                                 if (Object.IsNull(f.GetValue(target) as Object) && host.tr.children.FirstOrDefault(c => c.go.name == f.Name)?.go.GetComponent(ft) != null)
-                                    f.SetValue(target, MakeFor(ft, f.Name, host));
+                                    f.SetValue(target, MakeFor(ft, f.Name, host, target));
                             });
                             continue;
                         }
-                        var made = MakeFor(ft, f.Name, host);
+                        var made = MakeFor(ft, f.Name, host, target);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
@@ -259,17 +259,22 @@ namespace UnityEngine
             return e;
         }
 
+        static readonly Stack<Build> holders = new Stack<Build>();
         /// A field takes the component of its kind on the child named after it, when there is one; else a field of one
         /// of the app's own classes takes that class's component from the same build; a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
-        static Object MakeFor(Type ft, string fieldName, GameObject host)
+        static Object MakeFor(Type ft, string fieldName, GameObject host, object owner)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             var named = typeof(Component).IsAssignableFrom(ft) ? host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft) : null;
             if (!prefab && named != null) return named;
-            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
+            // ... unless another field of the same component holds it already: two fields are two objects.
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)
+                && !SerializedFields(owner.GetType()).Any(f => f.Name != fieldName && ReferenceEquals(f.GetValue(owner), o))) return o;
+            // A prefab asset cannot refer to the scene objects that hold it: such a field stays empty.
+            if (!prefab && ft.Assembly != typeof(Object).Assembly && holders.Any(b => b != null && b.made.ContainsKey(ft))) return null;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (host == null) return null;
@@ -280,9 +285,10 @@ namespace UnityEngine
                     g ??= new GameObject(fieldName);
                     g.isAsset = true;
                     var outer = build;
+                    holders.Push(outer);
                     build = null;
                     try { return ft == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(ft) ? g.tr : g.GetComponent(ft) ?? AddComponent(g, ft); }
-                    finally { build = outer; }
+                    finally { build = outer; holders.Pop(); }
                 }
                 if (g == null)
                 {
