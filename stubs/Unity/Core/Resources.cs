@@ -302,7 +302,8 @@ namespace UnityEngine
                     {
                         var target = Child(go.tr.root.go, value.TrimStart('@'));
                         v = vt == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(vt) ? target.transform
-                            : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x)) ?? target.AddComponent(vt);
+                            : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x))
+                            ?? (typeof(Component).IsAssignableFrom(vt) && !vt.IsAbstract ? target.AddComponent(vt) : null);
                     }
                     else v = vt.IsEnum ? Enum.Parse(vt, value, true) : vt == typeof(Vector2) ? Vector2Of(value) : Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
                     if (fi != null) fi.SetValue(c, v); else pi.SetValue(c, v);
