@@ -40,6 +40,9 @@ public static class StartScenes
             var sheet = new GameObject("Sheet");
             sheet.SetActive(false);
             sheet.AddComponent<SheetReferences>().DefaultScreenId = ScreenID.Sheet;
+            var screen = sheet.GetComponentInChildren<SheetScreen>(true).transform;
+            foreach (var part in Resources.LoadAll<GameObject>("scenes/Sheet"))
+                Object.Instantiate(part, screen).name = part.name;
             sheet.SetActive(true);
         }
     }

@@ -159,8 +159,8 @@ namespace UnityEngine
                 go.comps.Add(c);
                 build.created.Add(c);
                 build.Made(c);
-                Fill(c, go, 0);
                 Assets.AddParts(c);
+                Fill(c, go, 0);
                 return c;
             }
             finally { if (outer) EndBuild(); }
@@ -200,14 +200,14 @@ namespace UnityEngine
                 {
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if (!ReferenceEquals(v, null) || ft.IsAbstract || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
+                        if (!ReferenceEquals(v, null) || ft.IsAbstract && host?.tr.children.Any(t => t.go.name == f.Name && t.go.GetComponent(ft) != null) != true || coreBases.Contains(ft) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform)
                             || ft.ContainsGenericParameters) continue;
                         var made = MakeFor(ft, f.Name, host);
                         if (!ReferenceEquals(made, null)) f.SetValue(target, made);
                     }
                     else if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
-                    else if (ft.IsArray) { if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-                    else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+                    else if (ft.IsArray) { if (v == null || ((Array)v).Length == 0) f.SetValue(target, Elements(ft.GetElementType(), f.Name, host, true)); }
+                    else if (IsList(ft)) { if (v == null || ((IList)v).Count == 0) f.SetValue(target, Elements(ft.GetGenericArguments()[0], f.Name, host, false)); }
                     else if (depth < 6 && IsPlainSerializable(ft))
                     {
                         if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -217,6 +217,18 @@ namespace UnityEngine
                 }
                 catch (Exception e) { Debug.LogWarning("Stand-in fill of " + target.GetType().Name + "." + f.Name + " failed: " + e.Message); }
             }
+        }
+
+        /// A list or array of components takes, in order, those on the children of the host's child named after the
+        /// field (the prefab file's); else it is empty.
+        static object Elements(Type et, string fieldName, GameObject host, bool array)
+        {
+            var holder = host?.tr.children.FirstOrDefault(t => t.go.name == fieldName);
+            var items = typeof(Component).IsAssignableFrom(et) && holder != null
+                ? holder.children.Select(t => t.go.GetComponent(et)).Where(c => c != null).ToList() : new List<Component>();
+            var r = array ? (IList)Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
+            for (int i = 0; i < items.Count; i++) { if (array) r[i] = items[i]; else r.Add(items[i]); }
+            return r;
         }
 
         /// A field of one of the app's own classes takes that class's component from the same build; a field of a
