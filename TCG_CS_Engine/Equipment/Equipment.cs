@@ -58,8 +58,8 @@ namespace com.torbelio.Traveller.DataModel.Equipment
         public double Weight { get; set; }
         public int Cost { get; set; }
         public int TechLevel { get; set; }
-        public string Skill { get; set; }
-        public string SubSkill { get; set; }
+        public string Skill { get; set; } = "";
+        public string SubSkill { get; set; } = "";
         public string Traits { get; set; } = string.Empty;
         public List<string> Categories { get; set; } = new List<string>();
         public string PrimaryAttribute { get; set; }

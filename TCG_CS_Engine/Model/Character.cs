@@ -124,12 +124,13 @@ namespace com.torbelio.Traveller.DataModel
             if (!Equipment.Any(e => ReferenceEquals(e, item))) Equipment.Add(item);
         }
 
-        /// <summary>Removes that item (the same object, or the carried one with its instance id).</summary>
+        /// <summary>Removes that item (the same object, or the carried one with its instance id; for a catalogue entry, a carried copy).</summary>
         public void removeEquipment(IEquipment item)
         {
             if (item == null) return;
             int i = Equipment.FindIndex(e => ReferenceEquals(e, item));
             if (i < 0 && item.InstanceID != Guid.Empty) i = Equipment.FindIndex(e => e.InstanceID == item.InstanceID);
+            if (i < 0 && item.InstanceID == Guid.Empty) i = Equipment.FindIndex(e => Equals(e.Id, item.Id));
             if (i < 0) return;
             EquippedIds.Remove(Equipment[i].InstanceID);
             Equipment.RemoveAt(i);

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using com.torbelio.Traveller.DataModel;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace RPGSuite.Tests
+{
+    /// <summary>
+    /// The gear jobs (inventory and shop, weapons, the manage windows, reload) on a new character opened from the
+    /// character selection, driven through the start's commands.
+    /// </summary>
+    public class GearJobTests : StartSession
+    {
+        Character _character;
+
+        /// <summary>A new character on the sheet, with that much cash set through the finances window.</summary>
+        void OpenSheet(int cash)
+        {
+            LogIn();
+            Do("call HintModalWindow.CloseWindow");
+            Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
+            Assert.True(Run(() => On(ScreenID.Sheet) && UnityEngine.Object.FindObjectOfType<EquipmentListVC>() != null), Logged());
+            _character = Locator.L.Request<ReqSharedDataModel, IDataModel>(new ReqSharedDataModel()).Character.rawCharacter;
+            Do("call CharacterTabContentVC.OnFinancesBtn");
+            Do("type _cash " + cash);
+            Do("call FinancesPanelVC.Save");
+            Do("call ModalWindowInstant.CloseWindow");
+        }
+
+        /// <summary>The text shown at the path ending with PATH (the last one, on top).</summary>
+        static string Shown(string path) =>
+            Do("show").Split('\n').Last(l => l.Contains(path + ": ")).Split(new[] { path + ": " }, 2, StringSplitOptions.None)[1].Trim('"');
+
+        /// <summary>The character's file in the user's cloud, once it holds what is asked.</summary>
+        JObject Saved(Func<JObject, bool> holds)
+        {
+            var file = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, _character.Id.ToString());
+            JObject saved = null;
+            Assert.True(Run(() => File.Exists(file) && holds(saved = JObject.Parse(File.ReadAllText(file))), 20), saved?.ToString());
+            return saved;
+        }
+
+        static string[] Names(JObject saved) => saved["Equipment"].Select(e => (string)e["Name"]).ToArray();
+
+        [Fact]
+        public void InventoryAndShopBuySellDropEquipAndUpgrade()
+        {
+            OpenSheet(1500);
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click _subcells/2");
+            Assert.Equal("Cloth", Shown("_descriptionTitle"));
+            Do("click purchaseBtn");
+            Do("click _subcells/7");
+            Do("click purchaseBtn");
+            Assert.Equal(new[] { "Cloth", "Medikit" }, Names(Saved(s => s["Equipment"].Count() == 2)));
+            Assert.Equal(250, _character.Credits);
+            Do("click _subcells/7");
+            Do("click sellBtn");
+            Assert.Equal(new[] { "Cloth" }, Names(Saved(s => (int)s["Credits"] == 1250)));
+
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click _subcells/1");
+            Do("click _equipBtn");
+            Assert.Equal("UNEQUIP", Shown("_equipBtn/Text"));
+            Assert.Single(Saved(s => s["EquippedIds"]?.Count() == 1)["EquippedIds"]);
+            Do("click _upgradeBtn");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ManageGenericWindow>());
+            Do("call ManageGenericWindow.CloseWindow");
+            Do("click _dropBtn");
+            Assert.Empty(Saved(s => !s["Equipment"].Any())["Equipment"]);
+        }
+
+        [Fact]
+        public void BuyingWithTooFewCreditsGivesAHintAndBuysNothing()
+        {
+            OpenSheet(100);
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click _subcells/2");
+            Do("click purchaseBtn");
+            Assert.Equal("Not enough credits to purchase!", HintShown());
+            Assert.Empty(_character.Equipment);
+            Assert.Equal(100, _character.Credits);
+        }
+    }
+}
