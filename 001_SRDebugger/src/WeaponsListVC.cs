@@ -145,6 +145,6 @@ public class WeaponsListVC : BaseEquipmentListVC
         // Overrides the earlier visibility of the equip button, adding the possessed-only mode and
         // the four-weapon limit.
         _equipBtn.gameObject.SetActive(_onlyPosessedMode && canEquip && isWeapon);
-        _equipBtn.GetComponentInChildren<Text>().text = IsEquiped(selected) ? "UNEQUIP" : "EQUIP";
+        _equipBtn.GetComponentInChildren<Text>(true).text = IsEquiped(selected) ? "UNEQUIP" : "EQUIP";
     }
 }

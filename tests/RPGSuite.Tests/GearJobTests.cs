@@ -14,6 +14,8 @@ namespace RPGSuite.Tests
     /// </summary>
     public class GearJobTests : StartSession
     {
+        const string Row = "Equipment/table/Viewport/Content/cellPrefab(Clone)/_subcells/";
+        const string WeaponRow = "Weapons/table/Viewport/Content/cellPrefab(Clone)/_subcells/";
         Character _character;
 
         /// <summary>A new character on the sheet, with that much cash set through the finances window.</summary>
@@ -50,26 +52,26 @@ namespace RPGSuite.Tests
         {
             OpenSheet(1500);
             Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
-            Do("click _subcells/2");
-            Assert.Equal("Cloth", Shown("_descriptionTitle"));
-            Do("click purchaseBtn");
-            Do("click _subcells/7");
-            Do("click purchaseBtn");
+            Do("click " + Row + "2");
+            Assert.Equal("Cloth", Shown("Equipment/_descriptionTitle"));
+            Do("click Equipment/purchaseBtn");
+            Do("click " + Row + "7");
+            Do("click Equipment/purchaseBtn");
             Assert.Equal(new[] { "Cloth", "Medikit" }, Names(Saved(s => s["Equipment"].Count() == 2)));
             Assert.Equal(250, _character.Credits);
-            Do("click _subcells/7");
-            Do("click sellBtn");
+            Do("click " + Row + "7");
+            Do("click Equipment/sellBtn");
             Assert.Equal(new[] { "Cloth" }, Names(Saved(s => (int)s["Credits"] == 1250)));
 
             Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn true");
-            Do("click _subcells/1");
-            Do("click _equipBtn");
-            Assert.Equal("UNEQUIP", Shown("_equipBtn/Text"));
+            Do("click " + Row + "1");
+            Do("click Equipment/_equipBtn");
+            Assert.Equal("UNEQUIP", Shown("Equipment/_equipBtn/Text"));
             Assert.Single(Saved(s => s["EquippedIds"]?.Count() == 1)["EquippedIds"]);
-            Do("click _upgradeBtn");
+            Do("click Equipment/_upgradeBtn");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<ManageGenericWindow>());
             Do("call ManageGenericWindow.CloseWindow");
-            Do("click _dropBtn");
+            Do("click Equipment/_dropBtn");
             Assert.Empty(Saved(s => !s["Equipment"].Any())["Equipment"]);
         }
 
@@ -78,11 +80,43 @@ namespace RPGSuite.Tests
         {
             OpenSheet(100);
             Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
-            Do("click _subcells/2");
-            Do("click purchaseBtn");
+            Do("click " + Row + "2");
+            Do("click Equipment/purchaseBtn");
             Assert.Equal("Not enough credits to purchase!", HintShown());
             Assert.Empty(_character.Equipment);
             Assert.Equal(100, _character.Credits);
+        }
+
+        [Fact]
+        public void WeaponsTabEquipsAtMostFourUsesAndManages()
+        {
+            OpenSheet(10000);
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
+            foreach (var row in new[] { 1, 2, 3, 4, 7 })
+            {
+                Do("click " + WeaponRow + row);
+                Do("click Weapons/purchaseBtn");
+            }
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn true");
+            for (int row = 1; row <= 4; row++)
+            {
+                Do("click " + WeaponRow + row);
+                Do("click Weapons/_equipBtn");
+            }
+            Assert.Equal(4, Saved(s => s["EquippedIds"].Count() == 4)["EquippedIds"].Count());
+            Do("click " + WeaponRow + "5");
+            Assert.Equal("Longbow", Shown("Weapons/_descriptionTitle"));
+            Assert.DoesNotContain("Weapons/_equipBtn", Do("show"));
+            Do("click Weapons/_dropBtn");
+            Assert.DoesNotContain("Longbow", Names(Saved(s => s["Equipment"].Count() == 4)));
+
+            Do("click " + WeaponRow + "4");
+            Do("click Weapons/_useBtn");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<_scripts.character_sheet.modal_windows.combat.FFD_AttackWindow>());
+            Do("call FFD_AttackWindow.CloseWindow");
+            Do("click " + WeaponRow + "1");
+            Do("click Weapons/_manageBtn");
+            Assert.Equal("Assault Rifle", UnityEngine.Object.FindObjectOfType<ManageWeaponWindow_FFD>().item.Name);
         }
     }
 }
