@@ -141,13 +141,15 @@ public static class Commands
 
     static string Call(string target, string[] args)
     {
-        int dot = target.LastIndexOf('.');
-        var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
-        var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        // PATH:CLASS.METHOD picks the CLASS on the active object at PATH, when several are active.
+        int dot = target.LastIndexOf('.'), colon = target.IndexOf(':');
+        var type = FindClass(target.Substring(colon + 1, dot - colon - 1)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
+        var instance = (colon > 0 ? Find(target.Substring(0, colon)).GetComponent(type) : HeadlessPlayer.LastEnabled(type)) ?? throw new ArgumentException("no active " + type.Name);
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))
-            .OrderByDescending(m => m.GetParameters().Length == args.Length).FirstOrDefault()
+            .OrderByDescending(m => m.GetParameters().Length == args.Length)
+            .ThenBy(m => m.GetParameters().Count(p => typeof(UnityEngine.Object).IsAssignableFrom(p.ParameterType))).FirstOrDefault()
             ?? throw new ArgumentException("no public " + name + " on " + type.Name);
         var ps = method.GetParameters();
         var values = new object[ps.Length];

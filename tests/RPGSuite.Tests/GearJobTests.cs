@@ -118,5 +118,52 @@ namespace RPGSuite.Tests
             Do("click Weapons/_manageBtn");
             Assert.Equal("Assault Rifle", UnityEngine.Object.FindObjectOfType<ManageWeaponWindow_FFD>().item.Name);
         }
+
+        /// <summary>A new character with an Assault Rifle bought on the weapons tab, its weapon window open.</summary>
+        void ManageARifle()
+        {
+            OpenSheet(10000);
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click " + WeaponRow + "1");
+            Do("click Weapons/purchaseBtn");
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + WeaponRow + "1");
+            Do("click Weapons/_manageBtn");
+        }
+
+        const string StoreRow = "storeListLink/listlink/listContainer/listPrefab(Clone)";
+
+        static void Tabs(string screen, int tab)
+        {
+            Do("call " + screen + "/tablink:FFD_TabControl.TabClicked " + tab);
+            Do("call " + (screen == "storeListLink" ? "FFD_Weapon_StoreScreen" : "FFD_Weapon_InstalledScreen") + ".TabClicked");
+        }
+
+        [Fact]
+        public void WeaponWindowBuysInstallsAnUpgradeAndLoadsAmmunition()
+        {
+            ManageARifle();
+            Assert.Equal("Unloaded", Shown("weaponAmmoMeter/textLink"));
+            Tabs("installedListLink", 1);
+            Do("click " + StoreRow + "#3/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.Purchase_Sell");
+            Tabs("storeListLink", 1);
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.Install");
+            Assert.Equal("Telescopic Sight", Shown("installedUpgrade_Prefab(Clone)/textLinks/1"));
+            Assert.Equal("300", Shown("mainScreen/weaponRange"));
+
+            Tabs("installedListLink", 2);
+            Tabs("storeListLink", 0);
+            Do("click " + StoreRow + "#1/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            Assert.Equal("30/30", Shown("weaponAmmoMeter/textLink"));
+            var rifle = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["ConsumableLoaded"] != null)["Equipment"][0];
+            Assert.Equal("Telescopic Sight", (string)rifle["Options"].Single()["Name"]);
+            Assert.Equal(10000 - 500 - 200 - 15, (int)Saved(s => true)["Credits"]);
+        }
     }
 }

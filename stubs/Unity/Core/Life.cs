@@ -231,13 +231,16 @@ namespace UnityEngine
             return r;
         }
 
-        /// A field of one of the app's own classes takes that class's component from the same build; a field of a
+        /// A field takes the component on the host's child named after it (the prefab file's), when there is one;
+        /// else a field of one of the app's own classes takes that class's component from the same build; a field of a
         /// UnityEngine type gets an object of its own: a child named after the field (the prefab file's, when it has one).
         /// A field named "...prefab..." refers to an asset of its own (never in the scene); one named "...template..."
         /// to an inactive child, as Unity's templates are.
         static Object MakeFor(Type ft, string fieldName, GameObject host)
         {
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            var named = prefab || !typeof(Component).IsAssignableFrom(ft) ? null : host?.tr.children.FirstOrDefault(t => t.go.name == fieldName)?.go.GetComponent(ft);
+            if (named != null) return named;
             if (!prefab && ft.Assembly != typeof(Object).Assembly && build.made.TryGetValue(ft, out var o)) return o;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
