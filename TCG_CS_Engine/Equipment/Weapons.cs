@@ -119,6 +119,14 @@ namespace com.torbelio.Traveller.DataModel.Equipment
         public bool Fire() => Use(1);
     }
 
+    /// <summary>A magazine-fed weapon mounted on other gear as an option (an underbarrel gun); its price is its cost.</summary>
+    public class MountedMultishotWeapon : MultishotRangedWeapon, IEquipmentOption
+    {
+        public List<string> UpgradeCategories { get; set; } = new List<string>();
+        public int CalculatePrice(IUpgradable host) => Cost;
+        IEquipmentOption IEquipmentOption.Clone() => Extensions.Clone<IEquipmentOption>(this);
+    }
+
     public class AutomaticWeapon : MultishotRangedWeapon, IAutomaticWeapon
     {
         public int AutoRating { get; set; }

@@ -120,9 +120,9 @@ namespace RPGSuite.Tests
         }
 
         /// <summary>A new character with an Assault Rifle bought on the weapons tab, its weapon window open.</summary>
-        void ManageARifle()
+        void ManageARifle(int cash = 10000)
         {
-            OpenSheet(10000);
+            OpenSheet(cash);
             Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
             Do("click " + WeaponRow + "1");
             Do("click Weapons/purchaseBtn");
@@ -164,6 +164,30 @@ namespace RPGSuite.Tests
             var rifle = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["ConsumableLoaded"] != null)["Equipment"][0];
             Assert.Equal("Telescopic Sight", (string)rifle["Options"].Single()["Name"]);
             Assert.Equal(10000 - 500 - 200 - 15, (int)Saved(s => true)["Credits"]);
+        }
+
+        [Fact]
+        public void ReloadListsWhatFitsBuysWithCreditsAndLoadsACarriedMagazine()
+        {
+            ManageARifle(820);
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            Do("call FFD_Weapon_InstalledScreen.ListButtonClicked 0 reload");
+            Assert.Equal("Reload Underbarrel Shotgun", Shown("_windowTitle"));
+            var rows = Do("show").Split('\n').Where(l => l.Contains("/Toggle/Label: ")).Select(l => l.Split(": ")[1].Trim('"'));
+            Assert.Equal(new[] { "Shotgun Shells", "Shotgun Slugs" }, rows);
+
+            Do("click Row(Clone)#1/Action");
+            Assert.Equal("Load", Shown("Row(Clone)#1/Action/Text"));
+            Do("click Row(Clone)#2/Action");
+            Assert.Equal("Not enough credits to purchase!", HintShown());
+            Do("call HintModalWindow.CloseWindow");
+            Assert.Equal(10, _character.Credits);
+            Do("click Row(Clone)#1/Action");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<_scripts.character_sheet.modal_windows.ReloadWindow>());
+            var shotgun = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["Options"].Any(o => o["ConsumableLoaded"] != null))["Equipment"][0]["Options"][0];
+            Assert.Equal("Shotgun Shells", (string)shotgun["ConsumableLoaded"]["Name"]);
         }
     }
 }
