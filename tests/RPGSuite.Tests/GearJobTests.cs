@@ -189,5 +189,79 @@ namespace RPGSuite.Tests
             var shotgun = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["Options"].Any(o => o["ConsumableLoaded"] != null))["Equipment"][0]["Options"][0];
             Assert.Equal("Shotgun Shells", (string)shotgun["ConsumableLoaded"]["Name"]);
         }
+
+        /// <summary>Clicks a row of a window's list, then its list's selection handler (wired in the prefab).</summary>
+        static void Pick(string list, string row, string handler)
+        {
+            Do("click " + list + "/listContainer/" + row + "/buttonLink");
+            Do("call " + handler + ".ListClicked");
+        }
+
+        [Fact]
+        public void ComputerGenericAndBattleDressWindowsInstallWithinBandwidthAndSlots()
+        {
+            OpenSheet(300000);
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            foreach (var row in new[] { 1, 2, 6 })
+            {
+                Do("click " + Row + row);
+                Do("click Equipment/purchaseBtn");
+            }
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + Row + "3");
+            Do("click Equipment/_upgradeBtn");
+            Assert.Equal("0/2", Shown("bandwidthLink/textLink"));
+            foreach (var row in new[] { "#3", "#1" })
+            {
+                Pick("softwareListLink/listlink", "listPrefab(Clone)" + row, "FFD_SoftwareList");
+                Do("call FFD_SoftwareList.Purchase_Sell");
+            }
+            Do("call mainScreen/softwareListLink/tablink:FFD_TabControl.TabClicked 1");
+            Do("call FFD_SoftwareList.TabClicked");
+            Pick("softwareListLink/listlink", "listPrefab(Clone)#2", "FFD_SoftwareList");
+            Do("call FFD_SoftwareList.Install");
+            Assert.Equal("2/2", Shown("bandwidthLink/textLink"));
+            Do("call FFD_InstalledList.ListButtonClicked 0 Sub");
+            Pick("softwareListLink/listlink", "listPrefab(Clone)", "FFD_SoftwareList");
+            Do("call FFD_SoftwareList.Install");
+            Pick("skillScreen/skillList", "listPrefab(Clone)#10", "FFD_SkillScreen");
+            Do("call FFD_SkillScreen.ChooseSkill");
+            Do("call FFD_SkillScreen.Save");
+            Do("call FFD_InstalledList.ListButtonClicked 1 Add");
+            Assert.Equal("1/3", Shown("guiSoftwareItem(Clone)#2/textLinks/2"));
+            Assert.Equal("(Computers) Expert", Shown("guiSoftwareItem(Clone)#2/textLinks/1"));
+            Assert.Equal("2/2", Shown("bandwidthLink/textLink"));
+            Do("call ManageComputerWindow.CloseWindow");
+
+            Do("click " + Row + "2");
+            Do("click Equipment/_upgradeBtn");
+            foreach (var row in new[] { "#1", "#2" })
+            {
+                Pick("storeListLink/listlink", "listPrefab(Clone)" + row, "FFD_General_Store");
+                Do("call FFD_General_Store.PurchaseAndInstall");
+            }
+            Do("click installedListLink/listlink/listContainer/listPrefab(Clone)#2/buttonLink");
+            Do("call FFD_General_Installed.Uninstall");
+            Assert.Equal("Climate Control", Shown("installedListLink/listlink/listContainer/listPrefab(Clone)/textLinks/1"));
+            Do("call ManageGenericWindow.CloseWindow");
+
+            Do("click " + Row + "1");
+            Do("click Equipment/_upgradeBtn");
+            Pick("storeListLink/listlink", "listPrefab(Clone)#1", "FFD_Battledress_Store");
+            Do("call FFD_Battledress_Store.Purchase_Sell");
+            Do("call mainScreen/installedListLink/tablink:FFD_TabControl.TabClicked 1");
+            Do("call FFD_Battledress_Installed.TabClicked");
+            Do("call mainScreen/storeListLink/tablink:FFD_TabControl.TabClicked 1");
+            Do("call FFD_Battledress_Store.TabClicked");
+            Pick("storeListLink/listlink", "listPrefab(Clone)", "FFD_Battledress_Store");
+            Do("call FFD_Battledress_Store.Install");
+            Assert.Equal("2/4", Shown("slotsLink/textLink"));
+
+            var saved = Saved(s => s["Equipment"].Any(e => e["Options"]?.Count() == 1 && (string)e["Name"] == "Battle Dress"));
+            JToken Item(string name) => saved["Equipment"].First(e => (string)e["Name"] == name);
+            Assert.Equal("Arm-mounted Gauss Rifle", (string)Item("Battle Dress")["Options"][0]["Name"]);
+            Assert.Equal(new[] { "Climate Control" }, Item("Cloth")["Options"].Select(o => (string)o["Name"]));
+            Assert.Equal(new[] { "Security", "(Computers) Expert" }, Item("Hand Computer")["RunningSoftware"].Select(o => (string)o["Name"]));
+        }
     }
 }
