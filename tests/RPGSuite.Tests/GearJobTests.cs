@@ -41,7 +41,16 @@ namespace RPGSuite.Tests
         {
             var file = Path.Combine(TestCloud.Server.DataFolder, "assets", TestCloud.UserId, _character.Id.ToString());
             JObject saved = null;
-            Assert.True(Run(() => File.Exists(file) && holds(saved = JObject.Parse(File.ReadAllText(file))), 20), saved?.ToString());
+            var seen = DateTime.MinValue;
+            bool held = false;
+            Run(() =>
+            {
+                // Read again only when it has been written again (the app saves 30 s of its time after a change).
+                var written = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : seen;
+                if (!held && written != seen) { seen = written; held = holds(saved = JObject.Parse(File.ReadAllText(file))); }
+                return held;
+            }, 60);
+            Assert.True(held, saved?.ToString());
             return saved;
         }
 
@@ -161,6 +170,7 @@ namespace RPGSuite.Tests
             Do("call FFD_Weapon_StoreScreen.ListClicked");
             Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
             Assert.Equal("30/30", Shown("weaponAmmoMeter/textLink"));
+            Do("quit");
             var rifle = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["ConsumableLoaded"] != null)["Equipment"][0];
             Assert.Equal("Telescopic Sight", (string)rifle["Options"].Single()["Name"]);
             Assert.Equal(10000 - 500 - 200 - 15, (int)Saved(s => true)["Credits"]);
@@ -186,6 +196,7 @@ namespace RPGSuite.Tests
             Assert.Equal(10, _character.Credits);
             Do("click Row(Clone)#1/Action");
             Assert.Null(UnityEngine.Object.FindObjectOfType<_scripts.character_sheet.modal_windows.ReloadWindow>());
+            Do("quit");
             var shotgun = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["Options"].Any(o => o["ConsumableLoaded"] != null))["Equipment"][0]["Options"][0];
             Assert.Equal("Shotgun Shells", (string)shotgun["ConsumableLoaded"]["Name"]);
         }
@@ -257,6 +268,7 @@ namespace RPGSuite.Tests
             Do("call FFD_Battledress_Store.Install");
             Assert.Equal("2/4", Shown("slotsLink/textLink"));
 
+            Do("quit");
             var saved = Saved(s => s["Equipment"].Any(e => e["Options"]?.Count() == 1 && (string)e["Name"] == "Battle Dress"));
             JToken Item(string name) => saved["Equipment"].First(e => (string)e["Name"] == name);
             Assert.Equal("Arm-mounted Gauss Rifle", (string)Item("Battle Dress")["Options"][0]["Name"]);
