@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's side of the host: screen, pointer, keyboard and the prefabs' event wiring, as typed commands
-/// (show, click, type, call, wait, quit). Each runs between frames and returns what it printed.
+/// (show, click, type, pick, call, wait, quit). Each runs between frames and returns what it printed.
 /// </summary>
 public static class Commands
 {
@@ -33,6 +33,7 @@ public static class Commands
                 case "show": result = Show(); break;
                 case "click": result = Click(Rest(words, 1)); break;
                 case "type": result = Type(words[1], Rest(words, 2)); break;
+                case "pick": result = Pick(words[1], Rest(words, 2)); break;
                 case "call": result = Call(words[1], words.Skip(2).ToArray()); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "quit": Application.Quit(); HeadlessPlayer.RunUntilQuit(600, false); return "quit";
@@ -132,6 +133,16 @@ public static class Commands
         }
         else throw new ArgumentException(path + " is no input field");
         return "typed \"" + text + "\" into " + path;
+    }
+
+    /// <summary>Opens that dropdown and picks the option with that text, as the user does from its list.</summary>
+    static string Pick(string path, string option)
+    {
+        var dropdown = Find(path).GetComponent<Dropdown>() ?? throw new ArgumentException(path + " is no dropdown");
+        int i = dropdown.options.FindIndex(o => o.text == option);
+        if (i < 0) throw new ArgumentException("no option " + option + " in " + path);
+        dropdown.value = i;
+        return "picked \"" + option + "\" in " + path;
     }
 
     static System.Type FindClass(string name) =>

@@ -61,6 +61,11 @@ namespace RPGSuite.Tests
         {
             OpenSheet(1500);
             Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            Do("pick Equipment/_categoryDropdown Medical");
+            Do("call EquipmentListVC.OnCategoryDropdownChanged");
+            Assert.Equal(new[] { "Medikit" }, Do("show").Split('\n').Where(l => l.Contains("Equipment/table") && l.Contains("/Name: ")).Select(l => l.Split(": ")[1].Trim('"')));
+            Do("pick Equipment/_categoryDropdown All Categories");
+            Do("call EquipmentListVC.OnCategoryDropdownChanged");
             Do("click " + Row + "2");
             Assert.Equal("Cloth", Shown("Equipment/_descriptionTitle"));
             Do("click Equipment/purchaseBtn");
