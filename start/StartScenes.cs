@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
 /// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" adds the sheet screen.
+/// start menu and the login and character selection screens; "Sheet" adds the sheet screen and its parts (scenes/Sheet).
 /// </summary>
 public static class StartScenes
 {
