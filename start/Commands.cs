@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's side of the host: screen, pointer, keyboard and the prefabs' event wiring, as typed commands
-/// (show, click, type, call, wait, set, drag, quit). Each runs between frames and returns what it printed.
+/// (show, click, type, pick, call, wait, set, drag, quit). Each runs between frames and returns what it printed.
 /// </summary>
 public static class Commands
 {
@@ -39,6 +39,7 @@ public static class Commands
                 case "call":
                     result = words[1].Contains('.') ? Call(words[1], words.Skip(2).ToArray()) : Call(words[2], words.Skip(3).ToArray(), Find(words[1]));
                     break;
+                case "pick": result = Pick(words[1], Rest(words, 2)); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "drag": result = Drag(words[1], Rest(words, 2)); break;
@@ -185,6 +186,16 @@ public static class Commands
         return null;
     }
 
+    /// <summary>Opens that dropdown and picks the option with that text, as the user does from its list.</summary>
+    static string Pick(string path, string option)
+    {
+        var dropdown = Find(path).GetComponent<Dropdown>() ?? throw new ArgumentException(path + " is no dropdown");
+        int i = dropdown.options.FindIndex(o => o.text == option);
+        if (i < 0) throw new ArgumentException("no option " + option + " in " + path);
+        dropdown.value = i;
+        return "picked \"" + option + "\" in " + path;
+    }
+
     static System.Type FindClass(string name) =>
         AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1)
             .Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
@@ -199,7 +210,8 @@ public static class Commands
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))
-            .OrderByDescending(m => m.GetParameters().Length == args.Length).FirstOrDefault()
+            .OrderByDescending(m => m.GetParameters().Length == args.Length)
+            .ThenBy(m => m.GetParameters().Count(p => typeof(UnityEngine.Object).IsAssignableFrom(p.ParameterType))).FirstOrDefault()
             ?? throw new ArgumentException("no public " + name + " on " + type.Name);
         var ps = method.GetParameters();
         var values = new object[ps.Length];

@@ -57,7 +57,7 @@ namespace RPGSuite.Tests
                 c.addSkill(dm.Skills.First());
                 c.CareerHistory.Add(new Term { term = 1, careerName = "Scout", specializationName = "Courier" });
                 c.Contacts.Add(new Contact { Name = "Old Jonas" });
-                c.addEquipment(dm.Equipment.First(e => !(e is com.torbelio.Traveller.DataModel.Equipment.Weapon)));
+                c.addEquipment(dm.Equipment.First(e => !(e is com.torbelio.Traveller.DataModel.Equipment.Weapon)), true);
             });
             Enter(user);
             Do("click cellPrefab(Clone)");

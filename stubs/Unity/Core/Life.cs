@@ -162,8 +162,8 @@ namespace UnityEngine
                 go.comps.Add(c);
                 build.created.Add(c);
                 build.Made(c);
-                Fill(c, go, 0);
                 Assets.AddParts(c);
+                Fill(c, go, 0);
                 return c;
             }
             finally { if (outer) EndBuild(); }
