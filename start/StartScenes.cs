@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Reflection;
-using DASUnityFramework.VectorMathDebugger;
 using RPGSuiteUnityFramework.CharacterAvatars.Testing;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -55,17 +53,9 @@ public static class StartScenes
             new GameObject("Avatar Manager Test").AddComponent<AvatarManagerTestController>();
     }
 
-    /// <summary>The controller with a simple source and a limited one fed from it, both in its list; its arrow prefab's renderers.</summary>
-    static void BuildVectorMathDebugger()
-    {
-        var root = Object.Instantiate(Resources.Load<GameObject>("scenes/VectorMathDebugger/Vector Debugger"));
-        root.name = "Vector Debugger";
-        var controller = root.GetComponent<VectorDebuggerController>();
-        var simple = root.GetComponentInChildren<SimpleVectorSourceBehaviour>();
-        root.GetComponentInChildren<LimitY_MaintainMagnitude>().inputVectorSource = simple;
-        controller.vectors.AddRange(root.GetComponentsInChildren<VectorSourceBehaviour>());
-        controller.vectorPrefab.renderers = new List<Renderer>(controller.vectorPrefab.GetComponentsInChildren<Renderer>(true));
-    }
+    /// <summary>The controller with a simple source and a limited one fed from it, both in its list.</summary>
+    static void BuildVectorMathDebugger() =>
+        Object.Instantiate(Resources.Load<GameObject>("scenes/VectorMathDebugger/Vector Debugger")).name = "Vector Debugger";
 
     static void BuildProfile()
     {

@@ -117,7 +117,7 @@ namespace UnityEngine
             }
             set => this = Euler(value);
         }
-        static float Norm(float a) { a %= 360; if (a < 0) a += 360; return a; }
+        static float Norm(float a) { a %= 360; if (a < 0) a += 360; return a >= 360 ? 0 : a; }
 
         public static Quaternion Inverse(Quaternion q) { var n = Dot(q, q); return n == 0 ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
