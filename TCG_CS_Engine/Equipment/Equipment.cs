@@ -169,6 +169,12 @@ namespace com.torbelio.Traveller.DataModel.Equipment
     {
         public List<AugmentationType> AugmentationTypes { get; set; } = new List<AugmentationType>();
     }
+    /// <summary>An augmentation carrying a skill, chosen when it is first equipped.</summary>
+    public class SkillAugmentation : Augmentation, IEmbeddedSkill
+    {
+        public string EmbeddedSkillName { get; set; }
+        public int EmbeddedSkillLevel { get; set; }
+    }
     public class WeaponAugment : WeaponOption { }
     public class ComputerAugment : ComputerOption { }
 

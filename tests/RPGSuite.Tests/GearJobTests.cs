@@ -91,6 +91,31 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void EquippingSkillGearOpensTheSkillChoiceAndKeepsTheChoice()
+        {
+            OpenSheet(60000);
+            Do("click _buttons/EQUIPMENT");
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            Do("pick EQUIPMENT/_categoryDropdown Augments");
+            Do("call EquipmentListVC.OnCategoryDropdownChanged");
+            Do("click " + Row + "2");
+            Do("click EQUIPMENT/purchaseBtn");
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + Row + "1");
+            Do("click EQUIPMENT/_equipBtn");
+            Assert.Equal("Skill Augmentation", Shown("skillScreen/title"));
+            Assert.Equal("Computers", Shown("skillList/listContainer/listPrefab(Clone)#10/textLinks/1"));
+            Do("click skillScreen/skillList/listContainer/listPrefab(Clone)#10/buttonLink");
+            Do("call FFD_SkillScreenWindow.ChooseSkill");
+            Do("call FFD_SkillScreenWindow.Save");
+            Do("click " + Row + "1");
+            Assert.Equal("(Computers) Skill Augmentation", Shown("EQUIPMENT/_descriptionTitle"));
+            Do("quit");
+            var item = Saved(s => s["Equipment"].Any(e => (string)e["EmbeddedSkillName"] == "Computers"))["Equipment"][0];
+            Assert.Equal("(Computers) Skill Augmentation", (string)item["Name"]);
+        }
+
+        [Fact]
         public void BuyingWithTooFewCreditsGivesAHintAndBuysNothing()
         {
             OpenSheet(100);
