@@ -316,7 +316,7 @@ namespace UnityEngine
             {
                 // "child/path = words": the text that child's Text or InputField shows; "child/path.member = value":
                 // that member (a property or a serialized field) of the child's component that has it; an object
-                // member's value is the path of another child of the prefab.
+                // member's value is the path of another child of the prefab, an asset's the name of its class (a blank one).
                 var text = line.Substring(eq + 3);
                 var left = line.Substring(0, eq);
                 int dot = left.LastIndexOf('.');
@@ -332,7 +332,8 @@ namespace UnityEngine
                             var fi = p == null ? mt0.GetField(name, all) : null;
                             if (p?.CanWrite != true && fi == null) continue;
                             var mt = p?.PropertyType ?? fi.FieldType;
-                            object v = typeof(Object).IsAssignableFrom(mt) ? mt == typeof(GameObject) ? Child(root, text) : (object)Child(root, text).GetComponent(mt)
+                            object v = mt == typeof(GameObject) ? Child(root, text) : typeof(Component).IsAssignableFrom(mt) ? Child(root, text).GetComponent(mt)
+                                : typeof(Object).IsAssignableFrom(mt) ? Blank(typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == text && mt.IsAssignableFrom(t)))
                                 : mt.IsEnum ? Enum.Parse(mt, text) : mt == typeof(Vector2) ? Vector2Of(text)
                                 : Convert.ChangeType(text, mt, System.Globalization.CultureInfo.InvariantCulture);
                             if (p != null) p.SetValue(c, v); else fi.SetValue(c, v);
@@ -350,7 +351,6 @@ namespace UnityEngine
             {
                 go = Child(go, line.Substring(0, colon));
                 line = line.Substring(colon + 1);
-                if (eq > colon) { Set(root, go, line.Substring(0, eq - colon - 1).Trim(), line.Substring(eq - colon + 2).Trim(), source); return; }
             }
             foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
             {
@@ -368,30 +368,6 @@ namespace UnityEngine
             var xy = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             return new Vector2(xy[0], xy[1]);
         }
-        /// "child/path: member = value": a field or property of that child's components (an enum member, a number,
-        /// words; for an object or component, the path of that object from the root; for an asset, the name of the
-        /// asset class whose blank object it holds); "active = false" sets the child inactive, as the scene saved it.
-        static void Set(GameObject root, GameObject go, string member, string value, string source)
-        {
-            if (member == "active") { go.SetActive(bool.Parse(value)); return; }
-            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-            foreach (var c in go.comps)
-                for (var t = c.GetType(); t != null; t = t.BaseType)
-                {
-                    var f = t.GetField(member, all | System.Reflection.BindingFlags.DeclaredOnly);
-                    var p = f == null ? t.GetProperty(member, all | System.Reflection.BindingFlags.DeclaredOnly) : null;
-                    var type = f?.FieldType ?? (p != null && p.CanWrite ? p.PropertyType : null);
-                    if (type == null) continue;
-                    var at = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Child(root, value) : null;
-                    object v = at != null ? (type == typeof(GameObject) ? at : (object)at.GetComponent(type))
-                        : typeof(Object).IsAssignableFrom(type) ? Blank(FindAsset(value)) : type.IsEnum ? Enum.Parse(type, value, true)
-                        : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
-                    if (f != null) f.SetValue(c, v); else p.SetValue(c, v);
-                    return;
-                }
-            Debug.LogError(source + ": no member " + member + " on " + go.name);
-        }
-        static Type FindAsset(string name) => typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t));
         static GameObject Child(GameObject go, string path)
         {
             foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
