@@ -259,12 +259,13 @@ namespace UnityEngine
         }
 
         /// A prefab or parts line: "Class, Class" adds those components to the object, "child/path: Class, Class"
-        /// to the child at that path (made when missing); "inactive" among them leaves that object inactive, "size W H" sets its size.
+        /// to the child at that path (made when missing); "inactive" among them leaves that object inactive.
         internal static void Add(GameObject go, string line, string source)
         {
             // "[child/path:] Class.member = value": a value of that component (added when missing) that the scene set: a
             // number, an enum member, "x y", "@path" or a path (the object at that path from the root, as the member's type
             // takes it), "none" (a reference left empty: the fill's object for it goes); an event's value is a persistent call.
+            var root = go;
             var set = System.Text.RegularExpressions.Regex.Match(line, @"^(?:([^:=]+):)?\s*([\w.]+)\.(\w+) = (.*)$");
             if (set.Success && FindType(set.Groups[2].Value) is Type ct && typeof(Component).IsAssignableFrom(ct))
             {
@@ -284,7 +285,7 @@ namespace UnityEngine
                     var to = value.Substring(1).Split(new[] { " -> " }, 2, StringSplitOptions.None);
                     var call = to[1].Split(new[] { ' ' }, 2);
                     int dot = call[0].LastIndexOf('.');
-                    var target = Child(go.tr.root.go, to[0]);
+                    var target = Child(root, to[0]);
                     var tt = FindType(call[0].Substring(0, dot));
                     var ev = (Events.UnityEventBase)fi.GetValue(c) ?? (Events.UnityEventBase)Activator.CreateInstance(fi.FieldType);
                     fi.SetValue(c, ev);
@@ -298,20 +299,12 @@ namespace UnityEngine
                         if ((fi?.GetValue(c) ?? pi.GetValue(c)) is Component made && made.gameObject.name == name) Object.DestroyImmediate(made.gameObject, true);
                         v = null;
                     }
-                    else if (typeof(Object).IsAssignableFrom(vt))
-                    {
-                        var target = Child(go.tr.root.go, value.TrimStart('@'));
-                        v = vt == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(vt) ? target.transform
-                            : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x))
-                            ?? (typeof(Component).IsAssignableFrom(vt) && !vt.IsAbstract ? target.AddComponent(vt) : null);
-                    }
-                    else v = vt.IsEnum ? Enum.Parse(vt, value, true) : vt == typeof(Vector2) ? Vector2Of(value) : Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
+                    else v = ValueOf(vt, value, root);
                     if (fi != null) fi.SetValue(c, v); else pi.SetValue(c, v);
                 }
                 return;
             }
             int eq = line.IndexOf(" = ", StringComparison.Ordinal), colon = line.IndexOf(':');
-            var root = go;
             if (eq > 0 && (colon < 0 || eq < colon))
             {
                 // "child/path = words": the text that child's Text or InputField shows; "child/path.member = value":
@@ -331,11 +324,7 @@ namespace UnityEngine
                             var p = mt0.GetProperty(name, all);
                             var fi = p == null ? mt0.GetField(name, all) : null;
                             if (p?.CanWrite != true && fi == null) continue;
-                            var mt = p?.PropertyType ?? fi.FieldType;
-                            object v = mt == typeof(GameObject) ? Child(root, text) : typeof(Component).IsAssignableFrom(mt) ? Child(root, text).GetComponent(mt)
-                                : typeof(Object).IsAssignableFrom(mt) ? Blank(typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == text && mt.IsAssignableFrom(t)))
-                                : mt.IsEnum ? Enum.Parse(mt, text) : mt == typeof(Vector2) ? Vector2Of(text)
-                                : Convert.ChangeType(text, mt, System.Globalization.CultureInfo.InvariantCulture);
+                            var v = ValueOf(p?.PropertyType ?? fi.FieldType, text, root);
                             if (p != null) p.SetValue(c, v); else fi.SetValue(c, v);
                             return;
                         }
@@ -355,18 +344,31 @@ namespace UnityEngine
             foreach (var n in line.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
             {
                 if (n == "inactive") { go.SetActive(false); continue; }
-                var size = n.Split(' ');
-                if (size.Length == 3 && size[0] == "size") { ((RectTransform)go.transform).sizeDelta = new Vector2(float.Parse(size[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(size[2], System.Globalization.CultureInfo.InvariantCulture)); continue; }
                 var t = FindType(n);
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) Debug.LogError(source + ": no component class named " + n);
                 else if (go.GetComponent(t) == null) go.AddComponent(t);
             }
         }
-        /// "x y": a size or position.
-        static Vector2 Vector2Of(string text)
+        /// A member's value as a prefab line writes it: for an object, the path of another object of the prefab ("@path"
+        /// too), as the member's type takes it (a component added when missing); for an asset, the name of its class (a
+        /// blank one); an enum member, "x y" for a size or position, or a number, words, true or false.
+        static object ValueOf(Type vt, string value, GameObject root)
         {
-            var xy = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            return new Vector2(xy[0], xy[1]);
+            if (typeof(GameObject) == vt || typeof(Component).IsAssignableFrom(vt) || vt == typeof(Object))
+            {
+                var target = Child(root, value.TrimStart('@'));
+                return vt == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(vt) ? target.transform
+                    : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x))
+                    ?? (typeof(Component).IsAssignableFrom(vt) && !vt.IsAbstract ? target.AddComponent(vt) : null);
+            }
+            if (typeof(Object).IsAssignableFrom(vt)) return Blank(typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == value && vt.IsAssignableFrom(t)));
+            if (vt.IsEnum) return Enum.Parse(vt, value, true);
+            if (vt == typeof(Vector2))
+            {
+                var xy = value.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                return new Vector2(xy[0], xy[1]);
+            }
+            return Convert.ChangeType(value, vt, System.Globalization.CultureInfo.InvariantCulture);
         }
         static GameObject Child(GameObject go, string path)
         {
