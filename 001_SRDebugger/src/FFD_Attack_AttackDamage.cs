@@ -32,7 +32,7 @@ public class FFD_Attack_AttackDamage : MonoBehaviour
         }
 
         // Cleared before the mode check, so Unarmed mode leaves an empty list.
-        attackList.ClearData();
+        ClearAttacks();
         if(_mode == FFD_Attack_Method.AttackModes.Unarmed)
         {
             return;

@@ -150,8 +150,7 @@ public class FFD_Battledress_Installed : MonoBehaviour {
         listlink.ClearData();
         IUpgradable upgradable = mainScreen.item.GetUpgradable();
         // Walks backwards so RemoveAt does not shift entries that are still to be checked. The
-        // removal acts on the Options list returned by the upgradable, so weapons may vanish from
-        // that collection itself unless Options returns a copy.
+        // removal acts on the copy that Options returns, so the weapons stay fitted to the item.
         hardwareList = upgradable.Options;
 
         for (int j = hardwareList.Count - 1; j >= 0; j--) {

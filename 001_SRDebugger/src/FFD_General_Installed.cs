@@ -42,7 +42,7 @@ public class FFD_General_Installed : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// hardwareList points at the item's own option list, so list row i is option i.
+	/// hardwareList is a copy of the item's option list, so list row i is option i.
 	/// </summary>
 	public void LoadHardware(CharacterDM _owner)
 	{

@@ -721,6 +721,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 		if (sel_index == -1) {
 			return;
 		}
+		IEquipment bought = null; // what is installed below
 
 		#region COPY OF Purchase_Sell() logic for WEAPONS
 
@@ -743,6 +744,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			}
 
 			eq.InstanceID = Guid.NewGuid ();
+			bought = eq;
 
 			mainScreen.owner.SubtractCredits (eq.Cost);
 
@@ -773,6 +775,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 				}
 				
 				eq.InstanceID = Guid.NewGuid ();
+				bought = eq;
 				
 				mainScreen.owner.SubtractCredits (price);
 				
@@ -785,6 +788,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			//BUY
 			
 			IAmmunition eq = ammoList [sel_index];
+			bought = eq;
 			
 			mainScreen.owner.SubtractCredits (eq.Cost);
 		}
@@ -799,7 +803,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			if (mainScreen.installedListLink.tablink.index == 0) {
 				//MODS//MOUNT
 				
-				IWeapon sel_equipment = weaponList [sel_index];
+				IWeapon sel_equipment = (IWeapon) bought;
 				
 				if (!sel_item.Options.Contains (sel_equipment as IEquipmentOption)) {
 					
@@ -814,7 +818,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			if (mainScreen.installedListLink.tablink.index == 1) {
 				
 				//MODS//UPGRADES
-				IEquipmentOption sel_equipment = upgradeList [sel_index];
+				IEquipmentOption sel_equipment = (IEquipmentOption) bought;
 				
 				if (!sel_item.Options.Contains (sel_equipment)) {
 					
@@ -829,7 +833,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			//MODS//MODS
 			if (mainScreen.installedListLink.tablink.index == 2) {
 				
-				IAmmunition sel_equipment = ammoList [sel_index];
+				IAmmunition sel_equipment = (IAmmunition) bought;
 				
 				var konsumer = ((IMultishotRangedWeapon)sel_item).ConsumableLoaded;
 				if (konsumer is IAmmunition loadedAmmo)

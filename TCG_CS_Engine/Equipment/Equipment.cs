@@ -181,7 +181,9 @@ namespace com.torbelio.Traveller.DataModel.Equipment
     /// <summary>Gear that takes options; options must share an upgrade category with it.</summary>
     public class UpgradableEquipment : Equipment, IUpgradable
     {
-        public List<IEquipmentOption> Options { get; set; } = new List<IEquipmentOption>();
+        private List<IEquipmentOption> _options = new List<IEquipmentOption>();
+        /// <summary>A copy of the fitted options: AddOption and RemoveOption change them, what a caller does to the list does not.</summary>
+        public List<IEquipmentOption> Options { get => new List<IEquipmentOption>(_options); set => _options = value; }
         public List<string> AllowedUpgradeCategories { get; set; } = new List<string>();
         [JsonIgnore] public List<IWeapon> WeaponSubcomponents => Options.OfType<IWeapon>().ToList();
         [JsonIgnore] public List<IComputer> ComputerSubcomponents => Options.OfType<IComputer>().ToList();
@@ -192,7 +194,7 @@ namespace com.torbelio.Traveller.DataModel.Equipment
             if (option == null || ReferenceEquals(option, this) || Options.Any(o => ReferenceEquals(o, option) || (o.InstanceID == option.InstanceID && o.Id == option.Id))) return false;
             if (AllowedUpgradeCategories != null && AllowedUpgradeCategories.Count > 0 && !Utility.anyCommaSeperatedMatches(AllowedUpgradeCategories, option.UpgradeCategories)) return false;
             if (!Fits(option)) return false;
-            Options.Add(option);
+            _options.Add(option);
             return true;
         }
 
@@ -204,7 +206,7 @@ namespace com.torbelio.Traveller.DataModel.Equipment
             int i = Options.FindIndex(o => ReferenceEquals(o, option));
             if (i < 0) i = Options.FindIndex(o => o.InstanceID == option.InstanceID && o.Id == option.Id);
             if (i < 0) return false;
-            Options.RemoveAt(i);
+            _options.RemoveAt(i);
             return true;
         }
 

@@ -155,6 +155,7 @@ namespace com.torbelio.Traveller.DataModel.Equipment
     {
         public int CurrentAmount { get; set; }
         public int MaxAmount { get; set; }
+        /// <summary>Comma-separated: the type a weapon's ConsumableTypeAllowed names, and the Ids of the weapons it feeds.</summary>
         public string ConsumableType { get; set; }
         public bool Rechargable { get; set; }
         /// <summary>Damage dice of the round; 0 means the weapon's.</summary>

@@ -113,6 +113,18 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void AfterAReloadApplyWaitsForTheNewRowsRoll()
+        {
+            OpenCombat();
+            Arm();
+            OpenAttackOnTheRifle();
+            Do("click links/Reload/button");
+            Do("call ReloadWindow.CloseWindow");
+            Do("click links/Single/button");
+            Assert.Equal("button disabled", Shown("applyButton"));
+        }
+
+        [Fact]
         public void CombatRoundsKeepActionsStanceAndAimAndAreSaved()
         {
             OpenCombat();

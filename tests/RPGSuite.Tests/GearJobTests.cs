@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using com.torbelio.Traveller.DataModel;
+using com.torbelio.Traveller.DataModel.Equipment;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -233,6 +234,61 @@ namespace RPGSuite.Tests
             Do("quit");
             var shotgun = Saved(s => s["Equipment"].Count() == 1 && s["Equipment"][0]["Options"].Any(o => o["ConsumableLoaded"] != null))["Equipment"][0]["Options"][0];
             Assert.Equal("Shotgun Shells", (string)shotgun["ConsumableLoaded"]["Name"]);
+        }
+
+        [Fact]
+        public void OpeningTheUpgradesTabKeepsTheInstalledShotgun()
+        {
+            ManageARifle();
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            Tabs("installedListLink", 1);
+            Tabs("installedListLink", 0);
+            Assert.Equal("Underbarrel Shotgun", Shown("installedWeapon_Prefab(Clone)/textLinks/1"));
+        }
+
+        [Fact]
+        public void AnUnloadedMagazineIsListedToLoadAgain()
+        {
+            ManageARifle();
+            Tabs("installedListLink", 2);
+            Tabs("storeListLink", 0);
+            Do("click " + StoreRow + "#1/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            Do("click installedAmmo_Prefab(Clone)/buttonLink");
+            Do("call FFD_Weapon_InstalledScreen.ListClicked");
+            Do("call FFD_Weapon_InstalledScreen.Uninstall");
+            Tabs("storeListLink", 1);
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.Install");
+            Assert.Equal("30/30", Shown("weaponAmmoMeter/textLink"));
+        }
+
+        [Fact]
+        public void BuyAndInstallFitsTheShotgunBoughtNotTheStoresEntry()
+        {
+            ManageARifle(2000);
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            Do("call FFD_Weapon_InstalledScreen.ListButtonClicked 0 reload");
+            Do("click Row(Clone)#1/Action");
+            Do("click Row(Clone)#1/Action");
+            Do("click ManageWeaponWindowFFD(Clone)/_closeButton");
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click " + WeaponRow + "1");
+            Do("click WEAPONS/purchaseBtn");
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + WeaponRow + "2");
+            Do("click WEAPONS/_manageBtn");
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            var shotguns = _character.Equipment.OfType<IUpgradable>().SelectMany(r => r.Options).OfType<IConsumer>();
+            Assert.Equal(new[] { "Shotgun Shells", null }, shotguns.Select(s => s.ConsumableLoaded?.Name));
         }
 
         /// <summary>Clicks a row of a window's list, then its list's selection handler (wired in the prefab).</summary>
