@@ -132,8 +132,12 @@ public static class Commands
     {
         var hits = Objects().Where(o => o.path == path || o.path.EndsWith("/" + path)).ToList();
         if (hits.Count == 0) throw new ArgumentException("no active object at " + path);
-        return hits[hits.Count - 1].go;
+        return Uncovered(hits[hits.Count - 1].go);
     }
+
+    /// <summary>The object, unless an overlay covers it: Unity's raycast gives the overlay what is aimed at it.</summary>
+    static GameObject Uncovered(GameObject go) =>
+        StandInPointer.CoveredBy(go) is GameObject overlay ? throw new ArgumentException("covered by " + overlay.name) : go;
 
     /// <summary>A click on the object at PATH, at a point of it (its own coordinates) when given.</summary>
     static string Click(string path, Vector2? at = null)
@@ -207,6 +211,7 @@ public static class Commands
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
         var instance = (at != null ? at.GetComponent(type) : HeadlessPlayer.LastEnabled(type)) ?? throw new ArgumentException("no active " + type.Name);
+        Uncovered(instance.gameObject);
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))
@@ -231,6 +236,7 @@ public static class Commands
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
         var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        Uncovered(instance.gameObject);
         var field = type.GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             ?? throw new ArgumentException("no field " + target.Substring(dot + 1) + " on " + type.Name);
         field.SetValue(instance, Convert(text, field.FieldType));

@@ -252,7 +252,16 @@ namespace com.torbelio.Traveller
 
         private List<IAsset> UserAssets { get { lock (_lock) return new List<IAsset>(_user); } }
         private List<IAsset> LicensedAssets { get { lock (_lock) return new List<IAsset>(_licensed); } }
-        private IEnumerable<IAsset> AllAssets => CoreContent.All.Concat(LicensedAssets).Concat(UserAssets);
+        private IEnumerable<IAsset> AllAssets => Pool(false);
+
+        // A token counts only among the licensed assets (the licence server's); one in the content, a user's file or
+        // an imported character opens nothing.
+        private IEnumerable<IAsset> Pool(bool children)
+        {
+            var licensed = LicensedAssets;
+            return new[] { CoreContent.All, licensed, UserAssets }.SelectMany(p =>
+                (children ? WithChildren(p) : p).Where(a => p == licensed || !(a is ProductLicenseToken)));
+        }
 
         private static IEnumerable<IAsset> WithChildren(IEnumerable<IAsset> assets) =>
             assets.SelectMany(a => new[] { a }.Concat(WithChildren(a.Children ?? new List<IAsset>())));
@@ -270,7 +279,7 @@ namespace com.torbelio.Traveller
         /// <summary>The asset with that id, or null; searchChildren also looks among child assets.</summary>
         public T GetAsset<T>(Guid id, bool searchChildren = true) where T : class
         {
-            var pool = searchChildren ? WithChildren(AllAssets) : AllAssets;
+            var pool = Pool(searchChildren);
             return pool.Where(a => a.Id == id).OfType<T>().FirstOrDefault();
         }
 
@@ -281,7 +290,7 @@ namespace com.torbelio.Traveller
         /// <summary>Assets of type T matching the predicate (all when it is null).</summary>
         public IEnumerable<T> GetAsset<T>(Func<T, bool> predicate, bool searchChildren = true)
         {
-            var pool = (searchChildren ? WithChildren(AllAssets) : AllAssets).OfType<T>();
+            var pool = Pool(searchChildren).OfType<T>();
             return (predicate == null ? pool : pool.Where(predicate)).ToList();
         }
 

@@ -7,6 +7,7 @@ using System.Text;
 using _scripts.data_source.data_models;
 using com.torbelio.Traveller;
 using com.torbelio.Traveller.DataModel;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -23,11 +24,12 @@ namespace RPGSuite.Tests
         static string Shown() => Do("show");
         static GameObject Named(string path) => UnityEngine.Object.FindObjectOfType<SheetReferences>().transform.Find(path).gameObject;
 
-        void OpenSheet()
+        void OpenSheet(string user = TestCloud.User, params string[] atSelection)
         {
-            LogIn();
+            LogIn(user);
             HintShown();
             Do("call HintModalWindow.CloseWindow");
+            foreach (var command in atSelection) Do(command);
             Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
             Assert.True(Run(() => On(ScreenID.Sheet) && Shown().Contains("_characterName")), Logged());
         }
@@ -267,34 +269,61 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void EncyclopediaWithoutItsTokenShowsThePurchaseOverlayAndStillSearches()
+        public void EncyclopediaWithoutItsTokenStaysBehindThePurchaseOverlayWhoseBuyOpensTheShop()
         {
             OpenSheet();
             MenuOption(4);
             Assert.Contains("Purchase Overlay/Buy/Text: \"Purchase\"", Shown());
-            Do("call AutocompleteSearch.PurchaseEncyclopediaOnClick");
+            Assert.Equal("type failed: covered by Purchase Overlay", Do("type inputField Laser"));
+            Assert.Equal("call failed: covered by Purchase Overlay", Do("call AutocompleteSearch.OnValueChangedInputField Laser"));
+            Assert.DoesNotContain("inputField/Result", Shown());
+            Do("click Purchase Overlay/Buy");
             Assert.Equal("http://shop.example/shop/traveller-encyclopedia-add-on/", Application.StandInOpenedUrls.Last());
             Assert.False(Named("encyclopediaCanvas").activeSelf);
-
             MenuOption(4);
-            Do("type inputField Zzyzx");
-            Do("call AutocompleteSearch.OnValueChangedInputField Zzyzx");
-            Assert.DoesNotContain("inputField/Result", Shown());
-            Do("type inputField Assault Rifle");
-            Do("call AutocompleteSearch.OnValueChangedInputField Assault Rifle");
-            Assert.Contains("inputField/Result 1/Text: \"Assault Rifle\"", Shown());
-            Do("call AutocompleteSearch.ShowInfoOnClick 0");
-            var show = Shown();
-            Assert.Contains("infoPanel/Name: \"Assault Rifle\"", show);
-            Assert.Contains("infoPanel/Stats: \"TL ", show);
-            Assert.Contains("equipmentImage/labelText: \"Assault Rifle\"", show);
-
-            Do("type inputField " + Character.Name);
-            Do("call AutocompleteSearch.OnValueChangedInputField " + Character.Name);
-            Do("call AutocompleteSearch.ShowInfoOnClick 0");
-            Assert.Contains("infoPanel/Stats: \"Str:", Shown());
-            Do("call AutocompleteSearch.OnClickExitButton");
+            Do("click encyclopediaCanvas/Exit");
             Assert.False(Named("encyclopediaCanvas").activeSelf);
+        }
+
+        const string CoreToken = "ea71483f-5a91-4a4f-b5c2-51922a9d10cc", EncyclopediaToken = "c3e2e111-1edc-4586-9bed-e4fb7be61872";
+        static string Token(string id) => "{\"$type\":\"ProductLicenseToken\",\"Id\":\"" + id
+            + "\",\"Contents\":\"TCG_CS_Engine.resources.CharacterSheets.Advanced\",\"AddressableLabels\":[\"vargr\"]}";
+
+        [Fact]
+        public void TokensInTheUsersOwnFilesOpenNoGate()
+        {
+            var (user, id) = NewUser();
+            var cloud = Directory.CreateDirectory(Path.Combine(TestCloud.Server.DataFolder, "assets", id)).FullName;
+            foreach (var token in new[] { CoreToken, EncyclopediaToken }) File.WriteAllText(Path.Combine(cloud, token), Token(token));
+            OpenSheet(user);
+            Assert.Contains("You don't have the Core, so showing free version popup", Logged());
+            Assert.Equal(new[] { "human" }, RemoteAddressableManager.Instance.Labels);
+            MenuOption(4);
+            Assert.Contains("Purchase Overlay/Buy", Shown());
+            Do("click encyclopediaCanvas/Exit");
+            MenuOption(6);
+            Assert.Contains("characterSheetTypeOptionPrefab(Clone)#2/unavailableText: \"Unavailable\"", Shown());
+        }
+
+        [Fact]
+        public void AnImportedCharacterCarryingATokenOpensNoGate()
+        {
+            var file = Path.Combine(_data, "carrier.tchjson");
+            var carrier = com.torbelio.Traveller.DataModel.Character.BlankCharacter;
+            carrier.Name = "Carrier";
+            com.torbelio.Traveller.utility.Utility.ExportCharacter(carrier, file);
+            var json = JObject.Parse(File.ReadAllText(file));
+            json["Children"] = new JArray(JObject.Parse(Token(EncyclopediaToken)));
+            File.WriteAllText(file, json.ToString());
+            Environment.SetEnvironmentVariable("RPGSUITE_PICK", file);
+            try
+            {
+                OpenSheet(NewUser().name, "call CharacterSelectionListingVC.OnImportExportCharacterBtn", "click cellPrefab(Clone)");
+                Assert.Equal("Carrier", Character.Name);
+                MenuOption(4);
+                Assert.Contains("Purchase Overlay/Buy", Shown());
+            }
+            finally { Environment.SetEnvironmentVariable("RPGSUITE_PICK", null); }
         }
     }
 }

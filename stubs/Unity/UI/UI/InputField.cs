@@ -23,7 +23,7 @@ namespace UnityEngine.UI
         [SerializeField] private Object _textComponent;
         private int _characterLimit;
         private bool _focused;
-        private OnChangeEvent _onValueChanged = new OnChangeEvent();
+        [SerializeField] private OnChangeEvent _onValueChanged = new OnChangeEvent();
         private SubmitEvent _onEndEdit = new SubmitEvent();
 
         public OnChangeEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
