@@ -39,7 +39,8 @@ public static class Commands
                 case "call":
                     result = words[1].Contains('.') ? Call(words[1], words.Skip(2).ToArray()) : Call(words[2], words.Skip(3).ToArray(), Find(words[1]));
                     break;
-                case "pick": result = Pick(words[1], Rest(words, 2)); break;
+                // The option's text as typed: the rest of the line after the path and one space.
+                case "pick": result = Pick(words[1], System.Text.RegularExpressions.Regex.Match(line, @"^\s*\S+\s+\S+ (.*?)\s*$").Groups[1].Value); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "drag": result = Drag(words[1], Rest(words, 2)); break;
@@ -154,6 +155,10 @@ public static class Commands
             t.DeactivateInputField();
         }
         else throw new ArgumentException(path + " is no input field");
+        // Return is a key as well: down for one frame, as a keyboard presses it.
+        Input.StandInPress(KeyCode.Return);
+        HeadlessPlayer.Frame();
+        Input.StandInRelease(KeyCode.Return);
         return "typed \"" + text + "\" into " + path;
     }
 

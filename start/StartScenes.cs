@@ -7,9 +7,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// What Unity's scenes would hold, built as each scene loads: every scene has the app root's
-/// checker, a camera and an event system; "Profile" (the first scene) adds the file logger, the
-/// start menu and the login and character selection screens; "Sheet" is its scene file, scenes/Sheet/Sheet; the
-/// makers' test scenes hold the vector-math debugger and the avatar manager test.
+/// checker, a camera and an event system; "Profile" (the first scene) is its scene file, scenes/Profile/Profile (the file
+/// logger, the free-version canvas, the start menu, the login and character selection screens); "Sheet" is its scene
+/// file, scenes/Sheet/Sheet; the makers' test scenes hold the vector-math debugger and the avatar manager test.
 /// </summary>
 public static class StartScenes
 {
@@ -57,26 +57,14 @@ public static class StartScenes
     static void BuildVectorMathDebugger() =>
         Object.Instantiate(Resources.Load<GameObject>("scenes/VectorMathDebugger/Vector Debugger")).name = "Vector Debugger";
 
+    /// <summary>The Profile scene file, its roots built into the scene; the login form's fields and button as it holds them.</summary>
     static void BuildProfile()
     {
-        new GameObject("Log").AddComponent<Log>();
-        new GameObject("Start Menu").AddComponent<StartMenuInitializer>();
-
-        var references = new GameObject("Profile");
-        references.SetActive(false);
-        var profile = references.AddComponent<ProfileReferences>();
-        profile.DefaultScreenId = ScreenID.Login;
-        var selection = references.GetComponentInChildren<CharacterSelectionScreen>(true);
-        selection.gameObject.SetActive(false);
-        Object.Instantiate(Resources.Load<GameObject>("scenes/Profile/Character Listing"), selection.transform).name = "Character Listing";
-        var panel = references.GetComponentInChildren<LoginPanelVC>(true);
+        Resources.StandInBuildInScene("scenes/Profile/Profile");
+        var panel = Object.FindObjectOfType<LoginPanelVC>(true);
         LoginField = Get<InputField>(panel, "_login");
         PasswordField = Get<InputField>(panel, "_password");
-        PasswordField.contentType = InputField.ContentType.Password;
-        LoginButton = new GameObject("Login Button").AddComponent<Button>();
-        LoginButton.transform.SetParent(panel.transform, false);
-        LoginButton.onClick.AddListener(panel.OnLoginBtn);
-        references.SetActive(true);
+        LoginButton = panel.transform.Find("Login Button").GetComponent<Button>();
     }
 
     /// <summary>Types the user name and password into the login form as a keyboard would, then presses Login.</summary>
@@ -92,7 +80,4 @@ public static class StartScenes
 
     static T Get<T>(object target, string field) =>
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 }

@@ -7,10 +7,13 @@ cd "$(dirname "$0")/.."
 dotnet build RPGSuite.sln -v:q -nologo >&2
 port=${RPGSUITE_PORT:-8080}
 url=http://127.0.0.1:$port
-dotnet stubs/CloudServer/bin/Debug/net10.0/CloudServer.dll $port < /dev/null &
+# The app starts once the server says it is listening (it prints so when its start is done; no probe meets it halfway).
+exec 3< <(exec dotnet stubs/CloudServer/bin/Debug/net10.0/CloudServer.dll $port < /dev/null)
 server=$!
 trap 'kill $server' EXIT
-until (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; do sleep 0.2; done
+read -r listening <&3
+echo "$listening"
+cat <&3 &
 export RPGSUITE_CLOUD_URL=$url RPGSUITE_SHOP_URL=$url/wp-json/wc/v1/ RPGSUITE_ASSETS_URL=$url RPGSUITE_MAP_URL=$url
 export RPGSUITE_DATA=${RPGSUITE_DATA:-/tmp/rpgsuite}
 dotnet start/bin/Debug/net10.0/Start.dll "$@"

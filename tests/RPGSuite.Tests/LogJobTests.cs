@@ -110,6 +110,7 @@ namespace RPGSuite.Tests
             Do("click _buttons/LOG_ENTRY");
             var shown = Do("show");
             Assert.Contains("_entries: dropdown 0 [012–1105  Arrival]", shown);
+            Assert.StartsWith("picked", Do("pick _entries 012–1105  Arrival"));
             Assert.Contains("_entryText: \"LOCATION: Regina (Spinward Marches)\nLanded.\"", shown);
             Do("click _buttons/NOTES");
             Type("_input", "Owes the broker.");

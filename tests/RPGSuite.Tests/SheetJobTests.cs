@@ -62,8 +62,11 @@ namespace RPGSuite.Tests
             Do("call StoreScreen.Hide");
 
             Character.OverwriteFinances(0, 0, 4321);
+            var kept = FreeVersionCanvasController.Instance;
             MenuOption(3);
             Assert.True(Run(() => On(ScreenID.CharacterSelection)));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<StartMenuInitializer>());
+            Assert.Same(kept, FreeVersionCanvasController.Instance);
             Assert.True(Saved("\"Credits\":4321"));
             Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
             Assert.True(Run(() => On(ScreenID.Sheet) && Shown().Contains("_characterName")));

@@ -67,6 +67,14 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void ReturnInTheFormLogsIn()
+        {
+            Do("type _login " + TestCloud.User);
+            Do("type _password " + TestCloud.Password);
+            Assert.True(Run(() => On(ScreenID.CharacterSelection)), Logged());
+        }
+
+        [Fact]
         public void WrongPasswordShowsTheFeedbackInARedHint()
         {
             StartScenes.TypeAndLogIn(TestCloud.User, "wrong password");

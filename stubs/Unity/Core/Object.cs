@@ -45,8 +45,10 @@ namespace UnityEngine
         }
         public static void DontDestroyOnLoad(Object target)
         {
+            // Only a root object is kept; on a child the call is ignored, as Unity does.
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+            if (go != null && go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else if (go != null) go.dontDestroy = true;
         }
 
         // Instantiate: clones a GameObject hierarchy (or the one holding a component), or copies an asset.

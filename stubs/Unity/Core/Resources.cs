@@ -107,10 +107,19 @@ namespace UnityEngine
             return r.ToArray();
         }
 
-        /// The stand-in's scenes: the prefab file at that path built straight into the active scene (no asset left
-        /// behind), its objects waking as a loaded scene's do.
-        public static GameObject StandInBuildInScene(string path) =>
-            Candidates(path.Replace('\\', '/')).Select(f => Assets.BuildPrefab(f, false)).FirstOrDefault(g => g != null);
+        /// The stand-in's scenes: the scene file at that path built straight into the active scene (no asset left
+        /// behind), each object at its top a root of the scene; its objects wake once all are built, as a loaded scene's do.
+        public static void StandInBuildInScene(string path)
+        {
+            bool outer = Life.BeginBuild();
+            try
+            {
+                var file = Candidates(path.Replace('\\', '/')).Select(f => Assets.BuildPrefab(f, false)).First(g => g != null);
+                foreach (var t in file.tr.children.ToArray()) t.SetParent(null, false);
+                Object.DestroyImmediate(file);
+            }
+            finally { if (outer) Life.EndBuild(); }
+        }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Life.FindAll(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfTypeAll(Type type) => Life.FindAll(type).ToArray();
