@@ -357,8 +357,8 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _pierceModifier.SetDisabled(disabled: true);
                 _coverModifier.SetDisabled(disabled: false);
                 _armorModifier.SetDisabled(disabled: false);
-                // Laser mode takes its armour from the Radiation protection value, not from
-                // Energy.
+                // Laser mode takes its armour from the protection against Radiation (the engine's
+                // laser protection, e.g. Reflec's), not from Energy.
                 _armorModifier.Value.RawValue = num2;
             }
             else if (mode == CombatDamageMode.Energy)

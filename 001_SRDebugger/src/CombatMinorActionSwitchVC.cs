@@ -33,7 +33,8 @@ public class CombatMinorActionSwitchVC : MonoBehaviour {
     }
 
     public int Count() {
-        return _toggleRings.Count(ring => ring.Toggle.gameObject.activeInHierarchy);
+        // activeSelf, not activeInHierarchy: CombatPanelVC.OnDisable saves the round while the tab is inactive.
+        return _toggleRings.Count(ring => ring.gameObject.activeSelf && ring.Toggle.gameObject.activeSelf);
     }
 
     public void Block(bool block) {

@@ -105,11 +105,11 @@ public class SkillRollingPanelVC : RollingBaseVC
 
         var difficulty = SelectedDifficulty();
         _difficultyTitle.text = difficulty.Title;
-        // Runs before the effect is worked out, because RollModifier reads _equipmentTotalBonus.
+        // Runs before the result and effect are worked out, because RollModifier reads _equipmentTotalBonus.
         _equipmentTotalBonus.RawValue = CalculateEquipmentBonuses(_selectedSkill.title, skillValue, difficulty.Value, DataModel.Character.FindAttribute(_attribute.Type).RawAttribute);
 
         if (_lastRoll != null)
-            _effectValue.RawValue = (_lastRoll.Result + RollModifier()) - difficulty.Value;
+            _effectValue.RawValue = (_rollResult.RawValue = _lastRoll.Result + RollModifier()) - difficulty.Value;
         else
             _effectValue.RawValue = 0;
 

@@ -15,7 +15,6 @@ namespace com.torbelio.Traveller.DataModel.Equipment
         {
             switch (type)
             {
-                case DamageType.Radiation: return ProtectionRadiation;
                 case DamageType.Energy:
                 case DamageType.Laser: return ProtectionLaser > 0 ? ProtectionLaser : ProtectionKinetic;
                 default: return ProtectionKinetic;

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 namespace com.torbelio.Traveller.DataModel
 {
-    public enum DamageType { Kinetic, Energy, Laser, Radiation }
+    // Radiation is what the app reads for lasers (CombatDamagePanelVC's Laser mode); a suit's rad rating is Armor.ProtectionRadiation.
+    public enum DamageType { Kinetic, Energy, Laser, Radiation = Laser }
     public enum CombatStance { CStance_Stand, CStance_Crouch, CStance_LieProne }
     public enum CombatActions { DrawHolster, Reload, Aim, Step, OtherMinor, Prone, Attack, Equipment, Skill, OtherMajor }
     public enum RollType { Standard, Boon, Bane }

@@ -21,13 +21,12 @@ namespace com.torbelio.Traveller.DataModel
     {
         Dead = 1, STATE_Dead = 1,
         Unconscious = 2, UNCONSCIOUS = 2, STATE_Unconscious = 2,
-        STATE_Conscious = 3,
         Medical = 4, ENTER_MEDICAL = 4,
         Natural = 5, RESTING = 5,
-        needsFirstAid = 6, OPERATION_REQUIRED = 6,
+        // Combat damage adds Wounded: first aid is then offered (the states panel, the healing window, the combat tab).
+        Wounded = 6, needsFirstAid = 6, OPERATION_REQUIRED = 6, STATE_Conscious = 6,
         INJURED = 7, BANE = 7,
         FATIGUE = 8,
-        Wounded = 9,
         Untrained = 10,
     }
 
@@ -209,7 +208,7 @@ namespace com.torbelio.Traveller.DataModel
         public string ManualName { get; set; }
     }
 
-    /// <summary>An in-game date: day of the year (1-365) and year.</summary>
+    /// <summary>An in-game date: day of the year (0-356, as the date window counts) and year.</summary>
     public class GameDate
     {
         public int ImperialDay { get; set; } = 1;
@@ -218,7 +217,7 @@ namespace com.torbelio.Traveller.DataModel
         public void NextDay()
         {
             ImperialDay++;
-            if (ImperialDay > 365) { ImperialDay = 1; ImperialYear++; }
+            if (ImperialDay > 356) { ImperialDay = 0; ImperialYear++; }
         }
 
         public override string ToString() => ImperialDay.ToString("000") + "-" + ImperialYear;

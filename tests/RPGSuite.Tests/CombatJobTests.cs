@@ -120,11 +120,14 @@ namespace RPGSuite.Tests
             Do("click _minorSwitches/Aim");
             Do("click _crouchBtn");
             Do("call CombatPanelVC.OnStandCrouchLieProneBtns");
+            Do("click _buttons/SKILLS");
+            Do("click _buttons/COMBAT");
             Assert.Equal("button disabled", Shown("_minorSwitches/Move"));
             Assert.Equal("toggle off disabled", Shown("_majorSwitches/ATTACK"));
             Do("call CombatPanelVC.OnRoundBtn");
             Assert.Equal("toggle on", Shown("_roundSwitches/2"));
             Assert.Equal("\"+2\"", Shown("_attackValue/_value"));
+            Do("click _minorSwitches/Move");
             Do("click _majorSwitches/SKILL");
             Assert.Contains("modal: Skill Roll Modal Window(Clone)", Do("wait Skill Roll Modal Window") + Do("show"));
             Do("call SkillRollingModalWindow.CloseWindow");
@@ -136,7 +139,7 @@ namespace RPGSuite.Tests
             var rounds = JObject.Parse(File.ReadAllText(file))["currentCombat"]["rounds"];
             Assert.Equal(new[] { "Aim", "Aim", "Prone" }, rounds[0]["selectedActions"].Select(a => ((com.torbelio.Traveller.DataModel.CombatActions)(int)a).ToString()));
             Assert.Equal(2, (int)rounds[1]["saved_aim"]);
-            Assert.Equal("Skill", ((com.torbelio.Traveller.DataModel.CombatActions)(int)rounds[1]["selectedActions"][0]).ToString());
+            Assert.Equal(new[] { "Step", "Skill" }, rounds[1]["selectedActions"].Select(a => ((com.torbelio.Traveller.DataModel.CombatActions)(int)a).ToString()));
         }
 
         [Fact]
@@ -190,7 +193,7 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void DamageSplitsOverEndThenTheChosenAttributeAndApplyInjures()
+        public void DamageSplitsOverEndThenTheChosenAttributeApplyInjuresAndFirstAidTreatsTheWound()
         {
             OpenCombat();
             var character = Model.Character;
@@ -214,6 +217,25 @@ namespace RPGSuite.Tests
             Assert.Equal(new[] { 7, 5, 0 }, new[] { Attr.Str, Attr.Dex, Attr.End }.Select(a => character.FindAttribute(a).RawAttribute.Value));
             Assert.Contains(com.torbelio.Traveller.DataModel.ManualHealthState.Wounded, character.States());
             Assert.Equal("toggle on", Shown("_buttons/COMBAT"));
+            Assert.Equal("button button", Shown("_healBtn") + " " + Shown("_firstAidBtn/_button"));
+            Do("call CombatPanelVC.OnHealBtn");
+            Do("call HealingPanelModalVC.OnHealModifierBtns true");
+            Do("click EndAttribute");
+            Do("call HealingModalWindow.OnApplyBtn");
+            Assert.Equal(1, character.FindAttribute(Attr.End).RawAttribute.Value);
+            Assert.Equal("button disabled", Shown("_firstAidBtn/_button"));
+        }
+
+        [Fact]
+        public void LaserModeTakesTheArmourWornAgainstLasers()
+        {
+            OpenCombat();
+            Model.Character.AddEquipment(Model.Equipment().First(e => e.Name == "Reflec"));
+            Model.Character.Equip(Model.Equipment().First(e => e.Name == "Reflec"));
+            Do("call CombatPanelVC.OnTakeDamageBtn");
+            Do("click Modes/Laser");
+            Do("call CombatDamagePanelVC.OnModeBtns Modes/Laser");
+            Assert.Equal("input \"10\"", Shown("_armorModifier/Value/_value"));
         }
 
         [Fact]

@@ -167,12 +167,12 @@ namespace RPGSuite.Tests
             Do("click _apply");
             Assert.Equal("Wrong year value, Imperial Callendar starts in year 0 and ends at year 99999", HintShown());
             Do("call HintModalWindow.CloseWindow");
-            Type("_dayInput", "200", "_yearInput", "99999");
+            Type("_dayInput", "356", "_yearInput", "99998");
             Do("click _apply");
-            Assert.Contains("LOG/summary: \"200–99999\"", Do("show"));
+            Assert.Contains("LOG/summary: \"356–99998\"", Do("show"));
             Do("call NextDayButtonVC.OnNextDayBtn");
-            Assert.Contains("LOG/summary: \"201–99999\"", Do("show"));
-            Assert.Contains("\"ImperialDay\":201", Saved("99999"));
+            Assert.Contains("LOG/summary: \"000–99999\"", Do("show"));
+            Assert.Contains("\"ImperialDay\":0", Saved("99999"));
         }
 
         [Fact]

@@ -131,6 +131,23 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void SkillCheckResultFollowsAGearRowSwitchedOff()
+        {
+            OpenSheet();
+            var kit = Locator.L.Request<ReqSharedDataModel, IDataModel>(new ReqSharedDataModel()).Equipment().First(e => e.Name == "Electronics Toolkit");
+            Character.AddEquipment(kit);
+            Character.Equip(kit);
+            Select(6, "Electronics");
+            Do("call SkillsListingVC.OnRollBtn");
+            Do("call SkillRollingPanelVC.OnRollBtn");
+            var panel = Shown<SkillRollingPanelVC>();
+            int result = Value(panel, "_rollResult");
+            Do("click Bonus 1/Toggle");
+            Assert.Equal(result - 1, Value(panel, "_rollResult"));
+            Assert.Equal(result - 1 - 8, Value(panel, "_effectValue"));
+        }
+
+        [Fact]
         public void PsionicRollPaysWhatPsiCanAndTheRestHurtsHealth()
         {
             OpenSheet();
