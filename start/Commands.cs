@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The user's side of the host: screen, pointer, keyboard and the prefabs' event wiring, as typed commands
-/// (show, click, type, pick, call, wait, set, drag, quit). Each runs between frames and returns what it printed.
+/// (show, click, type, pick, call, wait, set, drag, slide, quit). Each runs between frames and returns what it printed.
 /// </summary>
 public static class Commands
 {
@@ -43,6 +43,7 @@ public static class Commands
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "drag": result = Drag(words[1], Rest(words, 2)); break;
+                case "slide": result = Slide(Rest(words.SkipLast(1).ToArray(), 1), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)); break;
                 case "quit": Application.Quit(); HeadlessPlayer.RunUntilQuit(600, false); return "quit";
                 default: return "unknown command: " + words[0];
             }
@@ -175,6 +176,23 @@ public static class Commands
 
     static Vector3 Centre(GameObject go) =>
         go.transform is RectTransform r ? r.TransformPoint(r.rect.center) : go.transform.position;
+
+    /// <summary>Drags the handle of the slider at PATH to VALUE: the value passes each step on the way (a whole number, else a
+    /// tenth of the range), a frame each, raising onValueChanged as a drag does.</summary>
+    static string Slide(string path, float value)
+    {
+        var slider = Find(path).GetComponent<Slider>() ?? throw new ArgumentException(path + " is no slider");
+        if (!slider.IsInteractable()) return "slid " + path + " (it takes no drag)";
+        value = Mathf.Clamp(slider.wholeNumbers ? Mathf.Round(value) : value, slider.minValue, slider.maxValue);
+        float step = slider.wholeNumbers ? 1 : (slider.maxValue - slider.minValue) / 10;
+        // Ends at VALUE, or where a step moves the handle no further.
+        for (float was = float.NaN; slider.value != value && slider.value != was; HeadlessPlayer.Frame())
+        {
+            was = slider.value;
+            slider.value = slider.value < value ? Math.Min(slider.value + step, value) : Math.Max(slider.value - step, value);
+        }
+        return "slid " + path + " to " + slider.value.ToString(CultureInfo.InvariantCulture);
+    }
 
     /// <summary>A pointer handler wired by the missing prefab's event trigger: the public parameterless method of
     /// that name on the object or a parent; the object it was found on.</summary>

@@ -161,6 +161,18 @@ namespace RPGSuite.Tests
             Assert.Equal("Assault Rifle", UnityEngine.Object.FindObjectOfType<ManageWeaponWindow_FFD>().item.Name);
         }
 
+        [Fact]
+        public void TheCostSwitchSortsTheShopByCostThenTheOtherWay()
+        {
+            OpenSheet(0);
+            Do("click _buttons/WEAPONS");
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click WEAPONS/_costSortingSwitch");
+            Assert.Equal("Dagger", Shown(WeaponRow + "1/_columns/Name"));
+            Do("click WEAPONS/_costSortingSwitch");
+            Assert.Equal("Laser Rifle", Shown(WeaponRow + "1/_columns/Name"));
+        }
+
         /// <summary>A new character with an Assault Rifle bought on the weapons tab, its weapon window open.</summary>
         void ManageARifle(int cash = 10000)
         {

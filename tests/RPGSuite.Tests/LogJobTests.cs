@@ -218,12 +218,14 @@ namespace RPGSuite.Tests
             Do("click _customInputBtn");
             Do("call WorldSelectionPanelVC.OnTypeToggles");
             Type("_customWorldNameInput", "Haven", "_customWorldHexInput", "1811");
+            Do("slide Law/Value/mySlider 7");
+            Do("slide Tech/Value/mySlider 10");
             var planet = UnityEngine.Object.FindObjectOfType<PlanetModelVC>();
             Do("call WorldSelectionModalWindow.OnApplyBtn");
-            Assert.Contains("WORLD/summary: \"Tech C • Law 4 • Pop 9\"", Do("show"));
+            Assert.Contains("WORLD/summary: \"Tech A • Law 7 • Pop 9\"", Do("show"));
             Assert.Equal("earthworld", Get<UnityEngine.Renderer>(planet, "_globe").materials[0].mainTexture.name);
             var home = JObject.Parse(Saved("Haven"))["HomeWorld"];
-            Assert.Equal(new object[] { "A786954-C", 1811, true }, new object[] { (string)home["UWP"], (int)home["hexNumber"], (bool)home["isCustomWorld"] });
+            Assert.Equal(new object[] { "A786957-A", 1811, true }, new object[] { (string)home["UWP"], (int)home["hexNumber"], (bool)home["isCustomWorld"] });
         }
     }
 }

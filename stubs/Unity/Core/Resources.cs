@@ -289,7 +289,11 @@ namespace UnityEngine
                     var tt = FindType(call[0].Substring(0, dot));
                     var ev = (Events.UnityEventBase)fi.GetValue(c) ?? (Events.UnityEventBase)Activator.CreateInstance(fi.FieldType);
                     fi.SetValue(c, ev);
-                    ev.AddPersistent(target.GetComponent(tt) ?? target.AddComponent(tt), call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
+                    var method = call[0].Substring(dot + 1);
+                    // An "@path" argument is the object at that path, as the method's parameter takes it.
+                    object arg = call.Length > 1 && call[1].StartsWith("@")
+                        ? ValueOf(tt.GetMethods().First(m => m.Name == method && m.GetParameters().Length == 1).GetParameters()[0].ParameterType, call[1], root) : call.Length > 1 ? call[1] : null;
+                    ev.AddPersistent(target.GetComponent(tt) ?? target.AddComponent(tt), method, arg);
                 }
                 else
                 {

@@ -17,9 +17,9 @@ namespace UnityEngine.Events
         private readonly List<Delegate> _listeners = new List<Delegate>();
         [SerializeField] private List<Object> _targets = new List<Object>();
         [SerializeField] private List<string> _methods = new List<string>();
-        [SerializeField] private List<string> _arguments = new List<string>();
+        [SerializeField] private List<object> _arguments = new List<object>();
 
-        internal void AddPersistent(Object target, string method, string argument)
+        internal void AddPersistent(Object target, string method, object argument)
         {
             _targets.Add(target); _methods.Add(method); _arguments.Add(argument);
         }

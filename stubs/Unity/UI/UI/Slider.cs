@@ -12,7 +12,8 @@ namespace UnityEngine.UI
 
         private float _min, _max = 1f, _value;
         private bool _wholeNumbers;
-        private SliderEvent _onValueChanged = new SliderEvent();
+        // Serialized, as Unity's is, so that a copy of a prefab keeps the calls wired to it.
+        [SerializeField] private SliderEvent _onValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
 

@@ -16,7 +16,8 @@ namespace UnityEngine.UI
         private bool _isOn;
         // Typed Object so the stand-in fill leaves it unset; Instantiate copies it as Unity does.
         [SerializeField] private Object _group;
-        private ToggleEvent _onValueChanged = new ToggleEvent();
+        // Serialized, as Unity's is, so that a copy of a prefab keeps the calls wired to it.
+        [SerializeField] private ToggleEvent _onValueChanged = new ToggleEvent();
 
         public ToggleEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
 
