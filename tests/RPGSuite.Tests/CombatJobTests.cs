@@ -190,6 +190,18 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void APlainInitiativeRollIsApplied()
+        {
+            OpenCombat();
+            Do("call CombatPanelVC.OnInitiativeBtn");
+            var d = Dice(5, 2);
+            Random.InitState(5);
+            Do("call CombatInitiativeRollPanelVC.OnRollBtn");
+            Do("call CombatInitiativeRollPanelVC.OnApplyBtn");
+            Assert.Equal("\"" + (d[0] + d[1]) + "\"", Shown("_initiativeValue/_value"));
+        }
+
+        [Fact]
         public void DamageSplitsOverEndThenTheChosenAttributeAndApplyInjures()
         {
             OpenCombat();

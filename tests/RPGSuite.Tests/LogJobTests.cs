@@ -95,6 +95,7 @@ namespace RPGSuite.Tests
         {
             Environment.SetEnvironmentVariable("RPGSUITE_PICK", Path.Combine(TestCloud.Server.DataFolder, "blank.png"));
             Do("click _buttons/LOG");
+            Assert.Contains("List/_entryText: \"–\"", Do("show"));
             Do("click _buttons/LOG_EDIT");
             Type("_entryTitle", "Arrival", "_entryDay", "12", "_entryYear", "1105", "_notesInput", "Landed.");
             Do("call EntryEditorTabContentVC.OnLocationBtn");
@@ -142,7 +143,7 @@ namespace RPGSuite.Tests
         [Fact]
         public void FinancesAreAppliedAndShownReadOnly()
         {
-            Do("call CharacterTabContentVC.OnFinancesBtn");
+            Do("click Finances");
             Type("_pension", "2000", "_debt", "15000", "_cash", "abc");
             Do("call FinancesPanelVC.Save");
             Do("call ModalWindowInstant.CloseWindow");

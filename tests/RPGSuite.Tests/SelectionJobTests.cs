@@ -69,6 +69,17 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void AHumanWhoseLastTermIsNavyLoadsItsModel()
+        {
+            var (user, _) = NewUser();
+            SeedCharacter("Mara", user, (dm, c) => c.CareerHistory.Add(new Term { term = 1, careerName = "Navy" }));
+            Enter(user);
+            Do("click cellPrefab(Clone)");
+            Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
+            Assert.StartsWith("saw", Do("wait Human_Navy_Male(Clone)"));
+        }
+
+        [Fact]
         public void SearchFiltersByNameAndDeleteRemovesLocallyAndInTheCloud()
         {
             var (user, id) = NewUser();

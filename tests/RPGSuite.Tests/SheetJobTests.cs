@@ -56,7 +56,8 @@ namespace RPGSuite.Tests
                 UnityEngine.Object.FindObjectOfType<SheetMenuModalWindow>().GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
             Do("click templateOption(Clone)#7");
             Assert.Contains("graphicsSettingsController/Close", Shown());
-            Do("call CloseSettingsPanel.CloseSettingsPanelOnClick");
+            Do("click graphicsSettingsController/Close");
+            Assert.DoesNotContain("graphicsSettingsController", Shown());
             MenuOption(8);
             Assert.Equal(Vector3.zero, FFD_MasterLink.i.storeScreen.transform.localPosition);
             Do("call StoreScreen.Hide");
@@ -239,7 +240,7 @@ namespace RPGSuite.Tests
                 var show = Shown();
                 Assert.Contains("sheetTypeInfoPanel/title: \" Free Basic\"", show);
                 Assert.Contains("characterSheetTypeOptionPrefab(Clone)#2/unavailableText: \"Unavailable\"", show);
-                Do("call CharacterSheetSelectionScreen.InfoPanelButtonOnClick");
+                Do("click saveToPDFButton");
                 Assert.True(Run(() => Shown().Contains("saveResultText: \"Success!\"")), Logged());
                 var pdf = Directory.GetFiles(Path.Combine(folder, "TravellerCharacterSheets"), "*.pdf").Single();
                 Assert.Contains(pdf, Application.StandInOpenedUrls);
@@ -247,9 +248,9 @@ namespace RPGSuite.Tests
                 Assert.Contains("(" + Character.Name + ") Tj", text);
                 Assert.Contains("(Str  " + Character.FindAttribute(Attr.Str).TotalValue, text);
 
-                Do("call characterSheetTypeOptionPrefab(Clone)#2 CharacterSheetTypeOption.OnClick");
+                Do("click characterSheetTypeOptionPrefab(Clone)#2/button");
                 Assert.Contains("saveToPDFButtonText: \"View Store Page\"", Shown());
-                Do("call CharacterSheetSelectionScreen.InfoPanelButtonOnClick");
+                Do("click saveToPDFButton");
                 Assert.EndsWith("/shop/advanced-character-sheet/", Application.StandInOpenedUrls.Last());
                 Assert.Single(Directory.GetFiles(Path.Combine(folder, "TravellerCharacterSheets")));
             }

@@ -148,7 +148,7 @@ namespace RPGSuite.Tests
         {
             LogIn();
             var store = StartMenuInitializer.Instance.store;
-            store.Show();
+            Do("click storeButton");
             Assert.Equal(new int?[] { 501, 502 }, store.productSquares.Select(s => s.product.id).OrderBy(i => i));
             Assert.All(store.productSquares, s => Assert.False(s.purchasedMark.activeSelf));
             Assert.False(store.infoPanelPurchased.gameObject.activeSelf);

@@ -350,8 +350,9 @@ namespace UnityEngine
             }
         }
         /// A member's value as a prefab line writes it: for an object, the path of another object of the prefab ("@path"
-        /// too), as the member's type takes it (a component added when missing); for an asset, the name of its class (a
-        /// blank one); an enum member, "x y" for a size or position, or a number, words, true or false.
+        /// too), as the member's type takes it (a component added when missing); for a list, those on that object's
+        /// children; for an asset, the name of its class (a blank one); an enum member, "x y" for a size or position, or a
+        /// number, words, true or false.
         static object ValueOf(Type vt, string value, GameObject root)
         {
             if (typeof(GameObject) == vt || typeof(Component).IsAssignableFrom(vt) || vt == typeof(Object))
@@ -360,6 +361,13 @@ namespace UnityEngine
                 return vt == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(vt) ? target.transform
                     : (object)target.GetComponents<Component>().FirstOrDefault(x => !(x is Transform) && vt.IsInstanceOfType(x))
                     ?? (typeof(Component).IsAssignableFrom(vt) && !vt.IsAbstract ? target.AddComponent(vt) : null);
+            }
+            if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                // A list of components: those on the children of the object at that path, in order.
+                var list = (System.Collections.IList)Activator.CreateInstance(vt);
+                foreach (var t in Child(root, value.TrimStart('@')).tr.children) if (t.go.GetComponent(vt.GetGenericArguments()[0]) is Component c) list.Add(c);
+                return list;
             }
             if (typeof(Object).IsAssignableFrom(vt)) return Blank(typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == value && vt.IsAssignableFrom(t)));
             if (vt.IsEnum) return Enum.Parse(vt, value, true);
