@@ -257,6 +257,7 @@ public class AvatarVC : UpdatableVC
             Debug.LogError(e.StackTrace);
         }
 
+        dataModel.Character.Save();
         Debug.Log("thumbnail changed");
     }
 

@@ -255,6 +255,7 @@ public class CharacterSelectionListingVC : UpdatableVC, ITableDataSource
 
     public void OnSearchBarValueChanged(string s)
     {
+        _selectedCharacterIndex = null;
         UpdateView();
     }
 

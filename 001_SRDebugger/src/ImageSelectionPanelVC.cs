@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Popup for choosing a character portrait from a file or a web address. It keeps one PNG byte
-/// array per tab and saves a file pick as the character's thumbnail.
+/// array per tab; a file pick is saved as the character's thumbnail only when it holds a single image.
 /// </summary>
 public class ImageSelectionPanelVC : UpdatableVC
 {

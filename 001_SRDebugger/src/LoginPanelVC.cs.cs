@@ -229,6 +229,7 @@ public class LoginPanelVC : UpdatableVC
                 DataModelManager.LogIn(_settings, OnLoggedIn);
             }
             ).Start();            
+            DataModelManager.Ready -= OnReady;
             DataModelManager.Ready += OnReady;
         }
         catch(MultipleDataManagerException e)

@@ -69,7 +69,7 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void SearchFiltersByNameAndDeleteRemovesLocallyAndInTheCloud()
+        public void SearchResetsTheSelectionAndDeleteRemovesLocallyAndInTheCloud()
         {
             var (user, id) = NewUser();
             SeedCharacter("Jamison", user);
@@ -80,9 +80,12 @@ namespace RPGSuite.Tests
             var shown = Do("show");
             Assert.Contains("\"Jamison\"", shown);
             Assert.DoesNotContain("\"Mara\"", shown);
+            Do("click cellPrefab(Clone)");
             Do("type _searchBar zzz");
             Do("call CharacterSelectionListingVC.OnSearchBarValueChanged zzz");
-            Assert.DoesNotContain("cellPrefab(Clone)", Do("show"));
+            shown = Do("show");
+            Assert.DoesNotContain("cellPrefab(Clone)", shown);
+            Assert.Contains("_loadCharacterBtnText: \"New Character\"", shown);
 
             Do("type _searchBar mara");
             Do("call CharacterSelectionListingVC.OnSearchBarValueChanged mara");
@@ -91,6 +94,38 @@ namespace RPGSuite.Tests
             Assert.DoesNotContain("\"Mara\"", Do("show"));
             Assert.True(Run(() => Directory.GetFiles(UserFolder(id)).Length == 1));
             Assert.DoesNotContain("Mara", File.ReadAllText(Directory.GetFiles(UserFolder(id)).Single()));
+        }
+
+        [Fact]
+        public void AfterADeleteOneClickSelectsTheCellInItsPlace()
+        {
+            var (user, _) = NewUser();
+            SeedCharacter("Jamison", user);
+            SeedCharacter("Mara", user);
+            Enter(user);
+            Do("click cellPrefab(Clone)#1");
+            Do("call CharacterSelectionListingVC.OnDeleteCharacterBtn");
+            Do("click cellPrefab(Clone)");
+            Assert.Contains("_loadCharacterBtnText: \"Load Character\"", Do("show"));
+        }
+
+        [Fact]
+        public void ThumbnailTakenAfterTheMenusSaveIsKeptAfterARestart()
+        {
+            var (user, _) = NewUser();
+            Enter(user);
+            Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
+            Do("wait screen: Sheet");
+            Do("call SheetScreen.OnMenuBtn");
+            Do("wait thumbnail changed");
+            Do("click templateOption(Clone)#3");
+            Do("wait Choose a character");
+            Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
+            Do("wait screen: Sheet");
+            Do("quit");
+            Start();
+            Enter(user);
+            Assert.Contains("_photo: image", Do("show"));
         }
 
         [Fact]

@@ -67,12 +67,15 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void WrongPasswordShowsTheFeedbackInARedHint()
+        public void WrongPasswordShowsTheFeedbackInARedHintAndTheNextLoginIsReadyOnce()
         {
             StartScenes.TypeAndLogIn(TestCloud.User, "wrong password");
             Assert.Equal("Login failed. Please check your username and password.", HintShown());
             Assert.True(On(ScreenID.Login));
             Assert.True(App.InputEnabled);
+            Do("call HintModalWindow.CloseWindow");
+            LogIn();
+            Assert.Single(HeadlessPlayer.LogEntries(), e => e.message == "Creating new DM adapter!");
         }
 
         [Fact]

@@ -277,6 +277,7 @@ namespace com.torbelio.DCS.UI
 				rect.anchoredPosition = new Vector2(0f, -_offsets[section]);
 			}
 
+			cell.Toggle.isOn = false;
 			cell.gameObject.SetActive(true);
 			cell.Index = section;
 			cell.Toggle.group = CellsGroup;
