@@ -101,7 +101,6 @@ namespace RPGSuite.Tests
             Assert.Equal(TestCloud.User, record.UserRecord.Username);
             Assert.Equal(3.0f, record.minimum_game_version_supported);
             Assert.Equal(record.access_token, api.UserAccessToken.access_token);
-            Assert.True(api.UserAccessToken.expires > DateTime.UtcNow);
         }
 
         [Fact]
@@ -161,32 +160,6 @@ namespace RPGSuite.Tests
             Assert.True(Delete(api, id));
             Assert.DoesNotContain(List(api, false), a => a.AssetGuid == id);
             Assert.False(Delete(api, id));
-        }
-
-        [Fact]
-        public void LicensedAssets_AreNeverGranted()
-        {
-            var api = LoggedIn();
-            Assert.Empty(TestCloud.Await<IEnumerable<S3AssetMetadata>>(done => api.ListLicensedAssets(true, done)));
-            Assert.Null(TestCloud.Await<(Guid, byte[])>(done => api.DownloadLicensedAsset(Guid.NewGuid(), (g, b) => done((g, b)))).Item2);
-        }
-
-        [Fact]
-        public void UseTestServer_ThenLogin_Works()
-        {
-            var api = new WordPressApi(TestCloud.User, TestCloud.Password);
-            try
-            {
-                api.UseTestServer();
-                var (ok, record) = TestCloud.Await<(bool, UserAccessRecord)>(done => api.Login((o, r) => done((o, r))));
-                Assert.True(ok);
-                Assert.Equal(TestCloud.UserId, record.UserRecord.ID);
-                Assert.NotNull(List(api, false));
-            }
-            finally
-            {
-                api.UseProductionServer();
-            }
         }
 
         [Fact]

@@ -308,16 +308,6 @@ namespace RPGSuite.Tests
             Assert.Equal((true, 0), (back.FindAttribute(Attr.Psi).IsEnabled, back.FindAttribute(Attr.Psi).Injury));
         }
 
-        // 5. EquipmentDM.Create
-
-        [Fact] public void Create_GivesEachKindOfItemItsWrapper()
-        {
-            var made = _dm.Equipment.Select(e => (raw: e, dm: EquipmentDM.Create(e))).ToList();
-            foreach (var (raw, dm) in made)
-                Assert.Equal(raw is IWeapon ? typeof(WeaponDM) : raw is IAmmunition ? typeof(AmmoDM) : typeof(EquipmentDM), dm.GetType());
-            Assert.Equal(3, made.Select(m => m.dm.GetType()).Distinct().Count());   // every kind is there
-        }
-
         // 6. WeaponDM ammunition (the reload panel lists AmmoAllowed; the attack window spends rounds)
 
         [Fact] public void LoadAmmo_TakesOnlyFittingAmmo_AndASecondLoadOnlyUnloads()

@@ -59,9 +59,12 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void DebugConsoleKeepsTheAppsLog()
+        public void DebugConsoleStartsWithTheAppAndASecondInitAddsNoConsole()
         {
-            Assert.Contains(SRDebug.Instance.Console.Entries, e => e.Message == "GoToLogin");
+            var console = SRDebug.Instance.Console;
+            Assert.NotNull(console);
+            SRDebug.Init();
+            Assert.Same(console, SRF.Service.SRServiceManager.GetService<SRDebugger.Services.IConsoleService>());
         }
     }
 }

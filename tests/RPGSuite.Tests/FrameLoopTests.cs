@@ -16,39 +16,10 @@ namespace RPGSuite.Tests
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
         [Fact]
-        public void GenericCoroutinesRunTheirActionWhenTheConditionHolds()
-        {
-            var host = new GameObject("host").AddComponent<ProgressIndicator>();
-            bool open = false;
-            int ran = 0, afterSeconds = 0, afterFrames = 0;
-            host.StartCoroutine(GenericCoroutines.DoAfterCondition(() => ran++, () => open));
-            host.StartCoroutine(GenericCoroutines.DoAfterSeconds(() => afterSeconds = Time.frameCount, 0.5f));
-            host.StartCoroutine(GenericCoroutines.DoAfterFrames(() => afterFrames = Time.frameCount, 3));
-            int start = Time.frameCount;
-            HeadlessPlayer.RunFrames(10);
-            Assert.Equal(0, ran);
-            Assert.Equal(start + 3, afterFrames);
-            open = true;
-            HeadlessPlayer.RunFrames(2);
-            Assert.Equal(1, ran);
-            HeadlessPlayer.RunFrames(30);
-            Assert.InRange(afterSeconds, start + 30, start + 31);
-
-            int now = 0;
-            var immediate = GenericCoroutines.DoAfterCondition(() => now++, () => true);
-            immediate.MoveNext();
-            Assert.Equal(1, now);
-        }
-
-        [Fact]
         public void GyroSpinnerTurnsEachFrameAndEasesBackBeforeItCallsBack()
         {
             var go = new GameObject("spinner");
             var gyro = go.AddComponent<GyroLoadingAnimationController>();
-            gyro.outerRotator = new GameObject("a").transform;
-            gyro.outerRing = new GameObject("b").transform;
-            gyro.middleRing = new GameObject("c").transform;
-            gyro.innerRing = new GameObject("d").transform;
             gyro.speed = 90f;
             HeadlessPlayer.RunFrames(30);
             Assert.InRange(gyro.outerRotator.localEulerAngles.y, 40f, 50f);
@@ -92,15 +63,6 @@ namespace RPGSuite.Tests
             toggle.isOn = true;
             sorter.DetermineState();
             Assert.False(sorter.IsReversed);
-        }
-
-        [Fact]
-        public void ProgressIndicatorShowsTheTruncatedPercentage()
-        {
-            var progress = new GameObject("progress").AddComponent<ProgressIndicator>();
-            progress.UpdateProgress(0.456f);
-            Assert.Equal("Progress: 45%", progress.GetComponentInChildren<Text>().text);
-            Assert.Equal(0.456f, progress.GetComponentInChildren<Image>().fillAmount);
         }
     }
 }

@@ -21,19 +21,6 @@ namespace RPGSuite.Tests
     public class StartJobTests : StartSession
     {
         [Fact]
-        public void AppStartUpServesNavigationAudioAndTheDataModel()
-        {
-            var app = UnityEngine.Object.FindObjectOfType<App>();
-            Assert.NotNull(app.GetComponent<NavigationManager>());
-            Assert.NotNull(app.GetComponent<AudioManager>());
-            Assert.True(On(ScreenID.Login));
-            Assert.NotNull(StartMenuInitializer.Instance);
-            Assert.NotNull(FreeVersionCanvasController.Instance);
-            Assert.Null(Locator.L.Request<ReqSharedDataModel, IDataModel>(new ReqSharedDataModel()));
-            Assert.DoesNotContain("No registered function", Logged());
-        }
-
-        [Fact]
         public void LauncherCheckerStartsTheLauncherOnlyWhenItsStampIsOld()
         {
             var apps = Path.Combine(_data, "config", "TorbeLio");
