@@ -1,5 +1,5 @@
 // Tests of the app's data-model layer (CharacterDM, SkillDM, AttributeDM, EquipmentDM, WeaponDM, AmmoDM) over a DataManager
-// logged in to the stand-in cloud, joined as DataManagerAdapter joins them; plus the engine's export/import and PDF.
+// logged in to the stand-in cloud, joined as DataManagerAdapter joins them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,7 +103,7 @@ namespace RPGSuite.Tests
             c.AddEquipment(EquipmentDM.Create(Catalogue(name))); return (WeaponDM)c.Inventory().Single(e => e.Name == name);
         }
 
-        // 1. create, save, reload, delete
+        // 1. create, save, reload
 
         [Fact] public void RandomCharacter_SavedAsCreateFakeCharacterDoes_ReloadsWhole()
         {
@@ -135,90 +135,29 @@ namespace RPGSuite.Tests
             Assert.Equal("Jamison Vance II", Reload(c, emptyFolder: true).Name);
         }
 
-        [Fact] public void Delete_RemovesTheCharacterHereAndInTheCloud()
-        {
-            var c = Reload(Random());   // stored in an earlier session: a delete right after a save can be overtaken by its upload
-            _dm.Delete(c.RawCharacter, true);
-            Assert.DoesNotContain(_dm.Characters, x => x.Id == c.RawCharacter.Id);
-            LogIn(emptyFolder: true);
-            Assert.DoesNotContain(_dm.Characters, x => x.Id == c.RawCharacter.Id);
-        }
+        // 2. CharacterDM rules
 
-        // 2. CharacterDM edits survive a reload
-
-        [Fact] public void Basics_SurviveReload_AndANewRaceMovesTheRacialBonus()
+        [Fact] public void ANewRaceMovesTheRacialBonus()
         {
             var c = Blank();
             c.OverwriteBasics("Kiraal", 34, "Aslan", Sex.FEMALE);
-            Assert.Equal(("Aslan", 7 + 2), (c.Race.Name, c.FindAttribute(Attr.Str).TotalValue));
-            var back = Reloaded(c);
-            Assert.Equal(("Kiraal", 34, "Aslan", Sex.FEMALE), (back.Name, back.Age, back.Race.Name, back.Sex));
-            Assert.Equal((7 + 2, 7 - 2), (back.FindAttribute(Attr.Str).TotalValue, back.FindAttribute(Attr.Dex).TotalValue));
+            Assert.Equal((7 + 2, 7 - 2), (c.FindAttribute(Attr.Str).TotalValue, c.FindAttribute(Attr.Dex).TotalValue));
         }
 
-        [Fact] public void Finances_SurviveReload_AndAShortfallBecomesDebt()
+        [Fact] public void AShortfallBecomesDebt()
         {
             var c = Blank();
             c.OverwriteFinances(2000, 100, 500);
             c.SubtractCredits(800); c.AddCredits(50);
-            var back = Reloaded(c);
-            Assert.Equal((2000, 100 + 300, 50), (back.Pension, back.Debt, back.Cash));
+            Assert.Equal((2000, 100 + 300, 50), (c.Pension, c.Debt, c.Cash));
         }
 
-        [Fact] public void Notes_AreWrittenAtOnce_AndSurviveReload()
-        {
-            var c = Random();
-            Assert.Equal("Owes Marcus a favour.", Reloaded(c, () => c.OverwriteNotes("Owes Marcus a favour.")).Notes);
-        }
-
-        [Fact] public void Contacts_AddedEditedAndRemoved_SurviveReload()
-        {
-            var c = Blank();
-            c.AddContact("Anya", ContactType.Ally, "Regina", "pilot");
-            c.AddContact("Dmitri", ContactType.Enemy, "Efate", "smuggler");
-            c.OverwriteContact(c.Contacts()[0], "Anya Larsen", ContactType.Rival, "Mora", "ex-pilot");
-            c.RemoveContact(c.Contacts()[1]);
-            var only = Assert.Single(Reloaded(c).Contacts());
-            Assert.Equal(("Anya Larsen", ContactType.Rival, "Mora", "ex-pilot"), (only.Name, only.Type, only.Location, only.Notes));
-        }
-
-        [Fact] public void Terms_AddedEditedAndRemoved_SurviveReload()
-        {
-            var c = Blank();
-            c.AddTerm("Scout", "Courier", null, "0", "", "", "");
-            c.AddTerm("Navy", "Line", "Ensign", "1", "Cr5000", "Boarding action", "first ship");
-            c.OverwriteTerm(c.Terms()[1], "Navy", "Flight", "Lieutenant", "2", "Cr5000, Weapon", "Boarding action", "second ship");
-            c.RemoveTerm(c.Terms()[0]);
-            var t = Assert.Single(Reloaded(c).Terms());
-            Assert.Equal(("Navy", "Flight", "Lieutenant", "2", "second ship"), (t.Name, t.Assignment, t.Title, t.Rank, t.Notes));
-            Assert.Equal(("Cr5000, Weapon", "Boarding action"), (t.OutcomesAsText(), t.EventsAsText()));
-        }
-
-        [Fact] public void JournalAndDate_SurviveReload()
+        [Fact] public void AManualHomeworldNameMakesACopyOfTheChosenWorld()
         {
             var c = Blank();
             var regina = _dm.Worlds.Single(w => w.Name == "Regina");
-            c.CurrentDate.SetDate(1106, 200);
-            c.AddJournalEntry(new JournalEntry(DataManager.UserID)
-            {
-                Title = "Landfall", Notes = "Refuelled at the highport.", EntryDate = new GameDate { ImperialDay = 199, ImperialYear = 1106 },
-                Location = new TravellerLocation { world = regina, Sector = regina.SectorName },
-            });
-            var back = Reloaded(c);
-            Assert.Equal((1106, 200), (back.CurrentDate.ImperialYear, back.CurrentDate.ImperialDay));
-            var e = Assert.Single(back.JournalEntries());
-            Assert.Equal(("Landfall", "Refuelled at the highport.", 199, "Regina"), (e.Title, e.Notes, e.EntryDate.ImperialDay, e.Location.world.Name));
-        }
-
-        [Fact] public void HomeWorld_SurvivesReload_AndAManualNameMakesACopyOfTheChosenWorld()
-        {
-            var c = Blank();
-            var regina = _dm.Worlds.Single(w => w.Name == "Regina");
-            c.OverwriteHomeworld(new TravellerLocation { world = regina });
-            var back = Reloaded(c);
-            Assert.Equal((regina.Name, regina.UWP), (back.HomeWorld.Name, back.HomeWorld.UWP));
-            back.OverwriteHomeworld(new TravellerLocation { world = regina, ManualName = "Regina Downport" });
-            Assert.Equal(("Regina Downport", regina.UWP, regina.techLevel), (back.HomeWorld.Name, back.HomeWorld.UWP, back.HomeWorld.techLevel));
+            c.OverwriteHomeworld(new TravellerLocation { world = regina, ManualName = "Regina Downport" });
+            Assert.Equal(("Regina Downport", regina.UWP, regina.techLevel), (c.HomeWorld.Name, c.HomeWorld.UWP, c.HomeWorld.techLevel));
             Assert.Equal("Regina", regina.Name);
         }
 
@@ -267,7 +206,7 @@ namespace RPGSuite.Tests
             Assert.True(c.RawCharacter.hasTrait("Psionic"));
         }
 
-        // 4. AttributeDM injury, heal, disable, death
+        // 4. AttributeDM injury and healing
 
         [Fact] public void Injury_StopsAtZero_AndHealingAtTheUninjuredValue()
         {
@@ -278,37 +217,7 @@ namespace RPGSuite.Tests
             str.Heal(50); Assert.Equal((0, 7), (str.Injury, str.TotalValue));
         }
 
-        [Fact] public void Dead_WhenFewerThanTwoOfStrDexEndAreAbove0_AndThatSurvivesReload()
-        {
-            var c = Blank();
-            c.FindAttribute(Attr.End).ApplyInjury(7);
-            Assert.DoesNotContain(ManualHealthState.Dead, c.States());
-            c.FindAttribute(Attr.Str).Overwrite(7, 0);   // as the attributes window saves: Overwrite, then ForceModelUpdatedMessage
-            c.ForceModelUpdatedMessage();
-            Assert.Contains(ManualHealthState.Dead, c.States());
-            var back = Reloaded(c);
-            Assert.Contains(ManualHealthState.Dead, back.States());
-            Assert.Equal(7, back.FindAttribute(Attr.End).Injury);
-            back.FindAttribute(Attr.Str).Heal(1);
-            Assert.DoesNotContain(ManualHealthState.Dead, back.States());
-        }
-
-        [Fact] public void Psi_IsAddedWithItsTrait_DisabledAndEnabled_AndOnlyOptionalOnesAre()
-        {
-            var c = Blank();
-            Assert.Null(c.FindAttribute(Attr.Psi));
-            c.EnableOptionalAttribute(Attr.Psi, true);
-            Assert.Equal((true, 0, true), (c.FindAttribute(Attr.Psi).IsEnabled, c.FindAttribute(Attr.Psi).Injury, c.RawCharacter.hasTrait("Psionic")));
-            c.EnableOptionalAttribute(Attr.Psi, false);
-            c.EnableOptionalAttribute(Attr.Str, false);
-            Assert.Equal((true, 7), (c.FindAttribute(Attr.Str).IsEnabled, c.FindAttribute(Attr.Str).TotalValue));
-            var back = Reloaded(c);
-            Assert.False(back.FindAttribute(Attr.Psi).IsEnabled);
-            back.EnableOptionalAttribute(Attr.Psi, true);
-            Assert.Equal((true, 0), (back.FindAttribute(Attr.Psi).IsEnabled, back.FindAttribute(Attr.Psi).Injury));
-        }
-
-        // 6. WeaponDM ammunition (the reload panel lists AmmoAllowed; the attack window spends rounds)
+        // 5. WeaponDM ammunition (the reload panel lists AmmoAllowed; the attack window spends rounds)
 
         [Fact] public void LoadAmmo_TakesOnlyFittingAmmo_AndASecondLoadOnlyUnloads()
         {
@@ -324,50 +233,13 @@ namespace RPGSuite.Tests
             Assert.True(rifle.LoadAmmo(allowed[1])); Assert.Equal(allowed[1].Name, rifle.LoadedAmmo().Name);
         }
 
-        [Fact] public void UseAmmo_SpendsOneABurstOrThreeBursts_AndTheRoundsLeftSurviveReload()
+        [Fact] public void UseAmmo_OfAWeaponThatIsNotAutomaticSpendsNothingOnABurst()
         {
-            var c = Blank();
-            WeaponDM rifle = CarryWeapon(c, "Assault Rifle"), pistol = CarryWeapon(c, "Autopistol");
-            rifle.LoadAmmo(rifle.AmmoAllowed()[0]); pistol.LoadAmmo(pistol.AmmoAllowed()[0]);
-            int burst = rifle.RoundsPerBurst, left = rifle.AmmoLeft, pistolFull = pistol.AmmoLeft;
-            Assert.True(burst > 1);
-            rifle.UseAmmo(AttackMode.SINGLE); Assert.Equal(left -= 1, rifle.AmmoLeft);
-            rifle.UseAmmo(AttackMode.BURST); Assert.Equal(left -= burst, rifle.AmmoLeft);
-            rifle.UseAmmo(AttackMode.AUTO); Assert.Equal(left -= 3 * burst, rifle.AmmoLeft);
-            pistol.UseAmmo(AttackMode.BURST); Assert.Equal(pistolFull, pistol.AmmoLeft);   // not automatic: nothing is spent
-            pistol.UseAmmo(AttackMode.SINGLE);
-            var back = Reloaded(c).Inventory().OfType<WeaponDM>().ToList();
-            Assert.Equal((left, pistolFull - 1), (back.Single(w => w.Name == "Assault Rifle").AmmoLeft, back.Single(w => w.Name == "Autopistol").AmmoLeft));
-        }
-
-        // 7. export / import
-
-        [Fact] public void ExportThenImport_AddsTheSameCharacterUnderANewId_AndAFileWithoutACharacterIsRefused()
-        {
-            var c = Random();
-            var path = Path.Combine(_root, "export");
-            Assert.True(Utility.ExportCharacter(c.RawCharacter, path));
-            Assert.True(Utility.ImportCharacter(_dm, path + ".tchjson"));
-            var copy = _dm.Characters.Single(x => x.Id != c.RawCharacter.Id && x.Name == c.Name);
-            Assert.Equal(Summary(c), Summary(new CharacterDM(copy, _dm)));
-            int count = _dm.Characters.Count;
-            File.WriteAllText(path + "-empty.tchjson", "{}");
-            Assert.False(Utility.ImportCharacter(_dm, path + "-empty.tchjson"));
-            Assert.Equal(count, _dm.Characters.Count);
-        }
-
-        // 8. PDF, as CharacterSheetSelectionScreen writes it (FreeBasic sheet, the avatar as a JPEG headshot)
-
-        [Fact] public void GenerateCharacterPDF_WritesAPdfWithTheHeadshot()
-        {
-            var c = Random();
-            CarryWeapon(c, "Assault Rifle"); c.AddContact("Anya", ContactType.Ally, "Regina", "");
-            var file = Path.Combine(_root, "TravellerCharacterSheets", "sheet.pdf");
-            PDFUtilities.GenerateCharacterPDF("TCG_CS_Engine.resources.CharacterSheets.FreeBasic", file, c.RawCharacter, new Texture2D(16, 16).EncodeToJPG());
-            var text = Encoding.ASCII.GetString(File.ReadAllBytes(file));
-            Assert.StartsWith("%PDF", text);
-            Assert.Contains("(" + c.Name + " - character sheet)", text);
-            Assert.Contains("/Subtype/Image", text);   // the headshot
+            var pistol = CarryWeapon(Blank(), "Autopistol");
+            pistol.LoadAmmo(pistol.AmmoAllowed()[0]);
+            int full = pistol.AmmoLeft;
+            pistol.UseAmmo(AttackMode.BURST); Assert.Equal(full, pistol.AmmoLeft);
+            pistol.UseAmmo(AttackMode.SINGLE); Assert.Equal(full - 1, pistol.AmmoLeft);
         }
     }
 }

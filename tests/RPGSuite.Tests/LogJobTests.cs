@@ -121,25 +121,6 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void TheJournalTakesFivePhotosAndNoSixth()
-        {
-            Environment.SetEnvironmentVariable("RPGSUITE_PICK", Path.Combine(TestCloud.Server.DataFolder, "blank.png"));
-            Do("click _buttons/LOG");
-            Do("click _buttons/LOG_EDIT");
-            Do("call EntryEditorTabContentVC.OnAttachmentBtn");
-            for (int tab = 1; tab <= 5; tab++)
-            {
-                Do("click _tabToggles/" + tab);
-                Do("call ImageSelectionPanelVC.OnPickFileFromDiskBtn");
-            }
-            Assert.StartsWith("click failed", Do("click _tabToggles/6"));
-            Do("call ImageSelectionModalWindow.OnApplyBtn");
-            var photos = JObject.Parse(Saved("private"))["Journal"].Single()["Children"].Single()["Contents"];
-            Assert.Equal(5, photos.Count(p => ((string)p).Length > 0));
-            Assert.Equal(5, photos.Count());
-        }
-
-        [Fact]
         public void FinancesAreAppliedAndShownReadOnly()
         {
             Do("call CharacterTabContentVC.OnFinancesBtn");

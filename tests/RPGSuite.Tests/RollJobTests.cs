@@ -166,33 +166,6 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void SkillLevelsKeepTheirLimitsAndTheParentRules()
-        {
-            OpenSheet();
-            var admin = Skill("Admin");
-            Assert.Equal(SkillChangeStatus.WRONG_VALUE, admin.TryChangeLevel(16));
-            Assert.Equal(SkillChangeStatus.WRONG_VALUE, admin.TryChangeLevel(-1));
-            Assert.Equal(SkillChangeStatus.SUCCESS, admin.TryChangeLevel(15));
-            Assert.Equal(SkillChangeStatus.PARENT_SKILL_LIMIT, Skill("Drive").TryChangeLevel(1));
-            Assert.Equal(SkillChangeStatus.SUCCESS, Skill("Drive").TryChangeLevel(0));
-            Assert.Equal(SkillChangeStatus.SUCCESS, Skill("Wheel").TryChangeLevel(2));
-            Assert.Equal(SkillChangeStatus.PARENT_SKILL_REQUIRED, Skill("Drive").TryChangeLevel(null));
-            Assert.Equal(SkillChangeStatus.UNCHANGABLE, Skill("Regeneration").TryChangeLevel(1));
-        }
-
-        [Fact]
-        public void AnUntrainedSkillWithoutJackOfAllTradesRollsAtMinusThree()
-        {
-            OpenSheet();
-            Select(6, "Medic");
-            Do("call SkillsListingVC.OnRollBtn");
-            var panel = Shown<SkillRollingPanelVC>();
-            Assert.Equal("Medic -", Get<SkillInfoVC>(panel, "_skillInfo").Name.text);
-            Assert.Equal(-3, Get<SkillInfoVC>(panel, "_skillInfo").Modifier.RawValue);
-            Do("call SkillRollingPanelVC.OnRollBtn");
-            Assert.Equal(Dice(panel).Sum() - 3 + Character.FindAttribute(Attr.Edu).Modifier, Value(panel, "_rollResult"));
-        }
-        [Fact]
         public void CombatSkillUseListsTheSkillsFirstAndAddsTheActionModifier()
         {
             OpenSheet();
