@@ -39,7 +39,8 @@ public static class Commands
                 case "call":
                     result = words[1].Contains('.') ? Call(words[1], words.Skip(2).ToArray()) : Call(words[2], words.Skip(3).ToArray(), Find(words[1]));
                     break;
-                case "pick": result = Pick(words[1], Rest(words, 2)); break;
+                // The option's text as typed: the rest of the line after the path and one space.
+                case "pick": result = Pick(words[1], System.Text.RegularExpressions.Regex.Match(line, @"^\s*\S+\s+\S+ (.*?)\s*$").Groups[1].Value); break;
                 case "wait": result = Wait(Rest(words, 1), logged); break;
                 case "set": result = Set(words[1], Rest(words, 2)); break;
                 case "drag": result = Drag(words[1], Rest(words, 2)); break;
@@ -132,8 +133,12 @@ public static class Commands
     {
         var hits = Objects().Where(o => o.path == path || o.path.EndsWith("/" + path)).ToList();
         if (hits.Count == 0) throw new ArgumentException("no active object at " + path);
-        return hits[hits.Count - 1].go;
+        return Uncovered(hits[hits.Count - 1].go);
     }
+
+    /// <summary>The object, unless an overlay covers it: Unity's raycast gives the overlay what is aimed at it.</summary>
+    static GameObject Uncovered(GameObject go) =>
+        StandInPointer.CoveredBy(go) is GameObject overlay ? throw new ArgumentException("covered by " + overlay.name) : go;
 
     /// <summary>A click on the object at PATH, at a point of it (its own coordinates) when given.</summary>
     static string Click(string path, Vector2? at = null)
@@ -154,6 +159,10 @@ public static class Commands
             t.DeactivateInputField();
         }
         else throw new ArgumentException(path + " is no input field");
+        // Return is a key as well: down for one frame, as a keyboard presses it.
+        Input.StandInPress(KeyCode.Return);
+        HeadlessPlayer.Frame();
+        Input.StandInRelease(KeyCode.Return);
         return "typed \"" + text + "\" into " + path;
     }
 
@@ -207,6 +216,7 @@ public static class Commands
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
         var instance = (at != null ? at.GetComponent(type) : HeadlessPlayer.LastEnabled(type)) ?? throw new ArgumentException("no active " + type.Name);
+        Uncovered(instance.gameObject);
         var name = target.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(args.Length, 1))
@@ -231,6 +241,7 @@ public static class Commands
         int dot = target.LastIndexOf('.');
         var type = FindClass(target.Substring(0, dot)) ?? throw new ArgumentException("no class " + target.Substring(0, dot));
         var instance = HeadlessPlayer.LastEnabled(type) ?? throw new ArgumentException("no active " + type.Name);
+        Uncovered(instance.gameObject);
         var field = type.GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             ?? throw new ArgumentException("no field " + target.Substring(dot + 1) + " on " + type.Name);
         field.SetValue(instance, Convert(text, field.FieldType));
