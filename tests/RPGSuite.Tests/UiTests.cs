@@ -49,10 +49,12 @@ namespace RPGSuite.Tests
         static List<Character> Characters(string prefix, int n) =>
             Enumerable.Range(0, n).Select(i => { var c = Character.BlankCharacter; c.Name = prefix + i; return c; }).ToList();
 
-        /// <summary>The character listing of the Profile scene's file, showing rows A0..A9.</summary>
-        static (CharacterSelectionListingVC listing, TableVC table, ScrollRect scroll) Listing()
+        /// <summary>The character listing of the Profile scene as the start builds it, showing rows A0..A9.</summary>
+        (CharacterSelectionListingVC listing, TableVC table, ScrollRect scroll) Listing()
         {
-            var listing = Object.Instantiate(Resources.Load<GameObject>("scenes/Profile/Character Listing")).GetComponent<CharacterSelectionListingVC>();
+            StartApp();
+            var listing = Object.FindObjectOfType<CharacterSelectionListingVC>(true);
+            listing.transform.parent.gameObject.SetActive(true);   // its screen, shown
             var table = Get<TableVC>(listing, "_table");
             Set(listing, "_characters", Characters("A", 10));
             table.ReloadData();
