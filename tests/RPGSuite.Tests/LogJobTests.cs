@@ -149,12 +149,12 @@ namespace RPGSuite.Tests
             Do("click _apply");
             Assert.Equal("Wrong year value, Imperial Callendar starts in year 0 and ends at year 99999", HintShown());
             Do("call HintModalWindow.CloseWindow");
-            Type("_dayInput", "200", "_yearInput", "99999");
+            Type("_dayInput", "356", "_yearInput", "99998");
             Do("click _apply");
-            Assert.Contains("LOG/summary: \"200–99999\"", Do("show"));
+            Assert.Contains("LOG/summary: \"356–99998\"", Do("show"));
             Do("call NextDayButtonVC.OnNextDayBtn");
-            Assert.Contains("LOG/summary: \"201–99999\"", Do("show"));
-            Assert.Contains("\"ImperialDay\":201", Saved("99999"));
+            Assert.Contains("LOG/summary: \"000–99999\"", Do("show"));
+            Assert.Contains("\"ImperialDay\":0", Saved("99999"));
         }
 
         [Fact]
@@ -200,12 +200,14 @@ namespace RPGSuite.Tests
             Do("click _customInputBtn");
             Do("call WorldSelectionPanelVC.OnTypeToggles");
             Type("_customWorldNameInput", "Haven", "_customWorldHexInput", "1811");
+            Do("slide Law/Value/mySlider 7");
+            Do("slide Tech/Value/mySlider 10");
             var planet = UnityEngine.Object.FindObjectOfType<PlanetModelVC>();
             Do("call WorldSelectionModalWindow.OnApplyBtn");
-            Assert.Contains("WORLD/summary: \"Tech C • Law 4 • Pop 9\"", Do("show"));
+            Assert.Contains("WORLD/summary: \"Tech A • Law 7 • Pop 9\"", Do("show"));
             Assert.Equal("earthworld", Get<UnityEngine.Renderer>(planet, "_globe").materials[0].mainTexture.name);
             var home = JObject.Parse(Saved("Haven"))["HomeWorld"];
-            Assert.Equal(new object[] { "A786954-C", 1811, true }, new object[] { (string)home["UWP"], (int)home["hexNumber"], (bool)home["isCustomWorld"] });
+            Assert.Equal(new object[] { "A786957-A", 1811, true }, new object[] { (string)home["UWP"], (int)home["hexNumber"], (bool)home["isCustomWorld"] });
         }
     }
 }
