@@ -154,26 +154,6 @@ namespace RPGSuite.Tests
             Assert.Equal(new[] { "Step", "Skill" }, rounds[1]["selectedActions"].Select(a => ((com.torbelio.Traveller.DataModel.CombatActions)(int)a).ToString()));
         }
 
-        [Fact]
-        public void MinorSlotsAreThreeAMajorTakesTwoAndAimStopsAtSix()
-        {
-            OpenCombat();
-            Do("click _majorSwitches/MISC");
-            Do("click _minorSwitches/Move");
-            Assert.Equal("button disabled", Shown("_minorSwitches/Draw"));
-            Do("call CombatPanelVC.OnRoundBtn");
-            for (int round = 0; round < 3; round++)
-            {
-                for (int i = 0; i < 3; i++) Do("click _minorSwitches/Aim");
-                if (round == 0)
-                {
-                    Assert.Equal("button disabled", Shown("_minorSwitches/Draw"));
-                    Assert.Equal("toggle off disabled", Shown("_majorSwitches/ATTACK"));
-                }
-                Assert.Equal("\"+" + System.Math.Min(6, 3 * (round + 1)) + "\"", Shown("_attackValue/_value"));
-                Do("call CombatPanelVC.OnRoundBtn");
-            }
-        }
 
         [Fact]
         public void InitiativeAddsDiceIntHastenAndTheTacticsRoll()

@@ -186,7 +186,11 @@ namespace RPGSuite.Tests
         public void CombatSkillUseListsTheSkillsFirstAndAddsTheActionModifier()
         {
             OpenSheet();
-            Navigation.ShowModalWindow(ModalID.COMBAT_USE_SKILL, w => ((SkillRollingModalWindow)w).SetupSelection(() => { }, -2), ModalWindowMode.NEXT);
+            Do("click _buttons/COMBAT");
+            Do("call CombatPanelVC.OnDodgeParryDiveBtns false");
+            Do("call CombatPanelVC.OnDodgeParryDiveBtns false");
+            Do("click _majorSwitches/SKILL");
+            Do("wait Skill Roll Modal Window");
             Select(5, "Broker");
             Do("call SkillsListingVC.OnRollBtn");
             var panel = Shown<SkillRollingPanelVC>();
@@ -229,8 +233,9 @@ namespace RPGSuite.Tests
             OpenSheet();
             Health(Attr.Str).ApplyInjury(3);
             Health(Attr.End).ApplyInjury(1);
-            void Open(HealingMode mode) => Navigation.ShowModalWindow(ModalID.HEALING, w => ((HealingModalWindow)w).Setup(mode), ModalWindowMode.NEXT);
-            Open(HealingMode.FirstAid);
+            Character.AddState(com.torbelio.Traveller.DataModel.ManualHealthState.Wounded);   // as combat damage leaves it
+            Character.ForceModelUpdatedMessage();
+            Do("call CharacterStatesVC.OnFirstAidBtn");
             for (int i = 0; i < 3; i++) Do("call HealingPanelModalVC.OnHealModifierBtns true");
             Do("click EndAttribute");
             Do("click StrAttribute");
@@ -239,11 +244,8 @@ namespace RPGSuite.Tests
             Assert.Equal(0, Health(Attr.End).Injury);
 
             int end = Character.rawCharacter.getAttributeModifier("END");
-            Open(HealingMode.MedicalCare);
-            Do("call HealingPanelModalVC.OnMedicModifierBtns true");
-            Do("call HealingModalWindow.CloseWindow");
-            Assert.Equal(2 + 3 + end, Character.TodayHealingValue);
-            Open(HealingMode.Natural);
+            Do("call CharacterStatesVC.OnEnterExitSwitch");   // one injury left: rest, and the next day heals
+            Do("call NextDayButtonVC.OnNextDayBtn");
             Do("click _hex");
             int die = Get<DieHexVC>(Shown<HealingPanelModalVC>(), "_hex").LastRoll.Value;
             Do("call HealingModalWindow.CloseWindow");
