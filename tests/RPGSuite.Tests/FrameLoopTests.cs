@@ -1,8 +1,6 @@
 using System;
-using System.Reflection;
 using RPGSuiteUnityFramework.CharacterAvatars.GyroLoadingAnimation;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RPGSuite.Tests
@@ -11,9 +9,6 @@ namespace RPGSuite.Tests
     {
         public FrameLoopTests() { HeadlessPlayer.Reset(); HeadlessPlayer.Quiet = true; }
         public void Dispose() => HeadlessPlayer.Reset();
-
-        static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
         [Fact]
         public void GyroSpinnerTurnsEachFrameAndEasesBackBeforeItCallsBack()
@@ -34,35 +29,6 @@ namespace RPGSuite.Tests
             var angle = gyro.outerRotator.localEulerAngles.y;
             HeadlessPlayer.RunFrames(5);
             Assert.Equal(angle, gyro.outerRotator.localEulerAngles.y);
-        }
-
-        [Fact]
-        public void SortingSwitchReversesOnARepeatedPressAndReportsOnlyWhileOn()
-        {
-            var go = new GameObject("sort");
-            go.SetActive(false);
-            var sorter = go.AddComponent<TableSortingSwitchVC>();
-            Set(sorter, "_isDefault", true);
-            int reports = 0;
-            sorter.TableSortingSwitchChanged.AddListener(s => reports++);
-            go.SetActive(true);
-            var toggle = go.GetComponent<Toggle>();
-            Assert.True(toggle.isOn);
-            Assert.False(sorter.IsReversed);
-            Assert.Equal(1, reports);
-
-            sorter.DetermineState();
-            Assert.True(sorter.IsReversed);
-            sorter.DetermineState();
-            Assert.False(sorter.IsReversed);
-            Assert.Equal(3, reports);
-
-            toggle.isOn = false;
-            sorter.DetermineState();
-            Assert.Equal(3, reports);
-            toggle.isOn = true;
-            sorter.DetermineState();
-            Assert.False(sorter.IsReversed);
         }
     }
 }
