@@ -69,7 +69,7 @@ namespace RPGSuite.Tests
             MenuOption(3);
             Assert.True(Run(() => On(ScreenID.CharacterSelection)));
             Assert.Single(UnityEngine.Object.FindObjectsOfType<StartMenuInitializer>());
-            Assert.Same(kept, FreeVersionCanvasController.Instance);
+            Assert.Same(kept, Assert.Single(UnityEngine.Object.FindObjectsOfType<FreeVersionCanvasController>()));
             Assert.True(Saved("\"Credits\":4321"));
             Do("call CharacterSelectionListingVC.OnLoadCharacterBtn");
             Assert.True(Run(() => On(ScreenID.Sheet) && Shown().Contains("_characterName")));

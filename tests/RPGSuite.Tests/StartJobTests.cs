@@ -84,6 +84,8 @@ namespace RPGSuite.Tests
             var listing = UnityEngine.Object.FindObjectOfType<CharacterSelectionListingVC>();
             Assert.Equal(new[] { "Jamison" }, Get<List<Character>>(listing, "_characters").Select(c => c.Name));
             Assert.True(FreeVersionCanvasController.Instance.gameObject.activeInHierarchy);
+            Do("click Free Version Canvas/introPanel/Buy");
+            Assert.Contains("http://shop.example/shop/complete-core-package/", Application.StandInOpenedUrls);
 
             Start();
             Assert.Equal(TestCloud.User, StartScenes.LoginField.text);
