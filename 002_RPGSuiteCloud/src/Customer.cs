@@ -9,11 +9,11 @@ namespace RPGSuiteCloud
 
 		public bool IsValid
 		{
-			get { return !(!string.IsNullOrEmpty(FirstName) &&
+			get { return !string.IsNullOrEmpty(FirstName) &&
 			               !string.IsNullOrEmpty(LastName) &&
 			               !string.IsNullOrEmpty(Username) &&
 			               !string.IsNullOrEmpty(Password) && 
-			               !string.IsNullOrEmpty(EmailAddress)); }
+			               !string.IsNullOrEmpty(EmailAddress); }
 		}
 
 		public Customer(BillingAddress billingAddress)

@@ -141,7 +141,7 @@ namespace RPGSuiteCloud
 		/// List of images
 		/// </summary>
 		[JsonProperty("images")]
-		public ProductImageMetadata Images { get; set; }
+		public ProductImageMetadata[] Images { get; set; }
 	}
 
 	public class ProductImageMetadata

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Newtonsoft.Json;
 using RPGSuiteCloud;
 using Xunit;
 
@@ -25,6 +26,19 @@ namespace RPGSuite.Tests
             File.WriteAllBytes(file, Sample);
             Assert.Equal(expected, file.SHA1Hash());
             File.Delete(file);
+        }
+
+        [Fact]
+        public void ShopModelsReadAProductsImageListAndCheckACustomer()
+        {
+            var product = JsonConvert.DeserializeObject<ExistingProduct>(
+                "{\"id\":501,\"title\":\"Advanced Character Sheet\",\"images\":[{\"id\":1,\"src\":\"/images/sheet.png\",\"position\":0}]}");
+            Assert.Equal("/images/sheet.png", Assert.Single(product.Images).SourceURL);
+
+            var customer = new Customer { FirstName = "Ann", LastName = "Ho", Username = "ann", Password = "jumpspace", EmailAddress = "ann@example.com" };
+            Assert.True(customer.IsValid);
+            customer.Password = "";
+            Assert.False(customer.IsValid);
         }
     }
 }
