@@ -112,6 +112,21 @@ namespace RPGSuite.Tests
             Assert.Null(api.UserAccessToken);
         }
 
+        /// <summary>The cloud API as its login sees a server that is down: nothing listens on the address.</summary>
+        class UnreachableApi : Api
+        {
+            public override void Login(Action<bool, UserAccessRecord> callback) =>
+                _provider.Login(new Uri("http://127.0.0.1:1/apiv1/users"), null, callback);
+        }
+
+        [Fact]
+        public void Login_ServerUnreachable_GivesFalseAndNull()
+        {
+            var (ok, record) = TestCloud.Await<(bool, UserAccessRecord)>(done => new UnreachableApi().Login((o, r) => done((o, r))), 10);
+            Assert.False(ok);
+            Assert.Null(record);
+        }
+
         [Fact]
         public void ListUserAssets_ShowsStoredAssets_WithUrlsOnlyWhenAsked()
         {

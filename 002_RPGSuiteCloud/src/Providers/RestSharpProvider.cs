@@ -59,13 +59,12 @@ namespace RPGSuiteCloud.Providers
             var startTime = System.DateTime.Now;
             client.PutAsync<UserAccessRecord>(request, (response, handle) =>
             {
-                // First() throws if the response has no x-amzn-RequestId header, and GetString
-                // throws on null RawBytes, so a failed request can fail here before the status
-                // check.
+                // A failed request may have no x-amzn-RequestId header and null RawBytes, so both
+                // are read with a fallback and the status check below still decides.
                 Log("Login: Elapsed time: {0} ms\n AWS RequestId: {1}\n Response from AWS: {2}",
                     Math.Round((System.DateTime.Now - startTime).TotalMilliseconds),
-                    response.Headers.First(x => x.Name == "x-amzn-RequestId").Value,
-                    Encoding.UTF8.GetString(response.RawBytes)
+                    response.Headers.FirstOrDefault(x => x.Name == "x-amzn-RequestId")?.Value,
+                    Encoding.UTF8.GetString(response.RawBytes ?? Array.Empty<byte>())
                 );
 
                 if (response.StatusCode != System.Net.HttpStatusCode.OK)
@@ -185,7 +184,7 @@ namespace RPGSuiteCloud.Providers
                 }
                 catch (Exception exception)
                 {
-                    Log("Error deserializing response from GetAssetEnumerable: AWS RequestID: {0}\n{1}", response.Headers.First(x => x.Name == "x-amzn-RequestId").Value, exception);
+                    Log("Error deserializing response from GetAssetEnumerable: AWS RequestID: {0}\n{1}", response.Headers.FirstOrDefault(x => x.Name == "x-amzn-RequestId")?.Value, exception);
                     callback.Invoke(null);
                 }
             });
@@ -218,8 +217,8 @@ namespace RPGSuiteCloud.Providers
                 Log(s3UploadURL.UploadURL);
 
                 var webClient = new System.Net.WebClient();
-                // No exception here is caught. If the upload throws, the callback is never invoked
-                // with true or false.
+                // No exception here is caught: RestSharp catches it and calls this handler again
+                // with an error response, whose status is not OK, so the callback gets false.
                 webClient.UploadData(s3UploadURL.UploadURL, "PUT", serializedAsset);
                 callback?.Invoke(asset_id, true);
             });
