@@ -79,9 +79,14 @@ namespace RPGSuiteCloud.Providers
         /// </summary>
         private void FixedUpdate()
         {
-            if (mainThreadInvokation.Count > 0)
+            Action a = null;
+            lock (mainThreadInvokation)
             {
-                    Action a = mainThreadInvokation.Dequeue();
+                if (mainThreadInvokation.Count > 0)
+                    a = mainThreadInvokation.Dequeue();
+            }
+            if (a != null)
+            {
                     try
                     {
                         a();
