@@ -107,7 +107,7 @@ public class Hub
         foreach (var pair in _actions)
         {
             Debug.Log("[MESSAGE]: " + pair.Key);
-            foreach (var called in pair.Value.GetInvocationList())
+            foreach (var called in pair.Value?.GetInvocationList() ?? Array.Empty<Delegate>())
             {
                 Debug.Log("> Subscribed: " + called.Target + " @ " + called);
             }

@@ -88,7 +88,7 @@ public class Locator
         foreach (var pair in _functions)
         {
             Debug.Log("[REQUEST]: " + pair.Key);
-            foreach (var called in pair.Value.GetInvocationList())
+            foreach (var called in pair.Value?.GetInvocationList() ?? Array.Empty<Delegate>())
             {
                 Debug.Log("> Registered: " + called.Target + " @ " + called);
             }
