@@ -114,25 +114,15 @@ public class Log : MonoSingleton<Log>
 			
 	private static volatile Queue<string> logsPending = new Queue<string>();
 	
-	private static volatile bool isReading = false;
-	
-	private static volatile bool isWriting = false;
-	
 	private static volatile bool isToBeCleared = false;
 	
 	/// <summary>
-	/// Spin flags reduce clashes with Update draining the queue.
+	/// The queue is locked while a message is added, as Update locks it while draining.
 	/// </summary>
 	private static void AddNewPendingLog(string msg)
 	{
-		while (isReading)
-			Thread.Sleep(1);
-		
-		isWriting = true;
-		
-		logsPending.Enqueue(msg);
-		
-		isWriting = false;
+		lock (logsPending)
+			logsPending.Enqueue(msg);
 	}
 	
 	private void OpenFile(bool isToBeClean = false)
@@ -193,19 +183,19 @@ public class Log : MonoSingleton<Log>
 			Debug("clearing log file");
 		}
 		
-		// Skipped while a producer is enqueuing; the queue is retried next frame.
-		if (logsPending.Count > 0 && !isWriting)
+		if (logsPending.Count > 0)
 		{
 			if (file == null)
 			{
 				OpenFile();
 			}
 			
-			isReading = true;
-			
 			while (logsPending.Count > 0)
 			{
-				var m = logsPending.Dequeue();
+				// Only this loop removes messages, so the count checked above still holds here.
+				string m;
+				lock (logsPending)
+					m = logsPending.Dequeue();
 				
 				if (string.IsNullOrEmpty(m))
 				{
@@ -225,8 +215,6 @@ public class Log : MonoSingleton<Log>
 			}
 			
 			file.Flush();
-			
-			isReading = false;
 		}
 	}
 	
