@@ -42,7 +42,7 @@ public class MultilabelButton : MonoBehaviour
      }
 
      public bool interactable{
-          get { return _btn.interactable; }
+          get { return Button.interactable; }
           // Exactly one label is visible: the disabled label when the button is not interactable,
           // the normal label when it is.
           set {

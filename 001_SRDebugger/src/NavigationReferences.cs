@@ -19,7 +19,7 @@ public class NavigationReferences : MonoBehaviour
         AddScreens();
         
         // turn off after init
-        ScreenFromId(DefaultScreenId).gameObject.SetActive(false);
+        ScreenFromId(DefaultScreenId)?.gameObject.SetActive(false);
         
         if (DefaultScreenId == default(ScreenID))
         {

@@ -35,7 +35,7 @@ public class RemoteAddressableManager : MonoBehaviour
                 // instantiate the manager from its prefab if it doesn't exist in the scene
                 if (!_instance)
                 {
-                    _instance = Instantiate((GameObject)Resources.Load(Path.Combine("prefabs", "AddressablesManager"))).GetComponent<RemoteAddressableManager>();
+                    _instance = Instantiate((GameObject)Resources.Load("prefabs/AddressablesManager")).GetComponent<RemoteAddressableManager>();
                 }
             }
             return _instance;
