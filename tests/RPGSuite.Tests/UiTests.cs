@@ -135,6 +135,16 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
+        public void ScreenSetupRunsBeforeTheTransitionEnds()
+        {
+            var nav = StartApp();
+            var seen = ScreenID.None;
+            nav.GoTo(ScreenID.CharacterSelection, screen => seen = nav.CurrentScreenId);
+            Assert.Equal(ScreenID.Login, seen);
+            Assert.Equal(ScreenID.CharacterSelection, nav.CurrentScreenId);
+        }
+
+        [Fact]
         public void AlertShownWithNextWaitsUntilTheOpenWindowCloses()
         {
             var nav = StartApp();

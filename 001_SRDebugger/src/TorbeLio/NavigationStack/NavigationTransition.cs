@@ -29,11 +29,11 @@ namespace TorbeLio.NavigationStack
 				// Next is activated before its hooks run so that they act on a live object.
 				_next.gameObject.SetActive(true);
 				ApplyTransformToNext();
-				_next.PrepareForIncomingTransition(this, OnNextScreenReadyForTransition);
-                // Setup runs after PrepareForIncomingTransition, which may have already readied
-                // the transition synchronously.
+                // Setup runs before PrepareForIncomingTransition, which may ready the transition
+                // synchronously, so the hooks see a configured screen.
                 if (setup != null)
                     setup.Invoke(_next);
+				_next.PrepareForIncomingTransition(this, OnNextScreenReadyForTransition);
 			}
 			else
 			{
