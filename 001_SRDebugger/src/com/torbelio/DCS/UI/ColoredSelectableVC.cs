@@ -1,3 +1,4 @@
+using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -65,6 +66,8 @@ namespace com.torbelio.DCS.UI
 			{
 				Log.Error("Missing selectable: " + name);
 			}
+			// Texts outside the assigned labels keep their own color.
+			IgnoredTexts.AddRange(Texts.Except(Labels));
 			base.Awake();
 		}
 
