@@ -106,6 +106,10 @@ namespace RPGSuite.Tests
             Assert.False(Named("_sheetScreen/_attributeList").activeSelf);
             Do("click _buttons/LOG");
             Assert.True(Named("_sheetScreen/_tabs/LOG").activeSelf);
+            Assert.True(Named("_sheetScreen/_tabs/LOG/Bar/_deleteBtn").activeSelf);   // the journal opens on its list
+            Do("click _buttons/LOG_EDIT");
+            Assert.False(Named("_sheetScreen/_tabs/LOG/Bar/_deleteBtn").activeSelf);
+            Assert.True(Named("_sheetScreen/_tabs/LOG/Bar/_submitBtn").activeSelf);
             Assert.DoesNotContain("Game Date Modal Window", Shown());
             Do("click _buttons/LOG");
             Assert.Contains("modal: Game Date Modal Window", Shown());
