@@ -30,7 +30,8 @@ namespace SRDebugger.Internal
         public static string GetBytesReadable(long i)
         {
             string sign = (i < 0 ? "-" : "");
-            double readable = (i < 0 ? -i : i);
+            i = (i < 0 ? -i : i);
+            double readable = i;
             string suffix;
             // Each branch shifts by ten bits fewer than its unit. The shared division by 1024
             // below supplies the last ten bits, so 3,145,728 becomes 3072, then "3 MB".
