@@ -220,9 +220,8 @@ public class FFD_Attack_MainScreen : MonoBehaviour
         IWeapon unarmedWeapon = BlankRace.naturalAttack;
         IWeapon _unarmed = _character.Unarmed;
 
-        // This is the same shared object as BlankRace.naturalAttack, so each call adds more
-        // options to it rather than to a copy.
-        IWeapon unarmedUpgradable = unarmedWeapon;
+        // A copy of the shared BlankRace.naturalAttack, so each call starts from its own options.
+        IWeapon unarmedUpgradable = unarmedWeapon.Clone();
         ((IUpgradable) unarmedUpgradable).AddOption(new UpgradeWeapon(unarmedWeapon.Clone(),
             new FixedPriceEquipmentOption(
                 unarmedWeapon.Clone()))
@@ -279,9 +278,8 @@ public class FFD_Attack_MainScreen : MonoBehaviour
 
             if (lst[i] is IUpgradable)
             {
-                // ++count also raises the depth passed to later siblings, so wide lists use up the
-                // depth limit as well.
-                List<IEquipment> subList = GetAllSubWeapons(lst[i] as IUpgradable, ++count);
+                // One level deeper for each sibling alike, so only nesting counts toward the limit.
+                List<IEquipment> subList = GetAllSubWeapons(lst[i] as IUpgradable, count + 1);
 
                 for (int x = 0; x < subList.Count; x++)
                 {

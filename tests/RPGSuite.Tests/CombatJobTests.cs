@@ -87,6 +87,39 @@ namespace RPGSuite.Tests
             Assert.Equal(30 - 2, Rounds(rifle));
         }
 
+        /// <summary>The names in the attack window's list of the chosen group's weapons.</summary>
+        static string[] SubWeapons() =>
+            Regex.Matches(Do("show"), "^\\S.*?subWeaponList/.*?/textLinks/Name: \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+
+        [Fact]
+        public void AttackWindowListsSixMountedWeaponsAndTheRacesNaturalAttackOnceAtEachOpening()
+        {
+            OpenCombat();
+            Do("call SheetScreen.OnMenuBtn");
+            Do("click templateOption(Clone)#1");
+            Do("call SheetMenuModalWindow.OnCloseBtn");
+            Do("pick _raceDropdown Aslan");
+            Do("call BasicInfoPanelVC.OnApplyBtn");
+            var rifle = Arm();
+            var shotgun = (IEquipmentOption)Model.Equipment().First(e => e.Name == "Underbarrel Shotgun").rawData;
+            for (int i = 0; i < 6; i++)
+            {
+                var mounted = shotgun.Clone();
+                mounted.InstanceID = System.Guid.NewGuid();
+                ((IUpgradable)rifle.rawData).AddOption(mounted);
+            }
+            for (int opening = 0; opening < 2; opening++)
+            {
+                Do("click _majorSwitches/ATTACK");
+                Do("wait AttackWindow");
+                Assert.Equal(new[] { "Unarmed Strike", "Claws" }, SubWeapons());
+                Do("call FFD_AttackWindow.CloseWindow");
+                Do("call CombatPanelVC.OnRoundBtn");
+            }
+            OpenAttackOnTheRifle();
+            Assert.Equal(new[] { "Assault Rifle" }.Concat(Enumerable.Repeat("Underbarrel Shotgun", 6)), SubWeapons());
+        }
+
         [Fact]
         public void AmmunitionGoesByFireModeAndAnEmptyWeaponOffersTheReloadWindow()
         {
