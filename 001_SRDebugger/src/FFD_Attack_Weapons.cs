@@ -179,7 +179,7 @@ public class FFD_Attack_Weapons : MonoBehaviour
     {
       var weapon = (IMultishotRangedWeapon)subEquipment;
       //Lasers,Plasmas,Rockets,or unlimited ammo __________________________________________
-      if (weapon.UnlimitedAmmunition || weapon.Capacity > 10000)
+      if (weapon.UnlimitedAmmunition || weapon.Capacity > 1000)
       {
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Reload, false, 0, 0);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Single, true, 1, 0);

@@ -122,7 +122,7 @@ public class FFD_ShiftingScrollWindow : FFD_ListControl {
 		int cnt_index = Mathf.RoundToInt(hhh);
 		
 		// check range
-		if(cnt_index < 0 && cnt_index >= this.data.Count) {
+		if(cnt_index < 0 || cnt_index >= this.data.Count) {
 			cnt_index = -1;
 		}
 		if(cnt_index < -1) {
