@@ -168,9 +168,10 @@ public class FFD_Computer_SpecialScreen : MonoBehaviour
 	public void LoadSoftware()
 	{
 		
-		// Assumes ChooseSoftware set SpecializedFor; each call prefixes the name again, e.g.
-		// "Comp" becomes "(Medic) Comp".
-		upgrade.Name = "(" + upgrade.SpecializedFor.Name + ") " + upgrade.Name;
+		// With software chosen, each call prefixes the name again, e.g. "Comp" becomes
+		// "(Medic) Comp"; with none, the name stays and the screen still closes.
+		if (upgrade.SpecializedFor != null)
+			upgrade.Name = "(" + upgrade.SpecializedFor.Name + ") " + upgrade.Name;
 		
 		mainScreen.CloseSpecial(upgrade);
 	}
@@ -196,7 +197,8 @@ public class FFD_Computer_SpecialScreen : MonoBehaviour
 	{
 		Debug.Log("Save!");
 		
-		upgrade.Name = "(" + upgrade.SpecializedFor.Name + ") " + upgrade.Name;
+		if (upgrade.SpecializedFor != null)
+			upgrade.Name = "(" + upgrade.SpecializedFor.Name + ") " + upgrade.Name;
 
 		
 		mainScreen.CloseSpecial(upgrade);
@@ -231,9 +233,7 @@ public class FFD_Computer_SpecialScreen : MonoBehaviour
                 //HACK: These x/y dimensions don't matter because the call to Texture2d.LoadImage affects the values
                 var image = new Texture2D(4, 4, TextureFormat.ARGB32, false);
                 // LoadImage replaces the 4x4 size with the real size of the image data.
-                ImageConversion.LoadImage(image, b);
-
-                return image;
+                return ImageConversion.LoadImage(image, b) ? image : null;
             }
             catch (System.Exception)
             {

@@ -175,9 +175,9 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
             return;
         }
 
-        // Any IConsumer reaching here is cast to IMultishotRangedWeapon, and the loaded consumable
-        // to IAmmunition. At most one row results.
-        IConsumable installedAmmo = ((IMultishotRangedWeapon)con).ConsumableLoaded;
+        // The loaded consumable of any IConsumer reaching here is cast to IAmmunition. At most one
+        // row results.
+        IConsumable installedAmmo = ((IConsumer)con).ConsumableLoaded;
 
         if(installedAmmo != null)
         {

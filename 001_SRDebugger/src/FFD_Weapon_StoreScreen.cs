@@ -382,7 +382,18 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 
 				IAmmunition eq = ammoList [sel_index];
 
-				// Ammunition buying has no credit check, unlike weapons and upgrades.
+				if (eq.Cost > mainScreen.owner.RawCharacter.Credits) {
+
+					Debug.Log ("Not enough credits...");
+
+					System.Action<ModalWindow> trigger = delegate(ModalWindow window) {
+						(window as HintModalWindow).Setup(HintIcon.Yellow, "Not enough credits to purchase!");
+					};
+					NavigationManager._instance.ShowModalWindow(ModalID.HINT, trigger, ModalWindowMode.ON_TOP);
+
+					return;
+				}
+
 				mainScreen.owner.rawCharacter.addEquipment (eq, true);
 
 				mainScreen.owner.SubtractCredits (eq.Cost);
@@ -675,7 +686,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
                 // Before loading, any ammunition already in the weapon is returned to inventory,
                 // given an InstanceID if it lacks one so it can be tracked as its own inventory
                 // entry; exceptions from Unload are ignored.
-                var konsumer = ((IMultishotRangedWeapon)sel_item).ConsumableLoaded;
+                var konsumer = ((IConsumer)sel_item).ConsumableLoaded;
                 if (konsumer is IAmmunition loadedAmmo)
                 {
                     if (loadedAmmo.InstanceID == Guid.Empty)
@@ -685,14 +696,14 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
                     }
                     mainScreen.owner.rawCharacter.addEquipment(loadedAmmo,false);
                     try{
-                    ((IMultishotRangedWeapon)sel_item).Unload();
+                    ((IConsumer)sel_item).Unload();
                     }
                     catch
                     {
                     }
                 }
 
-                if (!((IMultishotRangedWeapon)sel_item).Load(sel_equipment))
+                if (!((Consumer)sel_item).Load(sel_equipment))
                 {
                                     Debug.LogError("Ammo load failure: " + sel_item.Name + " - " + sel_equipment.Name);
                 }
@@ -710,7 +721,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 
 	/// <summary>
 	/// Pays for the selected catalog entry, then installs it directly onto the item. Returns before
-	/// any install if credits are short for weapons or upgrades.
+	/// any install if credits are short.
 	/// </summary>
 	public void BuyAndInstall(){
 
@@ -788,6 +799,19 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			//BUY
 			
 			IAmmunition eq = ammoList [sel_index];
+
+			if (eq.Cost > mainScreen.owner.RawCharacter.Credits) {
+
+				Debug.Log ("Not enough credits...");
+
+				System.Action<ModalWindow> trigger = delegate(ModalWindow window) {
+					(window as HintModalWindow).Setup(HintIcon.Yellow, "Not enough credits to purchase!");
+				};
+				NavigationManager._instance.ShowModalWindow(ModalID.HINT, trigger, ModalWindowMode.ON_TOP);
+
+				return;
+			}
+
 			bought = eq;
 			
 			mainScreen.owner.SubtractCredits (eq.Cost);
@@ -889,8 +913,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 				throw new Exception("asset.contents is null");
 
 			var texture = new Texture2D(4,4, TextureFormat.ARGB32, false);
-			texture.LoadImage(data);
-			return (texture);
+			return texture.LoadImage(data) ? texture : null;
 		}
 		catch(Exception e){
 			Log.Error("couldn't read image for equipment: [" + item.Name + "]: " + e);

@@ -283,6 +283,7 @@ public class WeaponDM : EquipmentDM
         result.blastDmg = "";
         result.traits = ammunition.Traits;
 
+        weapon.Unload();
         if (loaded != null)
         {
             weapon.Load(loaded);

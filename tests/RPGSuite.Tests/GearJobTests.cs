@@ -277,6 +277,55 @@ namespace RPGSuite.Tests
             Do("call FFD_Weapon_StoreScreen.ListClicked");
             Do("call FFD_Weapon_StoreScreen.Install");
             Assert.Equal("30/30", Shown("weaponAmmoMeter/textLink"));
+
+            // Another ammunition's details, checked on the loaded rifle, leave its magazine in.
+            var rifle = (WeaponDM)EquipmentDM.Create(_character.Equipment.First(e => e.Name == "Assault Rifle"));
+            var magazine = ((IConsumer)rifle.rawData).ConsumableLoaded;
+            Assert.NotNull(rifle.CheckAmmo(rifle.AmmoAllowed().Last()));
+            Assert.Same(magazine, ((IConsumer)rifle.rawData).ConsumableLoaded);
+        }
+
+        [Fact]
+        public void AmmunitionCostingMoreThanTheCreditsIsNeitherBoughtNorLoaded()
+        {
+            ManageARifle(510);
+            Tabs("installedListLink", 2);
+            Tabs("storeListLink", 0);
+            Do("click " + StoreRow + "#1/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            foreach (var buy in new[] { "Purchase_Sell", "BuyAndInstall" })
+            {
+                Do("call FFD_Weapon_StoreScreen." + buy);
+                Assert.Equal("Not enough credits to purchase!", HintShown());
+                Do("call HintModalWindow.CloseWindow");
+            }
+            Assert.Equal("Unloaded", Shown("weaponAmmoMeter/textLink"));
+            Assert.Equal(new[] { "Assault Rifle" }, _character.Equipment.Select(e => e.Name));
+            Assert.Equal((10, 0), (_character.Credits, _character.Debt));
+        }
+
+        [Fact]
+        public void ArrowsCarriedLoadOntoALongbow()
+        {
+            OpenSheet(200);
+            Do("click _buttons/WEAPONS");
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click " + WeaponRow + "7");
+            Do("click WEAPONS/purchaseBtn");
+            // A bow that takes arrows, and a quiver of them (the core has no arrows).
+            var bow = (RangedWeapon)_character.Equipment.Single(e => e.Name == "Longbow");
+            bow.ConsumableTypeAllowed = "arrow";
+            _character.addEquipment(new Ammunition { Name = "Arrows", ConsumableType = "arrow," + bow.Id, MaxAmount = 20, CurrentAmount = 20 });
+            Do("call WeaponsListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + WeaponRow + "1");
+            Do("click WEAPONS/_manageBtn");
+            Tabs("installedListLink", 2);
+            Tabs("storeListLink", 1);
+            Do("click " + StoreRow + "/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Assert.DoesNotContain("threw", Do("call FFD_Weapon_StoreScreen.Install"));
+            Assert.Equal("Arrows", bow.ConsumableLoaded?.Name);
+            Assert.Equal("Arrows", Shown("installedAmmo_Prefab(Clone)/textLinks/1"));
         }
 
         [Fact]
@@ -301,6 +350,14 @@ namespace RPGSuite.Tests
             Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
             var shotguns = _character.Equipment.OfType<IUpgradable>().SelectMany(r => r.Options).OfType<IConsumer>();
             Assert.Equal(new[] { "Shotgun Shells", null }, shotguns.Select(s => s.ConsumableLoaded?.Name));
+
+            // So is an upgrade: the Telescopic Sight fitted is a carried copy, not the store's entry.
+            Tabs("installedListLink", 1);
+            Do("click " + StoreRow + "#3/buttonLink");
+            Do("call FFD_Weapon_StoreScreen.ListClicked");
+            Do("call FFD_Weapon_StoreScreen.BuyAndInstall");
+            var sight = _character.Equipment.OfType<IUpgradable>().SelectMany(r => r.Options).Single(o => o.Name == "Telescopic Sight");
+            Assert.NotEqual(Guid.Empty, sight.InstanceID);
         }
 
         /// <summary>Clicks a row of a window's list, then its list's selection handler (wired in the prefab).</summary>
@@ -377,6 +434,30 @@ namespace RPGSuite.Tests
             Assert.Equal("Arm-mounted Gauss Rifle", (string)Item("Battle Dress")["Options"][0]["Name"]);
             Assert.Equal(new[] { "Climate Control" }, Item("Cloth")["Options"].Select(o => (string)o["Name"]));
             Assert.Equal(new[] { "Security", "(Computers) Expert" }, Item("Hand Computer")["RunningSoftware"].Select(o => (string)o["Name"]));
+        }
+
+        [Fact]
+        public void SavingTheSpecialisationWithNoSoftwareChosenClosesItsScreen()
+        {
+            OpenSheet(300000);
+            Do("click _buttons/EQUIPMENT");
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn false");
+            Do("click " + Row + "6");
+            Do("click EQUIPMENT/purchaseBtn");
+            Do("call EquipmentListVC.OnDisplayOnlyPosessedBtn true");
+            Do("click " + Row + "1");
+            Do("click EQUIPMENT/_upgradeBtn");
+            Do("call mainScreen/installedListLink/tablink FFD_TabControl.TabClicked 1");
+            Do("call FFD_InstalledList.TabClicked");
+            Pick("softwareListLink/listlink", "listPrefab(Clone)#2", "FFD_SoftwareList");
+            Do("call FFD_SoftwareList.Purchase_Sell");
+            Do("call mainScreen/softwareListLink/tablink FFD_TabControl.TabClicked 1");
+            Do("call FFD_SoftwareList.TabClicked");
+            Pick("softwareListLink/listlink", "listPrefab(Clone)", "FFD_SoftwareList");
+            Do("call FFD_SoftwareList.Install");
+            Assert.Contains("specialScreen/title", Do("show"));
+            Assert.DoesNotContain("threw", Do("call FFD_Computer_SpecialScreen.Save"));
+            Assert.DoesNotContain("specialScreen/title", Do("show"));
         }
     }
 }
