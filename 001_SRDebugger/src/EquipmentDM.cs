@@ -201,8 +201,7 @@ public class EquipmentDM
             // The 4x4 size is only a starting point; LoadImage resizes the texture to the decoded
             // image.
             Texture2D tex = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-            tex.LoadImage(assetBytes);
-            return tex;
+            return tex.LoadImage(assetBytes) ? tex : null;
         } 
         catch (Exception e)
         {

@@ -45,7 +45,7 @@ public class FFD_InstalledList : MonoBehaviour
             if (softwareList[_index].CurrentRating < softwareList[_index].MaxRating && computer.AvailableRating > 0)
             {
                 softwareList[_index].CurrentRating++;
-                listlink.UpdateListItem(_index, 1, softwareList[_index].CurrentRating.ToString());
+                listlink.UpdateListItem(_index, 1, softwareList[_index].CurrentRating + "/" + softwareList[_index].MaxRating);
             }
         }
 
@@ -54,7 +54,7 @@ public class FFD_InstalledList : MonoBehaviour
             if (softwareList[_index].CurrentRating > 0)
             {
                 softwareList[_index].CurrentRating--;
-                listlink.UpdateListItem(_index, 1, softwareList[_index].CurrentRating.ToString());
+                listlink.UpdateListItem(_index, 1, softwareList[_index].CurrentRating + "/" + softwareList[_index].MaxRating);
             }
         }
 

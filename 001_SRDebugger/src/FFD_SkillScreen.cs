@@ -148,8 +148,8 @@ public class FFD_SkillScreen : MonoBehaviour
     
     public void LoadSkill()
     {
-        // Each save adds another "(skill) " prefix to the name, for example "(Gun Combat) Expert".
-        programOriginal.Name = "(" + program.EmbeddedSkillName + ") " + programOriginal.Name;
+        // The "(skill) " prefix goes before the catalogue name, for example "(Gun Combat) Expert".
+        programOriginal.Name = "(" + program.EmbeddedSkillName + ") " + programOriginal.OriginalName;
         mainScreen.CloseSkills(program);
     }
 
@@ -165,7 +165,7 @@ public class FFD_SkillScreen : MonoBehaviour
     public void Save()
     {
         Debug.Log("Save!");
-        programOriginal.Name = "(" + program.EmbeddedSkillName + ") " + programOriginal.Name;
+        programOriginal.Name = "(" + program.EmbeddedSkillName + ") " + programOriginal.OriginalName;
         mainScreen.CloseSkills(program);
     }
 
@@ -193,8 +193,7 @@ public class FFD_SkillScreen : MonoBehaviour
                 // The 4x4 size is only a starting size. LoadImage resizes the texture to the
                 // decoded image.
                 Texture2D tmp_t2d = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-                tmp_t2d.LoadImage(ifile);
-                return tmp_t2d;
+                return tmp_t2d.LoadImage(ifile) ? tmp_t2d : null;
             }
         }
         catch (System.Exception _e)
