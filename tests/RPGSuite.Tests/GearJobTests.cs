@@ -437,7 +437,7 @@ namespace RPGSuite.Tests
         }
 
         [Fact]
-        public void SavingTheSpecialisationWithNoSoftwareChosenClosesItsScreen()
+        public void TheSpecialisationScreenSavesAndClosesWithNoSoftwareChosen()
         {
             OpenSheet(300000);
             Do("click _buttons/EQUIPMENT");
@@ -453,11 +453,16 @@ namespace RPGSuite.Tests
             Do("call FFD_SoftwareList.Purchase_Sell");
             Do("call mainScreen/softwareListLink/tablink FFD_TabControl.TabClicked 1");
             Do("call FFD_SoftwareList.TabClicked");
-            Pick("softwareListLink/listlink", "listPrefab(Clone)", "FFD_SoftwareList");
-            Do("call FFD_SoftwareList.Install");
-            Assert.Contains("specialScreen/title", Do("show"));
-            Assert.DoesNotContain("threw", Do("call FFD_Computer_SpecialScreen.Save"));
-            Assert.DoesNotContain("specialScreen/title", Do("show"));
+            foreach (var close in new[] { "Save", "LoadSoftware" })
+            {
+                Pick("softwareListLink/listlink", "listPrefab(Clone)", "FFD_SoftwareList");
+                Do("call FFD_SoftwareList.Install");
+                Assert.Contains("specialScreen/title", Do("show"));
+                Assert.DoesNotContain("threw", Do("call FFD_Computer_SpecialScreen." + close));
+                Assert.DoesNotContain("specialScreen/title", Do("show"));
+                Do("click installedListLink/listlink/listContainer/guiHardwareItem(Clone)/buttonLink");
+                Do("call FFD_InstalledList.Uninstall");
+            }
         }
     }
 }
