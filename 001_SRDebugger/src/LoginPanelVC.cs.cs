@@ -52,8 +52,9 @@ public class LoginPanelVC : UpdatableVC
     
     private void Update() 
     {
-        // Return takes the same path as the login button, including its length check.
-        if(Input.GetKeyDown(KeyCode.Return))
+        // Return takes the same path as the login button, including its length check, and like the
+        // button it does nothing while input is disabled, as it is while a login loads.
+        if(Input.GetKeyDown(KeyCode.Return) && UnityEngine.EventSystems.EventSystem.current != null)
         {
             OnLoginBtn();
         }
@@ -224,9 +225,23 @@ public class LoginPanelVC : UpdatableVC
         try
         {
             // LogIn runs on a new thread. This catch only sees exceptions raised while the thread
-            // is created or started, or while Ready is subscribed.
+            // is created or started, or while Ready is subscribed; the thread catches what LogIn
+            // throws and shows it on the main thread.
             new System.Threading.Thread(() => {
-                DataModelManager.LogIn(_settings, OnLoggedIn);
+                try
+                {
+                    DataModelManager.LogIn(_settings, OnLoggedIn);
+                }
+                catch(MultipleDataManagerException e)
+                {
+                    App.InvokeFromQueue(() =>
+                    {
+                        this.mainCanvas.enabled = false;
+                        App.EnableInput();
+                        _screen.ShowLoadingPanel(false);
+                        this.errorPopUp_anotherRPGSuiteAppIsRunning.gameObject.SetActive(true);
+                    });
+                }
             }
             ).Start();            
             DataModelManager.Ready -= OnReady;
@@ -270,9 +285,10 @@ public class LoginPanelVC : UpdatableVC
         {            
             if(record != null)
             {
-                // The bundle version is read as a float. For example, "1.5" becomes 1.5, which is
-                // compared with the record's minimum.
-                float currentAppVersion = float.Parse(RPGSuiteVersions.bundle);
+                // The bundle version is read as a float with a decimal point, whatever the
+                // machine's culture. For example, "1.5" becomes 1.5, which is compared with the
+                // record's minimum.
+                float currentAppVersion = float.Parse(RPGSuiteVersions.bundle, System.Globalization.CultureInfo.InvariantCulture);
                 if(currentAppVersion >= record.minimum_game_version_supported)
                 {
                     Debug.Log("Logged In!");

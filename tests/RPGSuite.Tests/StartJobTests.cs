@@ -58,7 +58,27 @@ namespace RPGSuite.Tests
         {
             Do("type _login " + TestCloud.User);
             Do("type _password " + TestCloud.Password);
+            Input.StandInPress(KeyCode.Return);   // again while the login loads
+            HeadlessPlayer.Frame();
+            Input.StandInRelease(KeyCode.Return);
             Assert.True(Run(() => On(ScreenID.CharacterSelection)), Logged());
+            Assert.Single(HeadlessPlayer.LogEntries(), e => e.message.StartsWith("DataManager.CustomPath"));
+        }
+
+        [Fact]
+        public void ALoginWhileAnotherDataManagerIsOpenShowsTheOtherAppPopupAndFreesTheForm()
+        {
+            DataManager.CustomPath = Path.Combine(_data, "other");
+            DataManager other = null;
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => other = d);
+            try
+            {
+                StartScenes.TypeAndLogIn(TestCloud.User, TestCloud.Password);
+                var panel = UnityEngine.Object.FindObjectOfType<LoginPanelVC>();
+                Assert.True(Run(() => !panel.mainCanvas.enabled, 10), Logged());
+                Assert.True(App.InputEnabled);
+            }
+            finally { other.OnClosing(); }
         }
 
         [Fact]
@@ -107,6 +127,16 @@ namespace RPGSuite.Tests
             Assert.Contains("https://store.example/Download/", Application.StandInOpenedUrls);
             Assert.True(On(ScreenID.Login));
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "credentials.dat")));
+
+            Do("call HintModalWindow.CloseWindow");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a decimal comma
+            try
+            {
+                StartScenes.TypeAndLogIn("veteran", TestCloud.Password);
+                Assert.Equal("Please update! Login at store.example to download a new version.", HintShown());
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
