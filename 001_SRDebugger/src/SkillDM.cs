@@ -60,6 +60,8 @@ public class SkillDM
     public SkillDM(ISkill dmSkill, CharacterDM character, UnityAction whenChanged, SkillDM asChildOf = null) : base()
     {
         owner = character;
+        // Stored before the children are made, so that they report their changes too.
+        changeObserver = whenChanged;
 
         rawSkill = dmSkill;
         parent = asChildOf;
@@ -95,10 +97,8 @@ public class SkillDM
             AddChild(character, s);
         }
 
-        // The observer is stored only after the initial sync, so loading levels from the character
-        // never fires a change.
+        // Loading levels from the character fires no change.
         UpdateSkillFromCharacter();
-        changeObserver = whenChanged;
     }
 
     public void AddChild(CharacterDM character, ISkill child)
@@ -273,7 +273,7 @@ public class SkillDM
             Log.Error("does not work for specializations - removing: " + title + " OR it should be that after acuiring generic skill you automatically get all specializations at level 0?");
             var skill = FindRawSkill(this, owner.rawCharacter);
             owner.rawCharacter.removeSkill(skill);
-            UnityEngine.Debug.Log("removed?= " + (FindRawSkill(this, owner.rawCharacter) == null));
+            UnityEngine.Debug.Log("removed?= " + (owner.rawCharacter.getSkill(title) == null));
         }
         else if (type == SkillType.TALENT)
         {

@@ -64,7 +64,7 @@ namespace RPGSuite.Tests
             _dm.Save(c); return new CharacterDM(c, _dm);
         }
 
-        /// <summary>Runs the save (default Save(true), as the sheet menu does) and waits till its thread has written the
+        /// <summary>Runs the save (default Save(true), as the sheet menu does) and waits till it has written the
         /// character here and in the cloud.</summary>
         void Persist(CharacterDM c, Action save = null)
         {
@@ -144,6 +144,16 @@ namespace RPGSuite.Tests
             Assert.Equal((7 + 2, 7 - 2), (c.FindAttribute(Attr.Str).TotalValue, c.FindAttribute(Attr.Dex).TotalValue));
         }
 
+        [Fact] public void TheSameGenderAgainKeepsTheAvatarsCustomGender()
+        {
+            var c = Blank();
+            c.RawCharacter.Avatar.CustomGender = "Male_Tall";   // as the avatar editor leaves it
+            c.OverwriteBasics("Jamison Vance", 31, "Human", Sex.MALE);
+            Assert.Equal(("Male", "Male_Tall"), (c.RawCharacter.Gender.name, c.RawCharacter.Avatar.CustomGender));
+            c.OverwriteBasics("Jamison Vance", 31, "Human", Sex.FEMALE);
+            Assert.Null(c.RawCharacter.Avatar.CustomGender);
+        }
+
         [Fact] public void AShortfallBecomesDebt()
         {
             var c = Blank();
@@ -178,7 +188,9 @@ namespace RPGSuite.Tests
             var c = Blank();
             var gun = Skill(c, "Gun Combat");
             Assert.Equal((PARENT_SKILL_LIMIT, SUCCESS), (gun.TryChangeLevel(1), gun.TryChangeLevel(0)));
+            int updates = 0; c.onCharacterUpdated += () => updates++;
             Assert.Equal(SUCCESS, gun.children.Single(s => s.title == "Slug").TryChangeLevel(2));
+            Assert.Equal(1, updates);   // the specialisation's change reaches the sheet and schedules a save
             Assert.Equal(PARENT_SKILL_REQUIRED, gun.TryChangeLevel(null));
             var back = Reloaded(c);
             var gunBack = Skill(back, "Gun Combat");

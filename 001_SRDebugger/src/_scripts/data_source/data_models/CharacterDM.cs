@@ -163,18 +163,16 @@ namespace _scripts.data_source.data_models {
         }
 
         /// <summary>
-        /// Runs the write on a new thread, so the save flags are cleared before the data store has
-        /// finished. A second save may start while an earlier one is still running.
+        /// Runs the write on the main thread, where the character is edited, so it never reads a
+        /// character that is changing and one save ends before the next begins; the data store
+        /// uploads in the background.
         /// </summary>
         void SaveToDatamodel()
         {
             // Does nothing unless a change was marked. An instant save with no pending change
             // writes nothing.
             if (_saveRequired) {
-                var t = new Thread(() => {
-                    dataManager.Save(rawCharacter);
-                });
-                t.Start();
+                dataManager.Save(rawCharacter);
                 // Clearing the handle lets the next change start a new countdown. The delayed call
                 // itself is not killed, so after an instant save the old countdown can still fire;
                 // by then the flag is usually false and it does nothing.
@@ -217,9 +215,9 @@ namespace _scripts.data_source.data_models {
                 }
             }
 
-            // Compares against the enum name in its raw form, but stores the name in title case.
-            // The Sex property upper-cases it again before parsing.
-            if (rawCharacter.Gender.name != gender.ToString()) {
+            // Compares in upper case, as the Sex property parses it, since the name is stored in
+            // title case.
+            if (rawCharacter.Gender.name?.ToUpper() != gender.ToString()) {
                 rawCharacter.Gender = new com.torbelio.Traveller.DataModel.Gender();
                 rawCharacter.Gender.name = gender.ToString();
                 rawCharacter.Gender.name = rawCharacter.Gender.name.CTToTitleCase();
