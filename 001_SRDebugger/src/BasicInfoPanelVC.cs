@@ -45,8 +45,12 @@ public class BasicInfoPanelVC : UpdatableVC
 
     public void OnApplyBtn() {
         string name = _name.text;
-        // int.Parse throws on empty or non-numeric text, and nothing here catches it.
-        int age = int.Parse(_age.text);
+        int age;
+        // Empty or non-numeric text is refused with a hint, and the window stays open.
+        if (!int.TryParse(_age.text, out age)) {
+            NavManager.ShowModalWindow(ModalID.HINT, (window) => ((HintModalWindow)window).Setup(HintIcon.Yellow, "Please enter the age as a number!"), ModalWindowMode.ON_TOP);
+            return;
+        }
         string race = _raceDropdown.options[_raceDropdown.value].text;
         _scripts.data_source.data_models.Gender sex =
             _femaleBtn.isOn ? _scripts.data_source.data_models.Gender.FEMALE : _scripts.data_source.data_models.Gender.MALE;

@@ -222,10 +222,10 @@ public class EntryEditorTabContentVC : TabContentVC
 
 		_entry.Title = string.IsNullOrEmpty(_entryTitle.text) ? "No Title" : _entryTitle.text;
 		GameDate date = new GameDate();
-		// Blank fields default to day 1 and year 1; non-numeric text makes int.Parse throw a
-		// FormatException.
-		date.ImperialDay = string.IsNullOrEmpty(_entryDay.text) ? 1 : int.Parse(_entryDay.text);
-		date.ImperialYear = string.IsNullOrEmpty(_entryYear.text) ? 1 : int.Parse(_entryYear.text);
+		// Blank or non-numeric fields default to day 1 and year 1, so the entry taken out above is
+		// always added back.
+		date.ImperialDay = int.TryParse(_entryDay.text, out int day) ? day : 1;
+		date.ImperialYear = int.TryParse(_entryYear.text, out int year) ? year : 1;
 		_entry.EntryDate = date;
 
 		_entry.Location = _location;

@@ -134,21 +134,26 @@ public class ImageSelectionPanelVC : UpdatableVC
           _spinner.gameObject.SetActive(true);
           var url = _urlInput.text;
           // The load runs on the downloader of the active tab, and its result is written back to
-          // that same tab's slot.
-          _imageDownloaders[FindTabIndex()].Load(url, OnImageLoaded);
+          // that same tab's slot, even when another tab is active by the time it arrives.
+          var tabIndex = FindTabIndex();
+          _imageDownloaders[tabIndex].Load(url, texture => OnImageLoaded(texture, tabIndex));
      }
 
-     private void OnImageLoaded(Texture2D texture)
+     private void OnImageLoaded(Texture2D texture, int tabIndex)
      {
           _spinner.gameObject.SetActive(false);
           if (texture != null)
           {
-               _preview.rectTransform.sizeDelta = X_UnityUI.CalcRawImageSize(texture, new Vector2(100, 100));
-               _preview.texture = texture;
-               _preview.color = Color.white;
+               // The preview shows the image only while its tab is still the active one.
+               if (tabIndex == FindTabIndex())
+               {
+                    _preview.rectTransform.sizeDelta = X_UnityUI.CalcRawImageSize(texture, new Vector2(100, 100));
+                    _preview.texture = texture;
+                    _preview.color = Color.white;
+               }
                // Textures from a web address are stored re-encoded as PNG, whatever format they
                // were downloaded in.
-               CurrentPngBytes[FindTabIndex()] = texture.EncodeToPNG();
+               CurrentPngBytes[tabIndex] = texture.EncodeToPNG();
           }
           else
           {

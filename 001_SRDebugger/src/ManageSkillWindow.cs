@@ -63,8 +63,7 @@ public class ManageSkillWindow : ModalWindowInstant {
 		owner = _owner;
         dataManager = _dataManager;
 		
-		// The callback defaults to null, but CloseSkills invokes it without a null check, so a
-		// caller that reaches CloseSkills must supply one.
+		// The callback defaults to null; CloseSkills then reports the chosen skill to no one.
 		_SkillResponseCallback = _callback;
 		
 		RefreshPanels ();
@@ -111,7 +110,7 @@ public class ManageSkillWindow : ModalWindowInstant {
 	public void CloseSkills(ISkill _skillProgram){
 		Debug.Log("CloseSkills");
 		skillScreen.gameObject.SetActive(false);
-		_SkillResponseCallback(_skillProgram);
+		_SkillResponseCallback?.Invoke(_skillProgram);
 		FFD_MasterLink.i.UpdateAllScreens ();
 		OnCloseBtn();
 	}

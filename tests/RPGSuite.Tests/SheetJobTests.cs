@@ -175,9 +175,11 @@ namespace RPGSuite.Tests
             OpenSheet();
             MenuOption(1, true);
             Do("type _age thirty");
-            Assert.Contains("threw FormatException", Do("call BasicInfoPanelVC.OnApplyBtn"));
+            Do("call BasicInfoPanelVC.OnApplyBtn");
+            Assert.Equal("Please enter the age as a number!", HintShown());
             Assert.Contains("modal: Basic Info Modal Window", Shown());
             Assert.Equal(18, Character.Age);
+            Do("call HintModalWindow.CloseWindow");
 
             Do("type _name Ana Vasquez");
             Do("type _age 34");
@@ -195,6 +197,36 @@ namespace RPGSuite.Tests
             LogIn();
             var listing = UnityEngine.Object.FindObjectOfType<CharacterSelectionListingVC>();
             Assert.Contains(Get<System.Collections.Generic.List<Character>>(listing, "_characters"), c => c.Name == "Ana Vasquez" && c.Age == 34);
+        }
+
+        [Fact]
+        public void JournalEntryResavedWithADayThatIsNoNumberStaysAndAWebPictureLandsInTheTabThatAskedForIt()
+        {
+            OpenSheet();
+            Do("click _buttons/LOG");
+            Do("click _buttons/LOG_EDIT");
+            Do("type _entryTitle Arrival");
+            Do("type _entryYear 1105");
+            Do("call EntryEditorTabContentVC.Save");
+            Do("type _entryDay -");
+            Do("call EntryEditorTabContentVC.Save");
+            Do("click _buttons/LOG_ENTRY");
+            Assert.Contains("_entries: dropdown 0 [001–1105  Arrival]", Shown());
+
+            Do("click _buttons/LOG_EDIT");
+            Do("call EntryEditorTabContentVC.OnAttachmentBtn");
+            Do("click _urlToggle");
+            Do("call ImageSelectionPanelVC.OnFileSourceToggle");
+            Do("type _urlInput " + TestCloud.Server.Url + "/api/poster?sector=Regina");
+            var panel = UnityEngine.Object.FindObjectOfType<ImageSelectionPanelVC>();
+            panel.OnLoadFromURLBtn();   // asked on the first tab; the user goes to the second before it arrives
+            Do("click _tabToggles/2");
+            Do("call ImageSelectionPanelVC.OnTabToggle");
+            Assert.True(Run(() => !Get<InlineLoaderVC>(panel, "_spinner").gameObject.activeSelf));
+            Assert.DoesNotContain("_preview: image", Shown());
+            Do("click _tabToggles/1");
+            Do("call ImageSelectionPanelVC.OnTabToggle");
+            Assert.Contains("_preview: image", Shown());
         }
 
         [Fact]

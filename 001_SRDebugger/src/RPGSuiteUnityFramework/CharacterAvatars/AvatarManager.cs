@@ -245,8 +245,8 @@ namespace RPGSuiteUnityFramework.CharacterAvatars
         public void Show(Character character, string careerName)
         {
             var characterGender = character.Gender ?? character.Race.Genders.First();
-            // Career races always get a non-empty name here, so the history-based Show(character)
-            // is reached only for races without career prefabs.
+            // Career races always get a non-empty name here, so the else branch is reached only for
+            // races without career prefabs, which take no career; it keeps the gender fallback.
             var formattedCareerName =
                 GetValidCareerNameForAssetBundle(character.Race.Name, careerName);
             if (formattedCareerName != null && !formattedCareerName.Equals(""))
@@ -255,7 +255,7 @@ namespace RPGSuiteUnityFramework.CharacterAvatars
             }
             else
             {
-                Show(character);
+                Show(character.Race.Name, characterGender.name);
             }
         }
 
