@@ -148,7 +148,7 @@ public class AvatarVC : UpdatableVC
         else
         {
             if (animated)
-                _tallAvatarTween = avatarMask.rectTransform.DOSizeDelta(new Vector2(256, 216), 0.35f)
+                _tallAvatarTween = avatarMask.rectTransform.DOSizeDelta(SMALL_MASK, 0.35f)
                     .SetEase(Ease.InOutCirc);
             else
                 avatarMask.rectTransform.sizeDelta = SMALL_MASK;
@@ -297,7 +297,7 @@ public class AvatarVC : UpdatableVC
             return new[] {2f, 2f};
         }
         else if (currentRace.ToLower() == "chokari" || currentRace.ToLower() == "droyne" || currentRace.ToLower() == "aslan" 
-            || currentRace == "bwap")
+            || currentRace.ToLower() == "bwap")
         {
             return new[] {1f, 1f};
         }

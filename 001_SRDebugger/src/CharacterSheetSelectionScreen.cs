@@ -28,8 +28,8 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 
 	[UnityEngine.SerializeField] private UnityEngine.UI.Image sheetPreview;
 
-	private bool saveInProgress;
-	private bool saveSucceeded;
+	private volatile bool saveInProgress;
+	private volatile bool saveSucceeded;
 	private UnityEngine.Vector3 startPosition;
 
 	private IDataModel dataModel;

@@ -69,7 +69,7 @@ public class CharacterSheetTypeOption : MonoBehaviour
 	{
 		// Images are read as embedded resources from the TCG_CS_Engine assembly, not from Unity
 		// Resources.
-		Stream stream = Assembly.Load(Assembly.GetExecutingAssembly().GetReferencedAssemblies()
+		using Stream stream = Assembly.Load(Assembly.GetExecutingAssembly().GetReferencedAssemblies()
 			.First(n => n.Name == "TCG_CS_Engine")).GetManifestResourceStream(resourcePath);
 		Texture2D SpriteTexture = LoadTexture(stream);
 

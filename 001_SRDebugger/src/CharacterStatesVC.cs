@@ -46,6 +46,7 @@ public class CharacterStatesVC : UpdatableVC
         // cleared.
         if (injuredCount == 3)
         {
+            _switchText.text = "surgery";
             _stateText.text = "need surgery";
             ShowIcon(_redCover);
 

@@ -106,7 +106,7 @@ public static class SkillFilter
 			}
 		}
 		// 4. sort by name each category
-		var sortName = isReversed ? TableSortingMode.DESC_THIRD : TableSortingMode.ASC_THIRD;
+		var sortName = isReversed ? TableSortingMode.DESC_SECOND : TableSortingMode.ASC_SECOND;
 		foreach (var cat in categories)
 		{
 			SortBySkills(cat.Value, sortName);
