@@ -127,16 +127,16 @@ namespace RPGSuite.Tests
             Assert.Contains("https://store.example/Download/", Application.StandInOpenedUrls);
             Assert.True(On(ScreenID.Login));
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "credentials.dat")));
+        }
 
-            Do("call HintModalWindow.CloseWindow");
+        [Fact]
+        public void LogInOnAMachineWritingADecimalCommaReadsTheAppVersion()
+        {
             var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a decimal comma
-            try
-            {
-                StartScenes.TypeAndLogIn("veteran", TestCloud.Password);
-                Assert.Equal("Please update! Login at store.example to download a new version.", HintShown());
-            }
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try { LogIn(); }
             finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Contains("Logged In!", Logged());
         }
 
         [Fact]
