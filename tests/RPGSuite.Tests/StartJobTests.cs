@@ -58,7 +58,27 @@ namespace RPGSuite.Tests
         {
             Do("type _login " + TestCloud.User);
             Do("type _password " + TestCloud.Password);
+            Input.StandInPress(KeyCode.Return);   // again while the login loads
+            HeadlessPlayer.Frame();
+            Input.StandInRelease(KeyCode.Return);
             Assert.True(Run(() => On(ScreenID.CharacterSelection)), Logged());
+            Assert.Single(HeadlessPlayer.LogEntries(), e => e.message.StartsWith("DataManager.CustomPath"));
+        }
+
+        [Fact]
+        public void ALoginWhileAnotherDataManagerIsOpenShowsTheOtherAppPopupAndFreesTheForm()
+        {
+            DataManager.CustomPath = Path.Combine(_data, "other");
+            DataManager other = null;
+            DataManager.LogIn(new ClientSettings { LogonType = LogonType.WordPress, WordPressUsername = TestCloud.User, WordPressPassword = TestCloud.Password }, (d, r, f) => other = d);
+            try
+            {
+                StartScenes.TypeAndLogIn(TestCloud.User, TestCloud.Password);
+                var panel = UnityEngine.Object.FindObjectOfType<LoginPanelVC>();
+                Assert.True(Run(() => !panel.mainCanvas.enabled, 10), Logged());
+                Assert.True(App.InputEnabled);
+            }
+            finally { other.OnClosing(); }
         }
 
         [Fact]
@@ -107,6 +127,16 @@ namespace RPGSuite.Tests
             Assert.Contains("https://store.example/Download/", Application.StandInOpenedUrls);
             Assert.True(On(ScreenID.Login));
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "credentials.dat")));
+        }
+
+        [Fact]
+        public void LogInOnAMachineWritingADecimalCommaReadsTheAppVersion()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try { LogIn(); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Contains("Logged In!", Logged());
         }
 
         [Fact]
