@@ -77,6 +77,7 @@ using UnityEngine.UI;
 			else
 			{
 				Abbreviature.text = Type.ToString().ToUpper();
+				SetDisabled(false);
 				if (SlashedObject != null)
 				{
 					// An injured or augmented attribute shows total over base, e.g. "5" and "/8".
@@ -119,7 +120,7 @@ using UnityEngine.UI;
 			Debug.Log("SetColors: " + Type + " = " + attrValue + " / " + injury + " / " + bonus);
 			// Any injury turns the colouring off, and turns on the highlight only when the value
 			// is at or below zero. With no injury the colouring is on, and a positive bonus turns
-			// the slashed total green.
+			// the slashed total green; otherwise the slashed total takes the value's colour.
 			if (injury > 0)
 			{
 				if (attrValue <= 0)
@@ -136,6 +137,8 @@ using UnityEngine.UI;
 					if (DecorationColoredItem != null)
 						DecorationColoredItem.IsOn = false;
 				}
+				if (SlashedObject != null)
+					FirstSlashedValue.color = Value.color;
 			}
 			else
 			{
@@ -145,6 +148,8 @@ using UnityEngine.UI;
 					DecorationColoredItem.IsOn = true;
 				if (SlashedObject != null && bonus > 0)
 					FirstSlashedValue.color = UIColorValues.Color(UIColor.GREEN);
+				else if (SlashedObject != null)
+					FirstSlashedValue.color = Value.color;
 			}
 			return;
 		}

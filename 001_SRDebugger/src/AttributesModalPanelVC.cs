@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -20,7 +21,9 @@ public class AttributesModalPanelVC : UpdatableVC
         base.UpdateView();
 
         //if someone changes this Model from any other screen
-        if (DataModel.Character.Attributes().Count != attrFields.Count) {
+        // (a row for each attribute, plus one for each optional attribute the character lacks)
+        int rows = DataModel.Character.Attributes().Count + AttributeDM.OptionalAttributes().Count(attr => DataModel.Character.FindAttribute(attr) == null);
+        if (rows != attrFields.Count) {
             PopulateList();
         }
     }

@@ -164,7 +164,7 @@ public class EditableAttributeVC : AttributeVC
             normalValue = 0;
         }
 
-        int damageValue = attribDm.Injury - damageAdjustment;
+        int damageValue = attribDm.Injury + damageAdjustment;
 
         // Disabled optional attributes show their plain base value, with no damage or bonus
         // colours.

@@ -121,6 +121,9 @@ namespace RPGSuite.Tests
             Do("call AttributeListVC.OnShowAttributeModalBtn");
             int str = Character.FindAttribute(Attr.Str).BaseValue, end = Character.FindAttribute(Attr.End).BaseValue;
             Do("call templateAttributeVC(Clone)#1 EditableAttributeVC.OnPlusMinusBtns true");
+            Character.ForceModelUpdatedMessage();   // as an edit made elsewhere does; the row keeps the +1
+            HeadlessPlayer.RunFrames(2);
+            Assert.Contains("templateAttributeVC(Clone)#1/Value: \"" + (str + 1) + "\"", Shown());
             Do("call templateAttributeVC(Clone)#3 EditableAttributeVC.OnDamageBtn");
             Do("call AttributesDamageModalWindow.OnDamageModifierBtns true");
             Do("call AttributesDamageModalWindow.OnDamageModifierBtns true");
