@@ -114,10 +114,11 @@ public class AutocompleteSearch : MonoBehaviour
     private static AutocompleteSearch instance;
     
    /// <summary>
-   /// Runs before Init too, so the buttons list is null until Init has been called.
+   /// Takes no input until Init has been called, as the buttons list is null until then.
    /// </summary>
    void Update(){
-       TakeInput();
+       if (hasBeenInitialized)
+           TakeInput();
    }
 
     /// <summary>
@@ -264,17 +265,17 @@ public class AutocompleteSearch : MonoBehaviour
 
     private void TakeInput()
     {
-        // Arrow keys only move focus while results are shown: 0 is the input field and 1 to 5 are
-        // buttons.
+        // Arrow keys only move focus while results are shown: 0 is the input field and 1 up to the
+        // number of shown buttons are buttons.
         if (GetNumButtonsActive() != 0) {
             if (Input.GetKeyDown(KeyCode.DownArrow))
             {
                 arrowSum++;
-                // The cap of 5 assumes at least five buttons exist; arrowSum - 1 indexes the
+                // Capped at the shown buttons, which are the first ones; arrowSum - 1 indexes the
                 // buttons list.
-                if (arrowSum > 5)
+                if (arrowSum > GetNumButtonsActive())
                 {
-                    arrowSum = 5;
+                    arrowSum = GetNumButtonsActive();
                 }
             }
 
