@@ -55,7 +55,7 @@ public class CombatInitiativeRollPanelVC : RollingBaseVC
         _initiative = savedInitiative;
         _openedTacticsPopoverOnce = false;
         _tacticsModifierText.RawValue = _initiative.tacticsValue;
-        _hastenModifierText.RawValue = 0;
+        _hastenModifierText.RawValue = _initiative.hastened ? 2 : 0;
         _hastenToggle.isOn = _initiative.hastened;
 
         _tacticsPopover.gameObject.SetActive(false);
@@ -98,6 +98,7 @@ public class CombatInitiativeRollPanelVC : RollingBaseVC
             _baneToggle.isOn = false;
             _arbitraryModifier.RawValue = 0;
             _rollResult.RawValue = 0;
+            _lastRoll = null;
         }
 
         UpdateView();
@@ -105,9 +106,8 @@ public class CombatInitiativeRollPanelVC : RollingBaseVC
 
     public void OnApplyBtn()
     {
-        // Hastened is taken from the +2 modifier text, not from the toggle. That text is set only
-        // in OnHastenModifierBtn, so a saved hasten reloads as not hastened until the button is
-        // pressed.
+        // Hastened is taken from the +2 modifier text, not from the toggle. That text is set by
+        // Setup from the saved initiative and by OnHastenModifierBtn.
         _initiative.hastened = _hastenModifierText.RawValue != 0;
         _initiative.tacticsValue = _tacticsModifierText.RawValue;
         RollParam rollParam = new RollParam();

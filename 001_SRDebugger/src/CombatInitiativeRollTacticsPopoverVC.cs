@@ -69,6 +69,8 @@ public class CombatInitiativeRollTacticsPopoverVC : RollingBaseVC
         else
         {
             _attribute.Setup(Attr.Int);
+            _rollResult = null;
+            _lastRoll = null;
             _arbitraryModifier.RawValue = savedInitiative.tacticsValue;
         }
 

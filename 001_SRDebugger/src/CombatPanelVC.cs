@@ -439,13 +439,15 @@ public class CombatPanelVC : UpdatableVC
         if (combatRoundSwitch.Toggle.isOn && !_blockRoundToggles)
         {
             int num = _currentRound.number;
+            com.torbelio.Traveller.DataModel.CombatRound leftRound = _currentRound;
             // Sets the number one below the picked round so that NextRound's +1 lands on it. In
-            // round 23, the fifth switch gives 4 + 20 = 24, then 25. Only moving forward blinks
-            // the round button.
+            // round 23, the fifth switch gives 4 + 20 = 24, then 25. The round left, saved by
+            // NextRound, gets its own number back. Only moving forward blinks the round button.
             _currentRound.number = _roundSwitches.IndexOf(combatRoundSwitch);
             _currentRound.number += Mathf.FloorToInt((num - 1) / 10f) * 10;
 
             NextRound();
+            leftRound.number = num;
             if (num < _currentRound.number)
             {
                 _roundButton.Blink();

@@ -154,6 +154,17 @@ namespace RPGSuite.Tests
             Assert.Equal(new[] { "Step", "Skill" }, rounds[1]["selectedActions"].Select(a => ((com.torbelio.Traveller.DataModel.CombatActions)(int)a).ToString()));
         }
 
+        [Fact]
+        public void PickingAnEarlierRoundKeepsTheRoundLeftUnderItsOwnNumber()
+        {
+            OpenCombat();
+            Do("call CombatPanelVC.OnRoundBtn");
+            Do("click _minorSwitches/Aim");
+            Do("click _roundSwitches/1");
+            Do("call CombatPanelVC.OnRoundToggle _roundSwitches/1");
+            Assert.Equal(new[] { 1, 2 }, Model.Character.CombatRounds().Select(r => r.number));
+            Assert.Equal("toggle on", Shown("_roundSwitches/1"));
+        }
 
         [Fact]
         public void InitiativeAddsDiceIntHastenAndTheTacticsRoll()
@@ -182,6 +193,10 @@ namespace RPGSuite.Tests
             Do("call CombatPanelVC.OnInitiativeBtn");
             Do("call CombatInitiativeRollPanelVC.OnShowTacticsPopover");
             Assert.Equal("\"" + tactics.ToString("+0;-0;+0") + "\"", Shown("_tacticsPopover/_arbitraryModifier/_value"));
+            Do("call CombatInitiativeRollTacticsPopoverVC.OnApplyBtn");
+            Do("call CombatInitiativeRollPanelVC.OnApplyBtn");   // applied again as loaded: still hastened
+            Assert.Equal("\"" + (d[0] + d[1] + 2 + tactics) + "\"", Shown("_initiativeValue/_value"));
+            Assert.Equal("\"-1\"", Shown("_actionModifierValue/_value"));
         }
 
         [Fact]
