@@ -196,6 +196,11 @@ public class PsiRollPanelVC : UpdatableVC
                _rangeMinusBtn.enabled = false;
                _rangePlusBtn.enabled = false;
           }
+          else
+          {
+               _rangeMinusBtn.enabled = true;
+               _rangePlusBtn.enabled = true;
+          }
 
           if (power == null) {
                Log.Error("can't set range different than null if power is not selected");
@@ -245,8 +250,9 @@ public class PsiRollPanelVC : UpdatableVC
      {
 
           _powerChoice.interactable = isToBeEnabled;
-          _rangePlusBtn.interactable = isToBeEnabled;
-          _rangeMinusBtn.interactable = isToBeEnabled;
+          // The range buttons keep the limits SetRange gives the selected range.
+          _rangePlusBtn.interactable = isToBeEnabled && power != null && selectedRange.Value.index - power.Range.index < 2 && selectedRange.Value.index < ActionRange.allRanges.Length - 1;
+          _rangeMinusBtn.interactable = isToBeEnabled && power != null && selectedRange.Value.index > 0;
           _dropdownArrow.gameObject.SetActive(isToBeEnabled);
           customCostModifier.EnableModification(isToBeEnabled);
      }

@@ -162,6 +162,9 @@ namespace RPGSuite.Tests
             var panel = Shown<PsiRollPanelVC>();
             Assert.Equal(2, Value(panel, "_psiCostField"));
             Assert.Equal(1, Value(panel, "_healthCostField"));
+            Assert.Contains("/_rangeMinusBtn: button disabled", Do("show"));   // Personal: no shorter range
+            foreach (var power in new[] { "Regeneration", "custom power", "Regeneration" })   // the dropdown holds its first option
+                Do("pick _powerChoice " + power);
             Do("click _rangePlusBtn");
             Assert.Equal("CLOSE", Get<UnityEngine.UI.Text>(panel, "_rangeTitleLablel").text);
             Assert.Equal(6 - 2, Value(panel, "_healthCostField"));
