@@ -50,6 +50,7 @@ public class SkillRollingPanelVC : RollingBaseVC
         else
         {
             _actionModifierObject.SetActive(false);
+            _actionModifier.RawValue = 0;
         }
 
         ResetValues();
@@ -152,8 +153,8 @@ public class SkillRollingPanelVC : RollingBaseVC
 
     /// <summary>
     /// Returns the summed bonus from the equipment rows that are switched on and fills at most 4
-    /// bonus slots in order. When called again for powered armour subcomponents, slot is reset to
-    /// 0, so slots already filled are overwritten.
+    /// bonus slots in order. Powered armour holding the used equipment is counted through its
+    /// subcomponents, in the same pass.
     /// </summary>
     private int CalculateEquipmentBonuses(string skillName, int characterSkillLevel, int difficulty, Attribute attribute, List<EquipmentDM> equipmentList = null)
     {
@@ -233,13 +234,13 @@ public class SkillRollingPanelVC : RollingBaseVC
             if (!allEquipment.Any(e => e.rawData.InstanceID.Equals(equipmentBeingUsed.rawData.InstanceID) && e.rawData.Id.Equals(equipmentBeingUsed.rawData.Id)))
             {
                 // Used equipment that is not in the equipped list is taken to be part of powered
-                // armour, so that armour's subcomponents are counted on their own and the armour
+                // armour, so that armour's subcomponents are counted in its place and the armour
                 // itself is dropped from the main pass.
                 var sameTypeMWS = allEquipment.Where(e => e.rawData is PoweredArmor).FirstOrDefault();
                 if (sameTypeMWS != null)
                 {
                     allEquipment.Remove(sameTypeMWS);
-                    totalBonus += CalculateEquipmentBonuses(skillName, characterSkillLevel, difficulty, attribute, sameTypeMWS.Subcomponents());//CALCULATE OTHER MWS BONUSES
+                    allEquipment.AddRange(sameTypeMWS.Subcomponents());//CALCULATE OTHER MWS BONUSES
                 }
             }
             if (allEquipment.Any(edm => edm.rawData.InstanceID.Equals(equipmentBeingUsed.rawData.InstanceID) && edm.rawData.Id.Equals(equipmentBeingUsed.rawData.Id))) //REMOVE equipmentBeingUsed (if they are in the list)
@@ -254,7 +255,7 @@ public class SkillRollingPanelVC : RollingBaseVC
                 var weaponMod = equipmentBeingUsed.rawData.BonusProvided(skillName, difficulty, characterSkillLevel, attribute);
                 var subcomponentMod = equipmentBeingUsed.Subcomponents().Select(e => e.rawData.BonusProvided(skillName, difficulty, characterSkillLevel, attribute)).Sum();
                 // The weapon only counts when it gives more than its subcomponents together. Its
-                // slot shows the difference while the full weapon value is added.
+                // slot shows and adds the difference, on top of the subcomponents' own slots.
                 if (subcomponentMod < weaponMod)
                 {
                     if (slot < 4)
@@ -264,7 +265,6 @@ public class SkillRollingPanelVC : RollingBaseVC
                         if (_equipmentBonuses[slot].IsOn()) totalBonus += diff;
                         slot++;
                     }
-                    totalBonus += weaponMod;
                 }
             }
             //REMOVE OTHER WEAPONS
@@ -302,7 +302,7 @@ public class SkillRollingPanelVC : RollingBaseVC
     private int calculateEquipmentBonuseAndFillSlots(List<EquipmentDM> allEquipment, string skillName, int difficulty, int characterSkillLevel, Attribute attribute, string prependToName = "")
     {
         var totalBonus = 0;
-        for (int i = 0; i < allEquipment.Count; i++)
+        for (int i = 0; i < allEquipment.Count && slot < 4; i++)
         {
             //FIND HOW MUCH EACH PIECE OF EQUIPMENT CAN GIVE TO THE SKILL
             var bonus = allEquipment[i].rawData.BonusProvided(skillName, difficulty, characterSkillLevel, attribute);
