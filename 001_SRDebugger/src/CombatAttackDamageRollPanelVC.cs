@@ -211,28 +211,28 @@ public class CombatAttackDamageRollPanelVC : SimpleRollPanelVC
 				// The radiation distance is the weapon's Damage in metres, times 10 when
 				// destructive; e.g. Damage 3 shows 30m.
 				var rdm = ((com.torbelio.Traveller.DataModel.Equipment.IWeapon)iEquipment).Damage * ( destructive ? 10 : 1);
-				traitsText += "RAD: " + rads + "rads " + rdm.ToString () + "m";
+				traitsText += "RAD: " + rads + "rads " + rdm.ToString () + "m\n";
 			}
 
 			// Critical packages
 			if ( iEquipment.hasTrait ( "Smasher" ) )
 			{
-				traitsText += "Smasher:\tcan't be parried";
+				traitsText += "Smasher:\tcan't be parried\n";
 			}
 
 			if ( iEquipment.hasTrait ( "Silent" ) )
 			{
-				traitsText += "Silent:\tlocate by sound -6";
+				traitsText += "Silent:\tlocate by sound -6\n";
 			}
 
 			if ( iEquipment.hasTrait ( "Fire" ) )
 			{
-				traitsText += "Fire:\ttarget on fire (csc 7)";
+				traitsText += "Fire:\ttarget on fire (csc 7)\n";
 			}
 
 			if ( iEquipment.hasTrait ( "Stun" ) )
 			{
-				traitsText += "Stun:\tNo perm. damage (core 75)";
+				traitsText += "Stun:\tNo perm. damage (core 75)\n";
 			}
 		}
 			

@@ -313,7 +313,8 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 			if ( _burstMode.IsOn || _autoMode.IsOn )
 			{
 				_blockAttackModeToggles = true;
-
+				_burstMode.IsOn = false;
+				_autoMode.IsOn = false;
 				_blockAttackModeToggles = false;
 			}
 			_burstMode.SetInteractable ( false );

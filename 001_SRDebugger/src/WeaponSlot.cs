@@ -25,7 +25,7 @@ public class WeaponSlot : MonoBehaviour {
     private Toggle Switch {
         get {
             if (_toggle == null) {
-                _toggle = GetComponentInChildren<Toggle>();
+                _toggle = GetComponentInChildren<Toggle>(true);
             }
 
             return _toggle;
