@@ -38,6 +38,9 @@ using UnityEngine.UI;
         public void Setup(Attr newType)
 		{
 			Type = newType;
+			// A row left disabled by a removed or missing attribute is enabled again; UpdateView
+			// disables it once more when the new attribute is missing too.
+			SetDisabled(false);
 			UpdateView();
 		}
 
@@ -77,7 +80,6 @@ using UnityEngine.UI;
 			else
 			{
 				Abbreviature.text = Type.ToString().ToUpper();
-				SetDisabled(false);
 				if (SlashedObject != null)
 				{
 					// An injured or augmented attribute shows total over base, e.g. "5" and "/8".
