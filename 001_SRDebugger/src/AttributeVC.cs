@@ -38,6 +38,9 @@ using UnityEngine.UI;
         public void Setup(Attr newType)
 		{
 			Type = newType;
+			// A row left disabled by a removed or missing attribute is enabled again; UpdateView
+			// disables it once more when the new attribute is missing too.
+			SetDisabled(false);
 			UpdateView();
 		}
 
@@ -119,7 +122,7 @@ using UnityEngine.UI;
 			Debug.Log("SetColors: " + Type + " = " + attrValue + " / " + injury + " / " + bonus);
 			// Any injury turns the colouring off, and turns on the highlight only when the value
 			// is at or below zero. With no injury the colouring is on, and a positive bonus turns
-			// the slashed total green.
+			// the slashed total green; otherwise the slashed total takes the value's colour.
 			if (injury > 0)
 			{
 				if (attrValue <= 0)
@@ -136,6 +139,8 @@ using UnityEngine.UI;
 					if (DecorationColoredItem != null)
 						DecorationColoredItem.IsOn = false;
 				}
+				if (SlashedObject != null)
+					FirstSlashedValue.color = Value.color;
 			}
 			else
 			{
@@ -145,6 +150,8 @@ using UnityEngine.UI;
 					DecorationColoredItem.IsOn = true;
 				if (SlashedObject != null && bonus > 0)
 					FirstSlashedValue.color = UIColorValues.Color(UIColor.GREEN);
+				else if (SlashedObject != null)
+					FirstSlashedValue.color = Value.color;
 			}
 			return;
 		}
