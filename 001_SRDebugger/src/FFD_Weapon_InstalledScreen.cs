@@ -268,7 +268,7 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
         else if (tablink.index == 2)//amm
         {
             IAmmunition amm = ammoList[index];
-            IMultishotRangedWeapon weapon = (IMultishotRangedWeapon)parent;
+            IConsumer weapon = (IConsumer)parent;
 
             // The ammunition is given back to the character before Unload runs. A failed unload is
             // only logged.
@@ -276,7 +276,7 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
 
             if (!weapon.Unload())
             {
-                Debug.LogError("Ammo unload failure: " + weapon.Name + " - " + amm.Name);
+                Debug.LogError("Ammo unload failure: " + parent.Name + " - " + amm.Name);
             }
         }
 

@@ -326,6 +326,10 @@ namespace RPGSuite.Tests
             Assert.DoesNotContain("threw", Do("call FFD_Weapon_StoreScreen.Install"));
             Assert.Equal("Arrows", bow.ConsumableLoaded?.Name);
             Assert.Equal("Arrows", Shown("installedAmmo_Prefab(Clone)/textLinks/1"));
+            Do("click installedAmmo_Prefab(Clone)/buttonLink");
+            Do("call FFD_Weapon_InstalledScreen.ListClicked");
+            Assert.DoesNotContain("threw", Do("call FFD_Weapon_InstalledScreen.Uninstall"));
+            Assert.Null(bow.ConsumableLoaded);
         }
 
         [Fact]
