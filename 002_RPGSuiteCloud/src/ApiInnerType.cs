@@ -1,7 +1,7 @@
 namespace RPGSuiteCloud
 {
 	/// <summary>
-	/// Only RestSharp has a provider implementation among these files.
+	/// BestHTTP has no provider any more: SetProvider throws for it.
 	/// </summary>
 	public enum ApiProviderType
 	{

@@ -22,11 +22,8 @@ namespace RPGSuiteCloud
 			LastName = billingAddress.LastName;
 			EmailAddress = billingAddress.EmailAddress;
 
-			var shipping = new ShippingAddress(billingAddress);
-			var billing = new BillingAddress(billingAddress);
-
-			this.ShippingAddress = shipping;
-			this.BillingAddress = billing;
+			ShippingAddress = new ShippingAddress(billingAddress);
+			BillingAddress = new BillingAddress(billingAddress);
 		}
 
 		public Customer(ShippingAddress shippingAddress)

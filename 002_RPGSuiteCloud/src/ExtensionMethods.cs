@@ -38,11 +38,11 @@ namespace RPGSuiteCloud {
 			}
 		}
 
-		public static string SHA1Hash(this byte[] obj)
+		public static string SHA1Hash(this byte[] bytes)
 		{
 			using (var SHA1Hasher = new SHA1Managed()) {
 				var stringBuilder = new StringBuilder();
-				foreach (var b in SHA1Hasher.ComputeHash(obj)) {
+				foreach (var b in SHA1Hasher.ComputeHash(bytes)) {
 					stringBuilder.Append(b.ToString("x2"));
 				}
 				return stringBuilder.ToString().ToLowerInvariant();

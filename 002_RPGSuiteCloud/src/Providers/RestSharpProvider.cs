@@ -175,8 +175,8 @@ namespace RPGSuiteCloud.Providers
                     return;
                 }
 
-                // Only the parse sits inside try. An exception thrown by the callback is caught
-                // here as well, so the callback is then called a second time with null.
+                // The callback sits inside the try too: an exception it throws is caught here, so
+                // the callback is then called a second time with null.
                 try
                 {
                     IEnumerable<S3AssetMetadata> enumerable= JsonConvert.DeserializeObject<IEnumerable<S3AssetMetadata>>(response.Content);

@@ -79,17 +79,17 @@ namespace RPGSuiteCloud.Providers
         /// </summary>
         private void FixedUpdate()
         {
-            Action a = null;
+            Action action = null;
             lock (mainThreadInvokation)
             {
                 if (mainThreadInvokation.Count > 0)
-                    a = mainThreadInvokation.Dequeue();
+                    action = mainThreadInvokation.Dequeue();
             }
-            if (a != null)
+            if (action != null)
             {
                     try
                     {
-                        a();
+                        action();
                     }
                     catch (Exception e) {
                         Debug.Log("FixedUpdate Exception:");
@@ -157,7 +157,6 @@ namespace RPGSuiteCloud.Providers
                         // The bytes are copied before the request is disposed. The callback then
                         // runs on a thread-pool thread, not the main thread. This is why the
                         // providers route any follow-up request back through InvokeOnMainThread.
-                        Action<bool, byte[]> _Callback = callback;
                         byte[] result = request.downloadHandler.data;
                         byte[] clone = new byte[result.Length];
                         Array.Copy(result, clone, result.Length);
@@ -166,7 +165,7 @@ namespace RPGSuiteCloud.Providers
                             delegate (object obj) {
                                 try
                                 {
-                                    _Callback(true, clone);
+                                    callback(true, clone);
                                 }
                                 catch (Exception exc)
                                 { 
@@ -313,13 +312,13 @@ namespace RPGSuiteCloud.Providers
                     try
                     {
                         temp = System.Text.Encoding.UTF8.GetString(data);
-                        S3AssetMetadata[] item = JsonConvert.DeserializeObject<S3AssetMetadata[]>(temp);
+                        S3AssetMetadata[] assets = JsonConvert.DeserializeObject<S3AssetMetadata[]>(temp);
                         // Exceptions thrown by the caller's callback are only logged here. Without
                         // this inner catch, they would fall to the outer handler and the callback
                         // would run a second time with null.
                         try
                         {
-                            callback(item);
+                            callback(assets);
                         }
                         catch (Exception e)
                         { Debug.LogException(e); }
