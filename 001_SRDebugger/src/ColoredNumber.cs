@@ -17,16 +17,16 @@ public class ColoredNumber : ColoredText
 			return TextColorScheme.LabelState.NO_TEXT;
 		}
 
-		int num;
-		if (int.TryParse(FirstLabel.text, out num))
+		int value;
+		if (int.TryParse(FirstLabel.text, out value))
 		{
 			// Positive is checked first, so it wins if the thresholds overlap. For example, with
 			// thresholds 1 and -1, a value of 0 is STANDARD.
-			if (num >= Scheme.PositiveTreshold)
+			if (value >= Scheme.PositiveTreshold)
 			{
 				return TextColorScheme.LabelState.POSITIVIE;
 			}
-			if (num <= Scheme.NegativeTreshold)
+			if (value <= Scheme.NegativeTreshold)
 			{
 				return TextColorScheme.LabelState.NEGATIVE;
 			}

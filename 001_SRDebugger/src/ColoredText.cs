@@ -50,9 +50,9 @@ public class ColoredText : MonoBehaviour {
 		Update();
 	}
 	private void Update() {
-		var s = WhatState();
-		if (s != state) {
-			state = s;
+		var newState = WhatState();
+		if (newState != state) {
+			state = newState;
 			UpdateColors();
 		}
 	}
@@ -85,11 +85,11 @@ public class ColoredText : MonoBehaviour {
 			}
 		}
 		foreach (var lbl in Labels) {
-			UIColor text = Scheme.TextColor(state);
-			if (text == UIColor.NOT_SET) {
+			UIColor textColor = Scheme.TextColor(state);
+			if (textColor == UIColor.NOT_SET) {
 				Debug.LogError("TextColorScheme TextColor not set for state: " + state.ToString() + " on " + transform.Path());
 			} else {
-				lbl.color = UIColorValues.Color(text);
+				lbl.color = UIColorValues.Color(textColor);
 			}
 		}
 	}
