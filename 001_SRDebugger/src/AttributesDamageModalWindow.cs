@@ -29,8 +29,8 @@ public class AttributesDamageModalWindow : ModalWindowInstant
     }
 
     public void OnApplyBtn() {
-        // The value is cast to int. The same callback is then called and the window is closed.
-        _callbackOnApply.Invoke((int)_value.RawValue);
+        // The value goes to the callback, and then the window is closed.
+        _callbackOnApply.Invoke(_value.RawValue);
         CloseWindow();
     }
 }
