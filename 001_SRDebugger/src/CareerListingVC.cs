@@ -56,10 +56,9 @@ public class CareerListingVC : ListingBaseVC
 			return;
 		}
 
-		var term = _selectedTerm;
-		_outcomesDescription.SetText(term.OutcomesAsText());
-		_eventsDescription.SetText(term.EventsAsText());
-		_notesDescription.SetText(term.Notes);
+		_outcomesDescription.SetText(_selectedTerm.OutcomesAsText());
+		_eventsDescription.SetText(_selectedTerm.EventsAsText());
+		_notesDescription.SetText(_selectedTerm.Notes);
 	}
 
 	public override void Unselect()
@@ -98,8 +97,8 @@ public class CareerListingVC : ListingBaseVC
 				break;
 			}
 
-			var withdrawal = _terms[dataIndex];
-			tableRows.Add(withdrawal);
+			var term = _terms[dataIndex];
+			tableRows.Add(term);
 		}
 
 		// -1 when nothing is selected or the selected term is in another cell.
