@@ -101,25 +101,25 @@ public class AttributeDM
     private void  CheckHealthState()
     {
         // Until END, STR and DEX are all found on the owner, no state is changed.
-        AttributeDM EndAttr = owner.FindAttribute(Attr.End);
-        if (EndAttr == null) return;
+        AttributeDM endAttr = owner.FindAttribute(Attr.End);
+        if (endAttr == null) return;
 
-        int endModifier = EndAttr.TotalValue > 0 ? 1 : 0;
+        int endModifier = endAttr.TotalValue > 0 ? 1 : 0;
 
-        AttributeDM StrAttr = owner.FindAttribute(Attr.Str);
-        if (StrAttr == null) return;
+        AttributeDM strAttr = owner.FindAttribute(Attr.Str);
+        if (strAttr == null) return;
       
-        int strModifier = StrAttr.TotalValue > 0 ? 1 : 0;
+        int strModifier = strAttr.TotalValue > 0 ? 1 : 0;
 
-        AttributeDM DexAttr = owner.FindAttribute(Attr.Dex);
-        if (DexAttr == null) return;
+        AttributeDM dexAttr = owner.FindAttribute(Attr.Dex);
+        if (dexAttr == null) return;
 
-        int DexModifier = DexAttr.TotalValue > 0 ? 1 : 0;
+        int dexModifier = dexAttr.TotalValue > 0 ? 1 : 0;
 
 
         // Alive while at least two of STR, DEX and END are above zero; a single one left counts as
         // dead.
-        bool isAlive = strModifier + endModifier + DexModifier > 1;
+        bool isAlive = strModifier + endModifier + dexModifier > 1;
         if (!isAlive && !owner.States().Contains(ManualHealthState.Dead))
             owner.AddState(ManualHealthState.Dead);
 

@@ -33,12 +33,12 @@ public class AttributeListVC : UpdatableVC
         foreach (AttributeVC attributeVC in AttributesVCs)
             Destroy(attributeVC.gameObject);
         AttributesVCs.Clear();
-        foreach (AttributeDM a in DataModel.Character.Attributes())
+        foreach (AttributeDM attributeDM in DataModel.Character.Attributes())
         {
-            if (!a.IsEnabled) continue;
+            if (!attributeDM.IsEnabled) continue;
             AttributeVC attribute = Instantiate(attrViewTemplate, attrViewTemplate.transform.parent);
             attribute.gameObject.SetActive(true);
-            attribute.Setup(a.Type);
+            attribute.Setup(attributeDM.Type);
             AttributesVCs.Add(attribute);
         }
     }
