@@ -185,8 +185,8 @@ public class CharacterStatesVC : UpdatableVC
     {
         System.Action<ModalWindow> initAction = delegate (ModalWindow window)
         {
-            HealingModalWindow stateChangeModal = (HealingModalWindow)window;
-            stateChangeModal.Setup(HealingMode.FirstAid, UpdateValues);
+            HealingModalWindow healingWindow = (HealingModalWindow)window;
+            healingWindow.Setup(HealingMode.FirstAid, UpdateValues);
         };
 
         Locator.L.Request<ReqNavigationManager, NavigationManager>(new ReqNavigationManager()).ShowModalWindow(ModalID.HEALING, initAction, ModalWindowMode.NEXT);
@@ -213,8 +213,8 @@ public class CharacterStatesVC : UpdatableVC
         {
             System.Action<ModalWindow> initAction = delegate (ModalWindow window)
             {
-                HealingModalWindow loadingModalWindow = (HealingModalWindow)window;
-                loadingModalWindow.Setup(HealingMode.Surgery, OnSurgeryDone);
+                HealingModalWindow healingWindow = (HealingModalWindow)window;
+                healingWindow.Setup(HealingMode.Surgery, OnSurgeryDone);
             };
 
             this.NavManager.ShowModalWindow(ModalID.HEALING, initAction, ModalWindowMode.NEXT);
