@@ -75,23 +75,23 @@ public class AvatarVC : UpdatableVC
     public void ShowAvatarModel()
     {
         SwitchMode(true);
-        var Character = DataModel.Character.GetCharacter();
-        manager.Show(Character);
+        var character = DataModel.Character.GetCharacter();
+        manager.Show(character);
         // Race offsets are added to the start position, so repeated calls do not pile up; a Droyne
         // ends 170 above it. Names are compared in lower case.
         modelAvatar.rectTransform.anchoredPosition = _modelAvatarStartAnchoredPosition;
-        if (Character.Race.Name.ToLower() == "droyne")
+        if (character.Race.Name.ToLower() == "droyne")
         {
             modelAvatar.rectTransform.anchoredPosition += new Vector2(0, 170);
-        } else if (Character.Race.Name.ToLower() == "hiver")
+        } else if (character.Race.Name.ToLower() == "hiver")
         {
             modelAvatar.rectTransform.anchoredPosition += new Vector2(0, 180);
         } 
-        else if (Character.Race.Name.ToLower() == "chokari")
+        else if (character.Race.Name.ToLower() == "chokari")
         {
             modelAvatar.rectTransform.anchoredPosition += new Vector2(0, 70);
         }
-        else if (Character.Race.Name.ToLower() == "vargr")
+        else if (character.Race.Name.ToLower() == "vargr")
         {
             modelAvatar.rectTransform.anchoredPosition += new Vector2(0, 40);
         }
@@ -140,7 +140,7 @@ public class AvatarVC : UpdatableVC
         if (becomeTall)
         {
             if (animated)
-                _tallAvatarTween = avatarMask.rectTransform.DOSizeDelta(new Vector2(256, 620), 0.4f)
+                _tallAvatarTween = avatarMask.rectTransform.DOSizeDelta(LARGE_MASK, 0.4f)
                     .SetEase(Ease.InOutCirc);
             else
                 avatarMask.rectTransform.sizeDelta = LARGE_MASK;
@@ -236,13 +236,13 @@ public class AvatarVC : UpdatableVC
                 
                 float[] scaleArray = GetRaceScalingFactor(ch.Race.Name);
                 // Scaled per race: a 512x512 render of a Hiver (0.6) gives 307x307.
-                Texture2D tempTexture2D = ScaleTexture(tempTexture, (int) (tempTexture.width * scaleArray[0]),  (int) (tempTexture.height * scaleArray[1]));
-                tempTexture2D.EncodeToPNG();
+                Texture2D scaledTexture = ScaleTexture(tempTexture, (int) (tempTexture.width * scaleArray[0]),  (int) (tempTexture.height * scaleArray[1]));
+                scaledTexture.EncodeToPNG();
                 RenderTexture.active = currentRenderTexture;
                 Destroy(tempTexture);
-                Destroy(tempTexture2D);
+                Destroy(scaledTexture);
                 // gets the bytes to save
-                byte[] bytes = tempTexture2D.EncodeToPNG();
+                byte[] bytes = scaledTexture.EncodeToPNG();
                 RenderTexture.active = null;
                 // IS image, thumbnail
                 NonLicensedBinaryAsset model =
@@ -272,7 +272,7 @@ public class AvatarVC : UpdatableVC
         float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
         for (int px = 0; px < rpixels.Length; px++) {
             rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth),
-                incY * ((float)Mathf.Floor(px / targetWidth)));
+                incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();
