@@ -97,43 +97,43 @@ public class CombatAttackDamageRollPanelVC : SimpleRollPanelVC
             Debug.Log("rolling damage from weapon: " + selectedWeapon);
 			if ( selectedWeapon.rawData is com.torbelio.Traveller.DataModel.Equipment.IWeapon )
 			{
-                var w = selectedWeapon.rawData as com.torbelio.Traveller.DataModel.Equipment.IWeapon;
+                var weapon = selectedWeapon.rawData as com.torbelio.Traveller.DataModel.Equipment.IWeapon;
 
-				if ( ( w.StatsModifyingDamage != null ) && w.StatsModifyingDamage.Any () )
+				if ( ( weapon.StatsModifyingDamage != null ) && weapon.StatsModifyingDamage.Any () )
 				{
 					// Every listed stat but the last is folded into the arbitrary modifier now;
 					// the last becomes the panel's live attribute, whose modifier RollModifier
 					// adds at roll time.
-					int statCount = w.StatsModifyingDamage.Count () - 1;
-					for ( int j = 0; j < w.StatsModifyingDamage.Count (); j++ )
+					int lastStatIndex = weapon.StatsModifyingDamage.Count () - 1;
+					for ( int j = 0; j < weapon.StatsModifyingDamage.Count (); j++ )
 					{
-						Attr a = Attr.Non;
+						Attr attr = Attr.Non;
 
                         // Only the first three letters are matched, so a name shorter than three
                         // characters makes Substring throw; anything unmatched maps to Attr.Non.
-                        string s = w.StatsModifyingDamage[j].ToLowerInvariant ().Substring ( 0, 3 );
-						switch ( s )
+                        string statPrefix = weapon.StatsModifyingDamage[j].ToLowerInvariant ().Substring ( 0, 3 );
+						switch ( statPrefix )
 						{
-							case "str": a = Attr.Str; break;
-							case "dex": a = Attr.Dex; break;
-							case "end": a = Attr.End; break;
-							case "int": a = Attr.Int; break;
-							case "edu": a = Attr.Edu; break;
-							case "ter": a = Attr.Ter; break;
-							case "cst": a = Attr.Cst; break;
-							case "chr": a = Attr.Chr; break;
-							case "soc": a = Attr.Soc; break;
-							case "psi": a = Attr.Psi; break;
-							default: a = Attr.Non; break;
+							case "str": attr = Attr.Str; break;
+							case "dex": attr = Attr.Dex; break;
+							case "end": attr = Attr.End; break;
+							case "int": attr = Attr.Int; break;
+							case "edu": attr = Attr.Edu; break;
+							case "ter": attr = Attr.Ter; break;
+							case "cst": attr = Attr.Cst; break;
+							case "chr": attr = Attr.Chr; break;
+							case "soc": attr = Attr.Soc; break;
+							case "psi": attr = Attr.Psi; break;
+							default: attr = Attr.Non; break;
 						}
 
-						if ( j < statCount )
+						if ( j < lastStatIndex )
 						{
-							_arbitraryModifier.RawValue += DataModel.Character.FindAttribute ( a ).Modifier;
+							_arbitraryModifier.RawValue += DataModel.Character.FindAttribute ( attr ).Modifier;
 						}
 						else
 						{
-							_attribute.Setup ( a );
+							_attribute.Setup ( attr );
 						}
 					}
 				}
@@ -210,8 +210,8 @@ public class CombatAttackDamageRollPanelVC : SimpleRollPanelVC
 				var rads = "2D X " + ( destructive ? "100" : "20" );
 				// The radiation distance is the weapon's Damage in metres, times 10 when
 				// destructive; e.g. Damage 3 shows 30m.
-				var rdm = ((com.torbelio.Traveller.DataModel.Equipment.IWeapon)iEquipment).Damage * ( destructive ? 10 : 1);
-				traitsText += "RAD: " + rads + "rads " + rdm.ToString () + "m\n";
+				var radiationDistance = ((com.torbelio.Traveller.DataModel.Equipment.IWeapon)iEquipment).Damage * ( destructive ? 10 : 1);
+				traitsText += "RAD: " + rads + "rads " + radiationDistance.ToString () + "m\n";
 			}
 
 			// Critical packages
