@@ -256,29 +256,29 @@ public abstract class BaseEquipmentListVC : ListingBaseVC
     /// <returns>The configured table cell</returns>
     protected override TableCellVC SetupCell(TableCellVC cell, int index)
     {
-        EquipmentTableCellVC _cell = (EquipmentTableCellVC)cell;
-        List<EquipmentDM> list = new List<EquipmentDM>();
+        EquipmentTableCellVC equipmentCell = (EquipmentTableCellVC)cell;
+        List<EquipmentDM> rowItems = new List<EquipmentDM>();
         for (int i = 0; i < 9; i++)
         {
             // Row 2 covers items 18 to 26; the last row may hold fewer than nine.
-            int num = i + index * 9;
-            if (num < allEquipment.Count)
+            int itemIndex = i + index * 9;
+            if (itemIndex < allEquipment.Count)
             {
-                EquipmentDM item = allEquipment[num];
+                EquipmentDM item = allEquipment[itemIndex];
                 if (item == null)
                 {
                     Debug.LogError("why creating cell with no data?!");
                 }
-                list.Add(item);
+                rowItems.Add(item);
             }
         }
         // IndexOf gives -1 when the selected item is not in this row, meaning no row is
         // highlighted.
-        int selectedRow = list.IndexOf(selected);
-        _cell.Setup(_tableRowsGroup, OnRowWasSelected, list, selectedRow);
-        _cell.HighlightColumn(FindSortedColumnIndex());
+        int selectedRow = rowItems.IndexOf(selected);
+        equipmentCell.Setup(_tableRowsGroup, OnRowWasSelected, rowItems, selectedRow);
+        equipmentCell.HighlightColumn(FindSortedColumnIndex());
         // Column 3 is hidden outside shop mode.
-        _cell.HideColumn(3, !isShopMode);
+        equipmentCell.HideColumn(3, !isShopMode);
         return cell;
     }
 
@@ -320,8 +320,8 @@ public abstract class BaseEquipmentListVC : ListingBaseVC
 
     public override void OnRowWasSelected(SegmentedTableCellSubcellVC row)
     {
-        EquipmentTableCellRowVC _row = (EquipmentTableCellRowVC)row;
-        selected = (_row != null) ? _row.Presented : null;
+        EquipmentTableCellRowVC equipmentRow = (EquipmentTableCellRowVC)row;
+        selected = (equipmentRow != null) ? equipmentRow.Presented : null;
         UpdateDescription();
         UpdateControls();
     }
@@ -338,8 +338,8 @@ public abstract class BaseEquipmentListVC : ListingBaseVC
         {
             string traitsLine = string.IsNullOrEmpty(selected.Traits) ? "" : "Traits: " + selected.Traits + "\n";
             Action<ModalWindow> descriptionCallback = delegate (ModalWindow window) {
-                DescriptionModalWindow hintWindow = (window as DescriptionModalWindow);
-                hintWindow.Setup(selected.Name, "\n" + selected.StatsDescription() + "\n"
+                DescriptionModalWindow descriptionWindow = (window as DescriptionModalWindow);
+                descriptionWindow.Setup(selected.Name, "\n" + selected.StatsDescription() + "\n"
                     + UpdateSkillReq() + "\n" + traitsLine + "\n" + selected.Description);
             };
             NavManager.ShowModalWindow(ModalID.DESCRIPTION, descriptionCallback, ModalWindowMode.NEXT);
