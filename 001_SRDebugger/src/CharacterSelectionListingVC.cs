@@ -226,13 +226,13 @@ public class CharacterSelectionListingVC : UpdatableVC, ITableDataSource
 
         if (export_succeeded) 
         {
-            System.Action<ModalWindow> display_succeed = (modal) =>
+            System.Action<ModalWindow> onReadyCallback = (modal) =>
             {
                 (modal as AlertModalWindow).Setup(
                     "Export Succeeded",
                     "Your character exported successfully.");
             };
-            NavManager.ShowModalWindow(ModalID.ALERT, display_succeed, ModalWindowMode.ON_TOP); 
+            NavManager.ShowModalWindow(ModalID.ALERT, onReadyCallback, ModalWindowMode.ON_TOP); 
         }
     }
 

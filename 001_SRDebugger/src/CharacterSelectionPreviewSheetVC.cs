@@ -79,8 +79,8 @@ public class CharacterSelectionPreviewSheetVC : MonoBehaviour
 
         for (int i = 0; i < _contacts.Count; i++)
         {
-        	var c = (i < character.Contacts.Count) ? character.Contacts[i] : null;
-        	_contacts[i].Setup(c);
+        	var contact = (i < character.Contacts.Count) ? character.Contacts[i] : null;
+        	_contacts[i].Setup(contact);
         }
 
         // Weapons are excluded here and listed separately below.
@@ -97,15 +97,15 @@ public class CharacterSelectionPreviewSheetVC : MonoBehaviour
 
         for (int i = 0; i < _weapons.Count; i++)
         {
-        	var w = (i < weapons.Count) ? weapons[i] : null;
-        	_weapons[i].Setup(w);
+        	var weapon = (i < weapons.Count) ? weapons[i] : null;
+        	_weapons[i].Setup(weapon);
         }
 
         for (int i = 0; i < _terms.Count; i++)
         {
         	// Terms map one per row, in the order of CareerHistory.
-        	var t = (i < character.CareerHistory.Count) ? character.CareerHistory[i] : null;
-        	_terms[i].Setup(t);
+        	var term = (i < character.CareerHistory.Count) ? character.CareerHistory[i] : null;
+        	_terms[i].Setup(term);
         }
     }
 }

@@ -25,25 +25,25 @@ public class CharacterSelectionPreviewTermRowVC : MonoBehaviour
     		_rank.text = term.rank.ToString();
 
     		// Joins the names with ", " and no trailing separator; for example A, B gives "A, B".
-    		var b = string.Empty;
+    		var benefitNames = string.Empty;
     		for (int i = 0; i < term.benefits.Count; i++)
     		{
-    			b += term.benefits[i].Name;
+    			benefitNames += term.benefits[i].Name;
 
     			if (i < term.benefits.Count-1)
-    				b += ", ";
+    				benefitNames += ", ";
     		}
-    		_benefits.text = b;
+    		_benefits.text = benefitNames;
 
-    		var e = string.Empty;
+    		var eventNames = string.Empty;
     		for (int i = 0; i < term.events.Count; i++)
     		{
-    			e += term.events[i].Name;
+    			eventNames += term.events[i].Name;
 
     			if (i < term.events.Count-1)
-    				e += ", ";
+    				eventNames += ", ";
     		}
-    		_events.text = e;
+    		_events.text = eventNames;
     	}
     	else
     	{
