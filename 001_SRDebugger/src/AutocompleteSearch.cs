@@ -209,7 +209,7 @@ public class AutocompleteSearch : MonoBehaviour
     {
         if(myAsset is Equipment)
         {
-            return Utility.GetStatistics((IEquipment)(Equipment)myAsset);
+            return Utility.GetStatistics((IEquipment)myAsset);
         }
         else if (myAsset is Character)
         {
@@ -309,9 +309,9 @@ public class AutocompleteSearch : MonoBehaviour
     private int GetNumButtonsActive()
     {
         int sum = 0;
-        foreach (var check in buttons)
+        foreach (var button in buttons)
         {
-            if (check.IsActive())
+            if (button.IsActive())
             {
                 sum++;
             }
@@ -349,9 +349,9 @@ public class AutocompleteSearch : MonoBehaviour
         } //end for i
 
         // Removal happens after the loop so indices do not shift while scanning.
-        foreach(IAsset ia in badAssets)
+        foreach(IAsset badAsset in badAssets)
         {
-            cleanseMe.Remove(ia);
+            cleanseMe.Remove(badAsset);
         }
 
         return cleanseMe;
