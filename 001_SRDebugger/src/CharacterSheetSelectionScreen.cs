@@ -175,18 +175,18 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 
 	private string GetSheetDescription(string sheetPath, string[] charSheetResources)
 	{
-		string[] AllDescriptionResourcePaths = charSheetResources.Where(r =>r.EndsWith("description.txt")).ToArray();
+		string[] allDescriptionResourcePaths = charSheetResources.Where(r =>r.EndsWith("description.txt")).ToArray();
 		string description = "placeholder description";
 		string descriptionPath = sheetPath + ".description.txt";
 		// Falls back to a description in the parent folder, shared by sibling sheets.
-		string descriptionPath2 = sheetPath.Substring(0, sheetPath.LastIndexOf('.')) + ".description.txt";
-		if (AllDescriptionResourcePaths.Contains(descriptionPath))
+		string parentDescriptionPath = sheetPath.Substring(0, sheetPath.LastIndexOf('.')) + ".description.txt";
+		if (allDescriptionResourcePaths.Contains(descriptionPath))
 		{
 			description = new StreamReader(EngineAssembly.GetManifestResourceStream(descriptionPath)).ReadToEnd();
 		}
-		else if (AllDescriptionResourcePaths.Contains(descriptionPath2))
+		else if (allDescriptionResourcePaths.Contains(parentDescriptionPath))
 		{
-			description = new StreamReader(EngineAssembly.GetManifestResourceStream(descriptionPath2)).ReadToEnd();
+			description = new StreamReader(EngineAssembly.GetManifestResourceStream(parentDescriptionPath)).ReadToEnd();
 		}
 
 		return description;

@@ -71,9 +71,9 @@ public class CharacterSheetTypeOption : MonoBehaviour
 		// Resources.
 		using Stream stream = Assembly.Load(Assembly.GetExecutingAssembly().GetReferencedAssemblies()
 			.First(n => n.Name == "TCG_CS_Engine")).GetManifestResourceStream(resourcePath);
-		Texture2D SpriteTexture = LoadTexture(stream);
+		Texture2D spriteTexture = LoadTexture(stream);
 
-		return Sprite.Create(SpriteTexture, new Rect(0, 0, SpriteTexture.width, SpriteTexture.height), new Vector2(0, 0), PixelsPerUnit);
+		return Sprite.Create(spriteTexture, new Rect(0, 0, spriteTexture.width, spriteTexture.height), new Vector2(0, 0), PixelsPerUnit);
 	}
 
 	public Texture2D LoadTexture(Stream pngStream)
