@@ -26,12 +26,12 @@ public class DamagePanel : MonoBehaviour
     public void Set(int damageToApply, CharacterDM toCharacter, UnityAction<bool> whenDone)
     {
         requiredDamage = damageToApply;
-        AttributeDM attrDm = toCharacter.FindAttribute(Attr.Str);
-        healthAttributes[0].Set(attrDm, OnDmgValueChanged);
-        AttributeDM attrDm2 = toCharacter.FindAttribute(Attr.End);
-        healthAttributes[1].Set(attrDm2, OnDmgValueChanged);
-        AttributeDM attrDm3 = toCharacter.FindAttribute(Attr.Dex);
-        healthAttributes[2].Set(attrDm3, OnDmgValueChanged);
+        AttributeDM strDm = toCharacter.FindAttribute(Attr.Str);
+        healthAttributes[0].Set(strDm, OnDmgValueChanged);
+        AttributeDM endDm = toCharacter.FindAttribute(Attr.End);
+        healthAttributes[1].Set(endDm, OnDmgValueChanged);
+        AttributeDM dexDm = toCharacter.FindAttribute(Attr.Dex);
+        healthAttributes[2].Set(dexDm, OnDmgValueChanged);
         // Old listeners are removed first so that repeated Set calls do not apply damage more than
         // once.
         _applyBtn.onClick.RemoveAllListeners();
@@ -39,72 +39,70 @@ public class DamagePanel : MonoBehaviour
         {
             // Adjustments are negative for damage, so negating them gives a positive injury
             // amount.
-            int num = -healthAttributes[0].Adjustment;
-            if (num > 0)
+            int strDamage = -healthAttributes[0].Adjustment;
+            if (strDamage > 0)
             {
-                attrDm.ApplyInjury(num);
+                strDm.ApplyInjury(strDamage);
             }
 
-            int num2 = -healthAttributes[1].Adjustment;
-            if (num2 > 0)
+            int endDamage = -healthAttributes[1].Adjustment;
+            if (endDamage > 0)
             {
-                attrDm2.ApplyInjury(num2);
+                endDm.ApplyInjury(endDamage);
             }
 
-            int num3 = -healthAttributes[2].Adjustment;
-            if (num3 > 0)
+            int dexDamage = -healthAttributes[2].Adjustment;
+            if (dexDamage > 0)
             {
-                attrDm3.ApplyInjury(num3);
+                dexDm.ApplyInjury(dexDamage);
             }
 
-            if (Mathf.Min(num, num2, num3) < 0)
+            if (Mathf.Min(strDamage, endDamage, dexDamage) < 0)
             {
                 Log.Error("DamagePanel increasing attributes not implemented");
             }
 
             // whenDone(true) is called even when nothing was applied.
-            whenDone(arg0: true);
+            whenDone(true);
         });
         _cancelBtn.onClick.RemoveAllListeners();
         _cancelBtn.onClick.AddListener(delegate
         {
-            whenDone(arg0: false);
+            whenDone(false);
         });
         OnDmgValueChanged();
     }
 
     private void OnDmgValueChanged()
     {
-        int num = 0;
-        ModifyAttrVC[] array = healthAttributes;
-        for (int i = 0; i < array.Length; i++)
+        int placedDamage = 0;
+        for (int i = 0; i < healthAttributes.Length; i++)
         {
-            num -= array[i].Adjustment;
+            placedDamage -= healthAttributes[i].Adjustment;
         }
 
         // Apply is enabled only when the damage placed equals the required amount exactly; further
         // decreases are then blocked.
-        bool flag = num == requiredDamage;
-        ModifyAttrVC[] array2 = healthAttributes;
-        foreach (ModifyAttrVC modifyAttrVC in array2)
+        bool isDamagePlaced = placedDamage == requiredDamage;
+        foreach (ModifyAttrVC modifyAttrVC in healthAttributes)
         {
-            modifyAttrVC.BlockFurtherDecrease(flag);
+            modifyAttrVC.BlockFurtherDecrease(isDamagePlaced);
         }
 
-        _leftDamageLabel.text = (requiredDamage - num).ToString();
-        _damageNeededBackground.SetActive(!flag);
-        _damageReadyBackground.SetActive(flag);
-        _applyBtn.interactable = flag;
-        bool flag2 = healthAttributes[0].AdjustedValue > 0;
-        bool flag3 = healthAttributes[1].AdjustedValue > 0;
+        _leftDamageLabel.text = (requiredDamage - placedDamage).ToString();
+        _damageNeededBackground.SetActive(!isDamagePlaced);
+        _damageReadyBackground.SetActive(isDamagePlaced);
+        _applyBtn.interactable = isDamagePlaced;
+        bool strAboveZero = healthAttributes[0].AdjustedValue > 0;
+        bool endAboveZero = healthAttributes[1].AdjustedValue > 0;
         // Counts attributes that would be at zero or below: three means Dead, two means
         // Unconscious.
-        int num2 = ((healthAttributes[2].AdjustedValue <= 0) ? 1 : 0) + (flag3 ? 0 : 1) + (flag2 ? 0 : 1);
-        if (num2 == 3)
+        int zeroAttributes = ((healthAttributes[2].AdjustedValue <= 0) ? 1 : 0) + (endAboveZero ? 0 : 1) + (strAboveZero ? 0 : 1);
+        if (zeroAttributes == 3)
         {
             _healthDescription.text = "Character will become:\nDead";
         }
-        else if (num2 == 2)
+        else if (zeroAttributes == 2)
         {
             _healthDescription.text = "Character will become:\nUnconscious";
         }
