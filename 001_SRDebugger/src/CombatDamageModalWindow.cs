@@ -52,10 +52,10 @@ public class CombatDamageModalWindow : ModalWindowInstant
 
 	private void CheckAttribute ( Attr type, AttributeToggleVC toggle )
 	{
-		int v = _dataModel.Character.FindAttribute ( type ).RawAttribute.Value - toggle.RawValue;
-		if ( v > 0 )
+		int injury = _dataModel.Character.FindAttribute ( type ).RawAttribute.Value - toggle.RawValue;
+		if ( injury > 0 )
 		{
-			_dataModel.Character.FindAttribute ( type ).ApplyInjury ( v );
+			_dataModel.Character.FindAttribute ( type ).ApplyInjury ( injury );
 		}
 	}
 }

@@ -89,26 +89,26 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
         {
             armorString += armor.Name + ", ";
         }
-        string text = ((armorList.Count <= 0) ? "None" : armorString);
-        _armorInfo.text = "Armor: " + text;
+        string armorText = ((armorList.Count <= 0) ? "None" : armorString);
+        _armorInfo.text = "Armor: " + armorText;
 
         // Pierce lowers armour only when armour is positive, and armour is floored at zero.
         // Example: armour 3, pierce 5 gives 0, not -2.
-        int num = _armorModifier.Value.RawValue;
-        if (num > 0)
+        int armorValue = _armorModifier.Value.RawValue;
+        if (armorValue > 0)
         {
-            num -= _pierceModifier.Value.RawValue;
+            armorValue -= _pierceModifier.Value.RawValue;
         }
 
-        if (num < 0)
+        if (armorValue < 0)
         {
-            num = 0;
+            armorValue = 0;
         }
 
         // Cover adds on top of the reduced armour. Example: damage 10, armour 4, pierce 1, cover 2
         // gives 10 - (3 + 2) = 5.
-        int num2 = num + _coverModifier.Value.RawValue;
-        RawValue = _damageModifier.Value.RawValue - num2;
+        int protection = armorValue + _coverModifier.Value.RawValue;
+        RawValue = _damageModifier.Value.RawValue - protection;
 
         // Net damage never goes negative, however large the protection is.
         if (RawValue < 0)
@@ -143,13 +143,13 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
     /// </summary>
     protected void SpreadDamageToAttributes()
     {
-        int num = RawValue;
+        int damageLeft = RawValue;
         if (EndAttribute.Toggle.isOn)
         {
-            num = AddValueToAttribute(num, EndAttribute);
+            damageLeft = AddValueToAttribute(damageLeft, EndAttribute);
             // STR and DEX unlock only after END has absorbed all it can and damage is still left
             // over.
-            if (num > 0 && CurrentMode != CombatDamageMode.Stun)
+            if (damageLeft > 0 && CurrentMode != CombatDamageMode.Stun)
             {
                 StrAttribute.SetDisabled(disabled: false);
                 DexAttribute.SetDisabled(disabled: false);
@@ -157,7 +157,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 {
                     if (StrAttribute.Toggle.isOn)
                     {
-                        num = AddValueToAttribute(num, StrAttribute);
+                        damageLeft = AddValueToAttribute(damageLeft, StrAttribute);
                     }
                     else
                     {
@@ -166,9 +166,9 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
 
                     // The second attribute is only used if the first did not absorb everything;
                     // otherwise its preview is restored.
-                    if (num > 0 && DexAttribute.Toggle.isOn)
+                    if (damageLeft > 0 && DexAttribute.Toggle.isOn)
                     {
-                        num = AddValueToAttribute(num, DexAttribute);
+                        damageLeft = AddValueToAttribute(damageLeft, DexAttribute);
                     }
                     else
                     {
@@ -179,16 +179,16 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 {
                     if (DexAttribute.Toggle.isOn)
                     {
-                        num = AddValueToAttribute(num, DexAttribute);
+                        damageLeft = AddValueToAttribute(damageLeft, DexAttribute);
                     }
                     else
                     {
                         DexAttribute.RestoreValues();
                     }
 
-                    if (num > 0 && StrAttribute.Toggle.isOn)
+                    if (damageLeft > 0 && StrAttribute.Toggle.isOn)
                     {
-                        num = AddValueToAttribute(num, StrAttribute);
+                        damageLeft = AddValueToAttribute(damageLeft, StrAttribute);
                     }
                     else
                     {
@@ -209,20 +209,20 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
             ResetStrAndDex(disable: true);
         }
 
-        if (num < 0)
+        if (damageLeft < 0)
         {
-            num = 0;
+            damageLeft = 0;
         }
 
         if (_value != null)
         {
-            _value.text = num.ToString();
+            _value.text = damageLeft.ToString();
         }
 
         // Apply is enabled once all damage has been placed, once all three attributes are at zero,
         // or once END is at zero under Stun.
-        bool flag = (RawValue > 0 && num == 0) || CountZeroAttributes() == 3 || (CurrentMode == CombatDamageMode.Stun && CountZeroAttributes() == 1);
-        _applyBtn.SetDisabled(!flag);
+        bool canApply = (RawValue > 0 && damageLeft == 0) || CountZeroAttributes() == 3 || (CurrentMode == CombatDamageMode.Stun && CountZeroAttributes() == 1);
+        _applyBtn.SetDisabled(!canApply);
         CheckStates();
     }
 
@@ -307,12 +307,12 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
     /// </summary>
     protected override void CheckStates()
     {
-        int num = CountZeroAttributes();
-        if (num == 3)
+        int zeroAttributes = CountZeroAttributes();
+        if (zeroAttributes == 3)
         {
             _characterStates.text = "Character State:\nDead";
         }
-        else if (num == 2 || (CurrentMode == CombatDamageMode.Stun && EndAttribute.RawValue == 0))
+        else if (zeroAttributes == 2 || (CurrentMode == CombatDamageMode.Stun && EndAttribute.RawValue == 0))
         {
             _characterStates.text = "Character State:\nUnconscious";
         }
@@ -330,17 +330,17 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
     private void SetupForMode(CombatDamageMode mode)
     {
         CurrentMode = mode;
-        bool flag = mode == CombatDamageMode.Radiation;
-        _damageModifier.gameObject.SetActive(!flag);
-        _pierceModifier.gameObject.SetActive(!flag);
-        _coverModifier.gameObject.SetActive(!flag);
-        _armorModifier.gameObject.SetActive(!flag);
+        bool isRadiation = mode == CombatDamageMode.Radiation;
+        _damageModifier.gameObject.SetActive(!isRadiation);
+        _pierceModifier.gameObject.SetActive(!isRadiation);
+        _coverModifier.gameObject.SetActive(!isRadiation);
+        _armorModifier.gameObject.SetActive(!isRadiation);
         Character rawCharacter = DataModel.Character.rawCharacter;
         // With no character loaded, every protection falls back to 0.
-        int num = rawCharacter?.getArmorProtection(DamageType.Kinetic) ?? 0;
-        int num2 = rawCharacter?.getArmorProtection(DamageType.Radiation) ?? 0;
-        int num3 = rawCharacter?.getArmorProtection(DamageType.Energy) ?? 0;
-        if (!flag)
+        int kineticProtection = rawCharacter?.getArmorProtection(DamageType.Kinetic) ?? 0;
+        int radiationProtection = rawCharacter?.getArmorProtection(DamageType.Radiation) ?? 0;
+        int energyProtection = rawCharacter?.getArmorProtection(DamageType.Energy) ?? 0;
+        if (!isRadiation)
         {
             if (mode == CombatDamageMode.ArmorPierce)
             {
@@ -348,7 +348,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _pierceModifier.SetDisabled(disabled: false);
                 _coverModifier.SetDisabled(disabled: false);
                 _armorModifier.SetDisabled(disabled: false);
-                _armorModifier.Value.RawValue = num;
+                _armorModifier.Value.RawValue = kineticProtection;
             }
             else if (mode == CombatDamageMode.Laser)
             {
@@ -359,7 +359,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _armorModifier.SetDisabled(disabled: false);
                 // Laser mode takes its armour from the protection against Radiation (the engine's
                 // laser protection, e.g. Reflec's), not from Energy.
-                _armorModifier.Value.RawValue = num2;
+                _armorModifier.Value.RawValue = radiationProtection;
             }
             else if (mode == CombatDamageMode.Energy)
             {
@@ -368,7 +368,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _pierceModifier.SetDisabled(disabled: true);
                 _coverModifier.SetDisabled(disabled: false);
                 _armorModifier.SetDisabled(disabled: false);
-                _armorModifier.Value.RawValue = num3;
+                _armorModifier.Value.RawValue = energyProtection;
             }
             else if (mode == CombatDamageMode.Stun)
             {
@@ -377,7 +377,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _pierceModifier.SetDisabled(disabled: true);
                 _coverModifier.SetDisabled(disabled: false);
                 _armorModifier.SetDisabled(disabled: false);
-                _armorModifier.Value.RawValue = num;
+                _armorModifier.Value.RawValue = kineticProtection;
             }
             else if (mode == CombatDamageMode.Psionic)
             {
@@ -397,7 +397,7 @@ public class CombatDamagePanelVC : EndStrDexManagerVC
                 _pierceModifier.SetDisabled(disabled: true);
                 _coverModifier.SetDisabled(disabled: false);
                 _armorModifier.SetDisabled(disabled: false);
-                _armorModifier.Value.RawValue = num;
+                _armorModifier.Value.RawValue = kineticProtection;
             }
         }
 
