@@ -10,7 +10,7 @@ public class CombatAttackSlotVC : MonoBehaviour
 	public bool IsActive { get; private set;}
 	public bool WasApplied { get; private set; }
 	public ColoredValueTextVC ValueField { get { if ( Value == null ) { Value = GetComponentInChildren<ColoredValueTextVC> (); } return Value; } }
-	private ColoredSelectableVC NotButton { get { if ( _button == null ) { _button = GetComponentInChildren<ColoredSelectableVC> (); } return _button; } }
+	private ColoredSelectableVC SlotButton { get { if ( _button == null ) { _button = GetComponentInChildren<ColoredSelectableVC> (); } return _button; } }
 
 	#endregion
 
@@ -45,7 +45,7 @@ public class CombatAttackSlotVC : MonoBehaviour
 	{
 		IsActive = active;
 
-		NotButton.SetDisabled ( !active );
+		SlotButton.SetDisabled ( !active );
 		if ( !WasApplied )
 		{
 			ValueField.RawValue = 0;

@@ -45,7 +45,7 @@ public class Computer_Bandwidth_Display : MonoBehaviour
         else
         {
             // Example: 3 of 4 gives x = 0.75. A value above max gives a scale above 1.
-            newScale.x = ((float)_value) / ((float)_Max);
+            newScale.x = ((float)_value) / _Max;
         }
 
         bar.localScale = newScale;
