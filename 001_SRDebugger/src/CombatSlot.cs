@@ -107,57 +107,56 @@ public class CombatSlot : MonoBehaviour
 
     public void SetDimmed(bool isToBeDimmed)
     {
-        Text[] componentsInChildren = GetComponentsInChildren<Text>(includeInactive: true);
+        Text[] texts = GetComponentsInChildren<Text>(includeInactive: true);
         if (isToBeDimmed)
         {
             Setup(isToBeEnabled: false);
         }
 
-        Text[] array = componentsInChildren;
-        foreach (Text text in array)
+        foreach (Text text in texts)
         {
             text.enabled = !isToBeDimmed;
         }
 
         // Dimming relies on a child called "Cover"; if it is absent, only a warning and the last
         // child's path are logged.
-        Transform transform = base.transform.Find("Cover");
-        if (transform != null)
+        Transform child = base.transform.Find("Cover");
+        if (child != null)
         {
-            transform.gameObject.SetActive(isToBeDimmed);
+            child.gameObject.SetActive(isToBeDimmed);
             return;
         }
 
         Debug.LogWarning("couldn't find cover on: " + base.transform.Path());
-        transform = base.transform.GetChild(base.transform.childCount - 1);
-        Debug.Log("lastChild: " + transform.Path());
+        child = base.transform.GetChild(base.transform.childCount - 1);
+        Debug.Log("lastChild: " + child.Path());
     }
 
     private void SetHalfVisible(Transform onTransform, bool isToBeDimmed)
     {
-        Text component = onTransform.GetComponent<Text>();
-        if (component != null)
+        Text text = onTransform.GetComponent<Text>();
+        if (text != null)
         {
-            component.color = component.color.WithAlpha(isToBeDimmed ? 0.4f : 1f);
-            component.enabled = !isToBeDimmed;
+            text.color = text.color.WithAlpha(isToBeDimmed ? 0.4f : 1f);
+            text.enabled = !isToBeDimmed;
         }
 
-        Image component2 = onTransform.GetComponent<Image>();
-        if (component2 != null)
+        Image image = onTransform.GetComponent<Image>();
+        if (image != null)
         {
-            component2.color = component2.color.WithAlpha(isToBeDimmed ? 0.4f : 1f);
+            image.color = image.color.WithAlpha(isToBeDimmed ? 0.4f : 1f);
         }
 
-        ColoredText component3 = GetComponent<ColoredText>();
-        if (component3 != null)
+        ColoredText coloredText = GetComponent<ColoredText>();
+        if (coloredText != null)
         {
-            component3.enabled = !isToBeDimmed;
+            coloredText.enabled = !isToBeDimmed;
         }
 
-        ColoredButton component4 = GetComponent<ColoredButton>();
-        if (component4 != null)
+        ColoredButton coloredButton = GetComponent<ColoredButton>();
+        if (coloredButton != null)
         {
-            component4.enabled = !isToBeDimmed;
+            coloredButton.enabled = !isToBeDimmed;
         }
 
         foreach (Transform item in onTransform)
