@@ -102,12 +102,12 @@ public class CombatPanelVC : UpdatableVC
             // The ten round switches show one decade at a time. Round 23 gives floor(22 / 10) * 10
             // = 20, so they read 21 to 30. In round 99 the last switch would read 100, so it shows
             // "X".
-            int num = (1 + i) + Mathf.FloorToInt((_currentRound.number - 1) / 10f) * 10;
+            int switchNumber = (1 + i) + Mathf.FloorToInt((_currentRound.number - 1) / 10f) * 10;
             _roundSwitches[i].Toggle.isOn = false;
 
-            if (num < 100)
+            if (switchNumber < 100)
             {
-                _roundSwitches[i].Number.text = "" + num;
+                _roundSwitches[i].Number.text = "" + switchNumber;
             }
             else
             {
@@ -438,17 +438,17 @@ public class CombatPanelVC : UpdatableVC
     {
         if (combatRoundSwitch.Toggle.isOn && !_blockRoundToggles)
         {
-            int num = _currentRound.number;
+            int leftNumber = _currentRound.number;
             com.torbelio.Traveller.DataModel.CombatRound leftRound = _currentRound;
             // Sets the number one below the picked round so that NextRound's +1 lands on it. In
             // round 23, the fifth switch gives 4 + 20 = 24, then 25. The round left, saved by
             // NextRound, gets its own number back. Only moving forward blinks the round button.
             _currentRound.number = _roundSwitches.IndexOf(combatRoundSwitch);
-            _currentRound.number += Mathf.FloorToInt((num - 1) / 10f) * 10;
+            _currentRound.number += Mathf.FloorToInt((leftNumber - 1) / 10f) * 10;
 
             NextRound();
-            leftRound.number = num;
-            if (num < _currentRound.number)
+            leftRound.number = leftNumber;
+            if (leftNumber < _currentRound.number)
             {
                 _roundButton.Blink();
             }
@@ -577,9 +577,9 @@ public class CombatPanelVC : UpdatableVC
         int injuredAttributes = DataModel.Character.CountInjuredAttributes(attrsToHeal);
 
         // Heal is enabled only when End, Str or Dex is injured and the character is conscious.
-        // "disabled" holds that enabled condition.
-        bool disabled = injuredAttributes > 0 && DataModel.Character.States().Contains(com.torbelio.Traveller.DataModel.ManualHealthState.STATE_Conscious);
-        _healBtn.SetDisabled(!disabled);
+        // "canHeal" holds that enabled condition.
+        bool canHeal = injuredAttributes > 0 && DataModel.Character.States().Contains(com.torbelio.Traveller.DataModel.ManualHealthState.STATE_Conscious);
+        _healBtn.SetDisabled(!canHeal);
     }
 
     public void OnHealBtn()
