@@ -160,7 +160,7 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 			// get attack slot value
 			int i = _damageSlots.IndexOf ( slot );
 			// Assumes damage and attack slots are parallel lists with the same index per attack.
-			int v = _attackSlots[i].ValueField.RawValue;
+			int attackValue = _attackSlots[i].ValueField.RawValue;
 		}
 	}
 
@@ -243,9 +243,9 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 				{
 					slot.Setup ( null );
 				}
-				foreach ( AttackModeToggle t in ModeToggles )
+				foreach ( AttackModeToggle toggle in ModeToggles )
 				{
-					t.SetInteractable ( false );
+					toggle.SetInteractable ( false );
 				}
 				// There are five attack and damage slots, and both lists are indexed 0 to 4.
 				for ( int i = 0; i < 5; i++ )
@@ -256,9 +256,9 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 		}
 		else
 		{
-			foreach ( AttackModeToggle t in ModeToggles )
+			foreach ( AttackModeToggle toggle in ModeToggles )
 			{
-				t.SetInteractable ( false );
+				toggle.SetInteractable ( false );
 			}
 
 			for ( int i = 0; i < 5; i++ )
@@ -272,15 +272,15 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 		for ( int i = 0; i < 5; i++ )
 		{
 			// if corresponding attack slot was applied - enable damage slot
-			bool en = _attackSlots[i].IsActive && _attackSlots[i].WasApplied && _attackSlots[i].ValueField.RawValue >= 0;
-			_damageSlots[i].Setup ( en );
+			bool isDamageEnabled = _attackSlots[i].IsActive && _attackSlots[i].WasApplied && _attackSlots[i].ValueField.RawValue >= 0;
+			_damageSlots[i].Setup ( isDamageEnabled );
 		}
 
 		// if no eligible weapon, but Natural (or Unarmed) attack - activate
 		// if first attack is negative(-1, -2,...) - allow user to click Apply button
-		bool l = _attackSlots[0].ValueField.RawValue < 0
+		bool canApply = _attackSlots[0].ValueField.RawValue < 0
 					|| ( _damageSlots[0].IsActive && _damageSlots[0].WasApplied );
-		_applyBtn.SetDisabled ( !l );
+		_applyBtn.SetDisabled ( !canApply );
 	}
 
 	private void SetupForSelectedWeapon ( WeaponDM weapon )
@@ -288,16 +288,15 @@ public class CombatAttackSelectionPanelVC : UpdatableVC
 		Debug.LogFormat ( "selected: {0}, auto: {1}, autoAttacks: {2}, burstRounds: {3}", weapon.Name, weapon.IsAutomatic, weapon.AttacksInAutoMode, weapon.RoundsPerBurst );
 
 		// setup mode btns
-		foreach ( AttackModeToggle t in ModeToggles )
+		foreach ( AttackModeToggle toggle in ModeToggles )
 		{
-			AttackMode mode = t.Mode;
-			switch ( mode )
+			switch ( toggle.Mode )
 			{
-				case AttackMode.SINGLE: t.SetInteractable ( true ); break;
-				case AttackMode.RELOAD: t.SetInteractable ( false ); break;
-				case AttackMode.BURST: t.SetInteractable ( weapon.IsAutomatic ); break;
-				case AttackMode.AUTO: t.SetInteractable ( weapon.IsAutomatic ); break;
-				default: Debug.LogError ( "unknown mode toggle: " + t.Mode.ToString () ); return;
+				case AttackMode.SINGLE: toggle.SetInteractable ( true ); break;
+				case AttackMode.RELOAD: toggle.SetInteractable ( false ); break;
+				case AttackMode.BURST: toggle.SetInteractable ( weapon.IsAutomatic ); break;
+				case AttackMode.AUTO: toggle.SetInteractable ( weapon.IsAutomatic ); break;
+				default: Debug.LogError ( "unknown mode toggle: " + toggle.Mode.ToString () ); return;
 			}
 		}
 

@@ -41,14 +41,14 @@ public static class CombatConverter
 	{
 		var result = new List<CombatActions>();
 
-		foreach(var a in minorActions)
+		foreach(var minorAction in minorActions)
 		{
-			result.Add( minorPairs[a] );
+			result.Add( minorPairs[minorAction] );
 		}
 
-		foreach(var b in majorActions)
+		foreach(var majorAction in majorActions)
 		{
-			result.Add( majorPairs[b] );
+			result.Add( majorPairs[majorAction] );
 		}
 
 		return result;
@@ -58,13 +58,13 @@ public static class CombatConverter
 	{
 		var result = new List<CombatMinorAction>();
 
-		foreach(var a in actions)
+		foreach(var action in actions)
 		{
 			// Actions with no minor entry, such as the major ones, are skipped; each lookup scans
 			// the whole map.
-			if ( minorPairs.ContainsValue(a) == true )
+			if ( minorPairs.ContainsValue(action) == true )
 			{
-				var key = minorPairs.First(pair => pair.Value == a).Key;
+				var key = minorPairs.First(pair => pair.Value == action).Key;
 				result.Add(key);
 			}
 		}
@@ -76,12 +76,12 @@ public static class CombatConverter
 	{
 		var result = new List<CombatMajorAction>();
 
-		foreach(var a in actions)
+		foreach(var action in actions)
 		{
-			if ( majorPairs.ContainsValue(a) == true )
+			if ( majorPairs.ContainsValue(action) == true )
 			{
 				// Values are unique, so First always returns the one matching key.
-				var key = majorPairs.First(pair => pair.Value == a).Key;
+				var key = majorPairs.First(pair => pair.Value == action).Key;
 				result.Add(key);
 			}
 		}
