@@ -67,16 +67,16 @@ public class ContactsListingVC : ListingBaseVC
 
     protected override TableCellVC SetupCell(TableCellVC cell, int index)
     {
-        ContactsTableCellVC skillsTableCellVC = (ContactsTableCellVC)cell;
+        ContactsTableCellVC contactsCell = (ContactsTableCellVC)cell;
         List<ContactDM> contacts = new List<ContactDM>();
 
         for (int i = 0; i < 9; i++)
         {
             // Section 2 covers contacts 18 to 26. Past the end, the section is shorter.
-            int counter = i + (index * 9);
-            if (counter < _contacts.Count)
+            int contactIndex = i + (index * 9);
+            if (contactIndex < _contacts.Count)
             {
-                ContactDM contact = _contacts[counter];
+                ContactDM contact = _contacts[contactIndex];
                 contacts.Add(contact);
             }
         }
@@ -84,11 +84,11 @@ public class ContactsListingVC : ListingBaseVC
         // This is -1 when the selection is on another section, so no row there shows as selected.
         int selectedIndex = contacts.IndexOf(_selectedContact);
 
-        skillsTableCellVC.Setup<ContactDM>(_tableRowsGroup, OnRowWasSelected, contacts, selectedIndex);
+        contactsCell.Setup<ContactDM>(_tableRowsGroup, OnRowWasSelected, contacts, selectedIndex);
 
-        skillsTableCellVC.HighlightColumn(FindSortedColumnIndex());
+        contactsCell.HighlightColumn(FindSortedColumnIndex());
 
-        return skillsTableCellVC;
+        return contactsCell;
     }
 
     public override void OnRowWasSelected(SegmentedTableCellSubcellVC row)

@@ -25,14 +25,14 @@ public class EquipmentListVC : BaseEquipmentListVC
         Debug.Log("SetCategories");
         _categoryDropdown.options.Clear();
         _categoryDropdown.options.Add(new Dropdown.OptionData("All Categories"));
-        foreach (string c in DataModel.EquipmentCategories())
+        foreach (string category in DataModel.EquipmentCategories())
         {
             // Matching is case-insensitive on substrings, so any category name containing these
             // words is hidden from the inventory dropdown.
-            string lower = c.ToLowerInvariant();
+            string lower = category.ToLowerInvariant();
             if (!(lower.Contains("weapon") || lower.Contains("wpn") || lower.Contains("software") || lower.Contains("ammunition")))
             {
-                _categoryDropdown.options.Add(new Dropdown.OptionData(c));
+                _categoryDropdown.options.Add(new Dropdown.OptionData(category));
             }
         }
     }
@@ -155,13 +155,13 @@ public class EquipmentListVC : BaseEquipmentListVC
         Debug.Log("FilterEquipement");
         // Augmentations are saved first so that any the weapon and category exclusions remove are
         // added back below.
-        List<EquipmentDM> battleDress = allEquipment.Where(e => (e.rawData is IAugmentation)).ToList();
+        List<EquipmentDM> augmentations = allEquipment.Where(e => (e.rawData is IAugmentation)).ToList();
 
         allEquipment = EquipmentFilter.ExcludeWeapons(allEquipment);
         allEquipment = EquipmentFilter.ExcludeCategory(allEquipment, "Software");
         allEquipment = EquipmentFilter.ExcludeCategory(allEquipment, "Ammunition");
         // The Contains check stops augmentations that survived filtering from being added twice.
-        allEquipment.AddRange(battleDress.Where(a => !allEquipment.Contains(a)));
+        allEquipment.AddRange(augmentations.Where(a => !allEquipment.Contains(a)));
 
         //remove ammo
         List<EquipmentDM> allToRemove = new List<EquipmentDM>();
