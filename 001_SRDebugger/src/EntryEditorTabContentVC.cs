@@ -111,9 +111,9 @@ public class EntryEditorTabContentVC : TabContentVC
 		var attachments = FindAttachments();
 		if (attachments != null)
 		{
-			foreach (var entry in attachments.Contents)
+			foreach (var picture in attachments.Contents)
 			{
-				pngBytes.Add(entry);
+				pngBytes.Add(picture);
 			}
 
 
@@ -135,17 +135,17 @@ public class EntryEditorTabContentVC : TabContentVC
 	}
 
 	/// <summary>
-	/// Empty arrays are dropped, then one empty slot is appended at the end if there are fewer than
-	/// five pictures; with two pictures the list becomes three items.
+	/// Empty arrays are dropped, then empty slots are appended until there are five pictures; with
+	/// two pictures the list becomes five items.
 	/// </summary>
 	void OnAttachmentsApplied(List<byte[]> pngBytes)
 	{
-		NonLicensedAssetContainer<byte[]> entryShip = FindAttachments();
-		if (entryShip != null)
+		NonLicensedAssetContainer<byte[]> oldAttachments = FindAttachments();
+		if (oldAttachments != null)
 		{
 			// The old container is removed first so the entry never holds two PRIVATE picture
 			// sets.
-			_entry.RemoveChild(entryShip);
+			_entry.RemoveChild(oldAttachments);
 		}
 		List<byte[]> pngBytesCorrected = new List<byte[]>();
 		foreach (var item in pngBytes)
