@@ -170,14 +170,14 @@ public class DataManagerAdapter : IDataModel {
     /// </summary>
     public static List<ISkill> FindParentSkills(List<ISkill> allSkills)
     {
-        List<ISkill> all = new List<ISkill>();
+        List<ISkill> specializations = new List<ISkill>();
 
         foreach(ISkill skill in allSkills)
-            foreach(ISkill des in skill.SpecializationSkills)
-                all.Add(des);
+            foreach(ISkill specialization in skill.SpecializationSkills)
+                specializations.Add(specialization);
         
         List<ISkill> parents = new List<ISkill>(allSkills);
-        foreach(ISkill child in all)
+        foreach(ISkill child in specializations)
             parents.Remove(child);
 
         return parents;

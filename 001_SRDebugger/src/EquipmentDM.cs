@@ -162,17 +162,17 @@ public class EquipmentDM
     /// </summary>
     public List<string> AllowedUpgradeCategories()
     {
-        List<string> cat = new List<string>();
+        List<string> categories = new List<string>();
 
         if (rawData is IUpgradable)
         {
-            List<string> a = (rawData as IUpgradable).AllowedUpgradeCategories;
-            if (a != null)
+            List<string> allowed = (rawData as IUpgradable).AllowedUpgradeCategories;
+            if (allowed != null)
             {
-                cat.AddRange(a);
+                categories.AddRange(allowed);
             }
         }
-        return cat;
+        return categories;
     }
 
     public void Rename(string newName)
