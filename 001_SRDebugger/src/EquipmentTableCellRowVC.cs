@@ -51,7 +51,7 @@ public class EquipmentTableCellRowVC : SegmentedTableCellSubcellWithTextColumnsV
         Highlight(isOwned);
     }
 
-    private void Highlight(bool yes)
+    private void Highlight(bool highlighted)
     {
         var column = Columns[0];
 
@@ -59,14 +59,14 @@ public class EquipmentTableCellRowVC : SegmentedTableCellSubcellWithTextColumnsV
         // contrast whether or not the item is highlighted.
         if (GetComponent<Toggle>().isOn)
         {
-            column.color = yes ? UIColorValues.Color(UIColor.BLACK) : UIColorValues.Color(UIColor.NAVY);
+            column.color = highlighted ? UIColorValues.Color(UIColor.BLACK) : UIColorValues.Color(UIColor.NAVY);
         }
         else
         {
-            column.color = yes ? UIColorValues.Color(UIColor.WHITE) : UIColorValues.Color(UIColor.BLUE_LIGHT);
+            column.color = highlighted ? UIColorValues.Color(UIColor.WHITE) : UIColorValues.Color(UIColor.BLUE_LIGHT);
         }
 
-        column.fontStyle = yes ? FontStyle.Italic : FontStyle.Normal;
+        column.fontStyle = highlighted ? FontStyle.Italic : FontStyle.Normal;
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ public class EquipmentTableCellVC : SegmentedTableCellWithTextColumnsVC
     /// </summary>
     protected override void SetupSubcell<T>(int index, List<T> data)
     {
-        var holdme = data[index] as EquipmentDM;
+        var equipment = data[index] as EquipmentDM;
         var rowToSetup = (EquipmentTableCellRowVC)_subcells[index];
 
         foreach (var d in data)
@@ -22,16 +22,16 @@ public class EquipmentTableCellVC : SegmentedTableCellWithTextColumnsVC
             }
         }
 
-        rowToSetup.Columns[0].text = holdme.Name;
+        rowToSetup.Columns[0].text = equipment.Name;
         // Zero mass shows "-" instead of "0"; other masses are rounded, e.g. 2.5 becomes "2" under
         // Unity's round-half-to-even.
-        rowToSetup.Columns[1].text = holdme.Mass != 0
-            ? Mathf.RoundToInt(holdme.Mass).ToString()
+        rowToSetup.Columns[1].text = equipment.Mass != 0
+            ? Mathf.RoundToInt(equipment.Mass).ToString()
             : "-";
-        rowToSetup.Columns[2].text =  holdme.TechLevel.ToString();
-        rowToSetup.Columns[3].text = holdme.Cost != 0 ? Utility.formatCost(holdme.Cost) : "-";
+        rowToSetup.Columns[2].text =  equipment.TechLevel.ToString();
+        rowToSetup.Columns[3].text = equipment.Cost != 0 ? Utility.formatCost(equipment.Cost) : "-";
         // Set last so HighlightIfEquipped/HighlightIfOwned see the item this row now shows.
-        rowToSetup.Presented = holdme;
+        rowToSetup.Presented = equipment;
 
     }
 }
