@@ -97,7 +97,7 @@ public class FFD_Attack_MainScreen : MonoBehaviour
 
         // A consumable weapon that is not rechargeable is dropped after one use, after any ammo on
         // it has been spent.
-        if (weaponitem is ConsumableWeapon ww && !ww.Rechargable)
+        if (weaponitem is ConsumableWeapon consumableWeapon && !consumableWeapon.Rechargable)
         {
             character.DropEquipment(weaponitem);
         }
@@ -334,10 +334,10 @@ public class FFD_Attack_MainScreen : MonoBehaviour
          return 0;
      }
 
-     public IEnumerator DelaySubWeaponClicks(int x, int y)
+     public IEnumerator DelaySubWeaponClicks(int groupIndex, int subWeaponIndex)
      {
-         weaponSubWindow.equipmentList.JumpTo(x);
-         weaponSubWindow.subWeaponList.JumpTo(y);
+         weaponSubWindow.equipmentList.JumpTo(groupIndex);
+         weaponSubWindow.subWeaponList.JumpTo(subWeaponIndex);
 
          yield return null;
      }

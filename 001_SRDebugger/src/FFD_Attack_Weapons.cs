@@ -203,18 +203,18 @@ public class FFD_Attack_Weapons : MonoBehaviour
       //Rifle,Pistol,MachinePistol,SMG,MachineGun, etc.____________________________________
       else if (subEquipment is IAutomaticWeapon)
       {
-        IAutomaticWeapon b = (IAutomaticWeapon)subEquipment;
+        IAutomaticWeapon autoWeapon = (IAutomaticWeapon)subEquipment;
 
         //Full Ammo Clips________________________________________________________________
-        int ammoCount = b.ConsumableLoaded.CurrentAmount;
-        int maxAmmo = b.ConsumableLoaded.MaxAmount;
+        int ammoCount = autoWeapon.ConsumableLoaded.CurrentAmount;
+        int maxAmmo = autoWeapon.ConsumableLoaded.MaxAmount;
         // Fractions of a full clip. Example: 20 of 30 rounds with AutoRating 4 gives preAmt 0.667,
         // single -0.033, burst -0.133, full auto -0.4 (three times the burst). A MaxAmount of 0
         // would divide by zero here.
-        float preAmt = (float)ammoCount / (float)maxAmmo;
-        float singleAmt = 1.0f / (float)maxAmmo;
-        float burstAmt = (float)b.AutoRating / (float)maxAmmo;
-        float fullAmt = ((float)b.AutoRating * 3.0f) / (float)maxAmmo;
+        float preAmt = (float)ammoCount / maxAmmo;
+        float singleAmt = 1.0f / maxAmmo;
+        float burstAmt = (float)autoWeapon.AutoRating / maxAmmo;
+        float fullAmt = ((float)autoWeapon.AutoRating * 3.0f) / maxAmmo;
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Reload, true, preAmt, 1);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Single, true, preAmt, -singleAmt);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Burst, true, preAmt, -burstAmt);
@@ -230,8 +230,8 @@ public class FFD_Attack_Weapons : MonoBehaviour
 
         int ammoCount = weapon.ConsumableLoaded.CurrentAmount;
         int maxAmmo = weapon.ConsumableLoaded.MaxAmount;
-        float preAmt = (float)ammoCount / (float)maxAmmo;
-        float singleAmt = 1.0f / (float)maxAmmo;
+        float preAmt = (float)ammoCount / maxAmmo;
+        float singleAmt = 1.0f / maxAmmo;
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Reload, true, preAmt, 1);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Single, true, preAmt, -singleAmt);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Burst, false, 0, 0);
@@ -323,15 +323,15 @@ public class FFD_Attack_Weapons : MonoBehaviour
       //Rifle,Pistol,MachinePistol,SMG,MachineGun, etc.____________________________________
       else if (subEquipment is IAutomaticWeapon)
       {
-        IAutomaticWeapon b = (IAutomaticWeapon)subEquipment;
+        IAutomaticWeapon autoWeapon = (IAutomaticWeapon)subEquipment;
 
         //Full Ammo Clips________________________________________________________________
-        int ammoCount = b.ConsumableLoaded.CurrentAmount;
-        int maxAmmo = b.ConsumableLoaded.MaxAmount;
-        float preAmt = (float)ammoCount / (float)maxAmmo;
-        float singleAmt = 1.0f / (float)maxAmmo;
-        float burstAmt = (float)b.AutoRating / (float)maxAmmo;
-        float fullAmt = ((float)b.AutoRating * 3.0f) / (float)maxAmmo;
+        int ammoCount = autoWeapon.ConsumableLoaded.CurrentAmount;
+        int maxAmmo = autoWeapon.ConsumableLoaded.MaxAmount;
+        float preAmt = (float)ammoCount / maxAmmo;
+        float singleAmt = 1.0f / maxAmmo;
+        float burstAmt = (float)autoWeapon.AutoRating / maxAmmo;
+        float fullAmt = ((float)autoWeapon.AutoRating * 3.0f) / maxAmmo;
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Reload, true, preAmt, 1);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Single, true, preAmt, -singleAmt);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Burst, true, preAmt, -burstAmt);
@@ -344,8 +344,8 @@ public class FFD_Attack_Weapons : MonoBehaviour
 
         int ammoCount = weapon.ConsumableLoaded.CurrentAmount;
         int maxAmmo = weapon.ConsumableLoaded.MaxAmount;
-        float preAmt = (float)ammoCount / (float)maxAmmo;
-        float singleAmt = 1.0f / (float)maxAmmo;
+        float preAmt = (float)ammoCount / maxAmmo;
+        float singleAmt = 1.0f / maxAmmo;
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Reload, true, preAmt, 1);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Single, true, preAmt, -singleAmt);
         mainScreen.methodSubWindow.SetMode(FFD_Attack_Method.AttackModes.Burst, false, 0, 0);
@@ -381,10 +381,10 @@ public class FFD_Attack_Weapons : MonoBehaviour
       //Rifle,Pistol,MachinePistol,SMG,MachineGun, etc.____________________________________
       else if (_weapon is IAutomaticWeapon)
       {
-        IAutomaticWeapon weaponA = (IAutomaticWeapon)_weapon;
+        IAutomaticWeapon autoWeapon = (IAutomaticWeapon)_weapon;
         int single = 1;
-        int burst = weaponA.AutoRating;
-        int full = weaponA.AutoRating * 3;
+        int burst = autoWeapon.AutoRating;
+        int full = autoWeapon.AutoRating * 3;
         if (_mode == FFD_Attack_Method.AttackModes.Single) { return single; }
         if (_mode == FFD_Attack_Method.AttackModes.Burst) { return burst; }
         if (_mode == FFD_Attack_Method.AttackModes.Fullauto) { return full; }
