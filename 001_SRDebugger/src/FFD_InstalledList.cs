@@ -99,13 +99,13 @@ public class FFD_InstalledList : MonoBehaviour
 
         for (var i = 0; i < softwareList.Count; i++)
         {
-            var q = softwareList[i];
-            var g = new FFD_ListControl.ListFormat();
+            var software = softwareList[i];
+            var format = new FFD_ListControl.ListFormat();
             // The list shows the rating as "current/max", for example "2/3". Column 1 is the one
             // ListButtonClicked rewrites.
-            g.items = new string[2] { q.Name, q.CurrentRating+ "/" + q.MaxRating };
+            format.items = new string[2] { software.Name, software.CurrentRating+ "/" + software.MaxRating };
             listlink.listPrefab = guiSoftwareItem;
-            listlink.LoadData(g);
+            listlink.LoadData(format);
         }
     }
 
@@ -118,11 +118,11 @@ public class FFD_InstalledList : MonoBehaviour
 
         for (var i = 0; i < hardwareList.Count; i++)
         {
-            var q = hardwareList[i];
-            var g = new FFD_ListControl.ListFormat();
-            g.items = new string[1] { q.Name};
+            var option = hardwareList[i];
+            var format = new FFD_ListControl.ListFormat();
+            format.items = new string[1] { option.Name};
             listlink.listPrefab = guiHardwareItem;
-            listlink.LoadData(g);
+            listlink.LoadData(format);
         }
     }
 
@@ -146,8 +146,7 @@ public class FFD_InstalledList : MonoBehaviour
             // The same object is moved, not copied.
             computer.UnloadSoftware(software);
 
-            var newSW = software;
-            mainScreen.owner.RawCharacter.addEquipment(newSW);
+            mainScreen.owner.RawCharacter.addEquipment(software);
         }
 
         if (tablink.index == 1) //hardware
@@ -157,8 +156,7 @@ public class FFD_InstalledList : MonoBehaviour
             Debug.Log(option.InstanceID);
             computer.RemoveOption(option);
 
-            var newOption = option;
-            mainScreen.owner.RawCharacter.addEquipment(newOption);
+            mainScreen.owner.RawCharacter.addEquipment(option);
         }
 
         mainScreen.UpdateGUI();

@@ -42,12 +42,12 @@ public class FFD_ListControl : MonoBehaviour
     /// </summary>
     public void ClearData()
     {
-        FFD_ListItem[] go = listContainer.GetComponentsInChildren<FFD_ListItem>();
-        for (int i = 0; i < go.Length; i++)
+        FFD_ListItem[] listItems = listContainer.GetComponentsInChildren<FFD_ListItem>();
+        for (int i = 0; i < listItems.Length; i++)
         {
-            if (go[i].gameObject.activeInHierarchy)
+            if (listItems[i].gameObject.activeInHierarchy)
             {
-                Destroy(go[i].gameObject);
+                Destroy(listItems[i].gameObject);
             }
         }
 
