@@ -35,10 +35,10 @@ public class FFD_ShiftingScrollWindow : FFD_ListControl {
 	public override void LoadData(List<ListFormat> _data, int index = 0) {
 		Debug.Log("LoadData items: " + _data.Count.ToString());
 		
-		RectTransform rt = this.scrolllink.viewport as RectTransform;
+		RectTransform rt = this.scrolllink.viewport;
 		this.windowheight = rt.rect.height;
 
-		RectTransform rti = this.listPrefab.GetComponent<RectTransform>() as RectTransform;
+		RectTransform rti = this.listPrefab.GetComponent<RectTransform>();
 		this.itemheight = rti.rect.height;
 		
 		// Number of blank rows needed on each side so an end item can reach the centre, e.g. a 500
@@ -105,21 +105,21 @@ public class FFD_ShiftingScrollWindow : FFD_ListControl {
 	private void Update() {
 		// pos of content (top=0)
 		// max = content.height - windowheight
-		float yy = this.scrolllink.content.localPosition.y + (this.windowheight/2);
+		float centerY = this.scrolllink.content.localPosition.y + (this.windowheight/2);
 		
-		int added = data.Count + this.bufferindex*2;
+		int rowCount = data.Count + this.bufferindex*2;
 		// Converts the content offset into a fractional item index measured at the viewport
 		// centre.
-		float hhh = yy / this.itemheight + this.data.Count/2;
+		float centerPosition = centerY / this.itemheight + this.data.Count/2;
 		
 		
 		// With an even total row count the centre falls between two rows, so half a row is taken
 		// off before rounding.
-		if(this.isEven(added)) {
-			hhh -= 0.5f;
+		if(this.isEven(rowCount)) {
+			centerPosition -= 0.5f;
 		}
 		
-		int cnt_index = Mathf.RoundToInt(hhh);
+		int cnt_index = Mathf.RoundToInt(centerPosition);
 		
 		// check range
 		if(cnt_index < 0 || cnt_index >= this.data.Count) {
@@ -146,7 +146,7 @@ public class FFD_ShiftingScrollWindow : FFD_ListControl {
 			 * 5 items -> 0, .25, .50, .75, 1
 			 *         -> 0, .20, .40, .60, .80, 1
 			 */
-			float cellsize = 1f/(float)this.data.Count;
+			float cellsize = 1f/this.data.Count;
 			// Normalized position runs 1 at the top to 0 at the bottom, so the index is inverted
 			// and shifted half a cell to its centre, e.g. 5 items and index 0 give 1 - 0.1 = 0.9.
 			this.scrolllink.verticalNormalizedPosition = 1 - ((float)this.jumpIndex * cellsize + (cellsize/2));
@@ -160,29 +160,29 @@ public class FFD_ShiftingScrollWindow : FFD_ListControl {
 			if(!this.dragging) {
 				// Signed distance from the centre line to the selected row, used below to ease
 				// toward it.
-				float dist = hhh - index;
+				float dist = centerPosition - index;
 				
 				// A pending click target takes priority over overshoot and snapping and moves at a
 				// fixed rate until reached.
-				if(this.ClickedIndex != -1 && hhh > this.ClickedIndex) {
+				if(this.ClickedIndex != -1 && centerPosition > this.ClickedIndex) {
 					this.scrolllink.StopMovement();
 					this.scrolllink.verticalNormalizedPosition += 2 * Time.deltaTime;
 				}
-				else if(this.ClickedIndex != -1 && hhh < this.ClickedIndex) {
+				else if(this.ClickedIndex != -1 && centerPosition < this.ClickedIndex) {
 					this.scrolllink.StopMovement();
 					this.scrolllink.verticalNormalizedPosition -= 2 * Time.deltaTime;
 				}			
-				else if(hhh > this.data.Count - 1) {
+				else if(centerPosition > this.data.Count - 1) {
 					// overshoot
-					float overshoot = Mathf.Abs(hhh - (this.data.Count-1));
+					float overshoot = Mathf.Abs(centerPosition - (this.data.Count-1));
 					
 					this.scrolllink.StopMovement();
 					// Pull-back speed grows with how far the list has overshot the last item.
 					this.scrolllink.verticalNormalizedPosition += 2 * overshoot * Time.deltaTime;
 				}
-				else if(hhh < 0) {
+				else if(centerPosition < 0) {
 					// overshoot
-					float overshoot = Mathf.Abs(hhh);
+					float overshoot = Mathf.Abs(centerPosition);
 					
 					this.scrolllink.StopMovement();
 					this.scrolllink.verticalNormalizedPosition -= 2 * overshoot * Time.deltaTime;
