@@ -67,37 +67,36 @@ public class FFD_SkillScreen : MonoBehaviour
 
     public void DisplaySkills(string _catagory, string _search)
     {
-        System.Collections.Generic.List<ISkill> sList = this.skillsToDisplay;
         // skills is refilled in display order, so a list row index maps straight to an entry in
         // skills.
         skills.Clear();
         skillList.ClearData();
-        for (var i = 0; i < sList.Count; i++)
+        for (var i = 0; i < skillsToDisplay.Count; i++)
         {
-            var q = sList[i];
+            var skill = skillsToDisplay[i];
 
-            System.Collections.Generic.List<string> qC = q.Categories;
+            System.Collections.Generic.List<string> skillCategories = skill.Categories;
             if (_catagory == "")  //"All Categories"
             {
                 // The search is a case-insensitive substring match on the name. An empty search
                 // matches everything.
-                if (_search == "" || q.Name.ToLower().IndexOf(_search.ToLower()) != -1)
+                if (_search == "" || skill.Name.ToLower().IndexOf(_search.ToLower()) != -1)
                 {
-                    skills.Add(q);
-                    FFD_ListControl.ListFormat g = new FFD_ListControl.ListFormat();
-                    g.items = new string[1] {q.Name};
-                    skillList.LoadData(g);
+                    skills.Add(skill);
+                    FFD_ListControl.ListFormat format = new FFD_ListControl.ListFormat();
+                    format.items = new string[1] {skill.Name};
+                    skillList.LoadData(format);
                 }
             }
             else
             {
-                if (qC.Contains(_catagory))
-                    if (_search == "" || q.Name.ToLower().IndexOf(_search.ToLower()) != -1)
+                if (skillCategories.Contains(_catagory))
+                    if (_search == "" || skill.Name.ToLower().IndexOf(_search.ToLower()) != -1)
                     {
-                        skills.Add(q);
-                        FFD_ListControl.ListFormat g = new FFD_ListControl.ListFormat();
-                        g.items = new string[1] { q.Name };
-                        skillList.LoadData(g);
+                        skills.Add(skill);
+                        FFD_ListControl.ListFormat format = new FFD_ListControl.ListFormat();
+                        format.items = new string[1] { skill.Name };
+                        skillList.LoadData(format);
                     }
             }
         }

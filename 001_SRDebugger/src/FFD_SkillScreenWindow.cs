@@ -76,13 +76,11 @@ public class FFD_SkillScreenWindow : MonoBehaviour {
 	/// </summary>
 	public void DisplaySkills(string _catagory, string _search) {
 
-		List<ISkill> tempSkillList = skillsToDisplay;
-
 		skills.Clear();
 		skillList.ClearData();
 		
-		for (int i = 0; i < tempSkillList.Count; i++) {
-			ISkill _skill = tempSkillList[i];
+		for (int i = 0; i < skillsToDisplay.Count; i++) {
+			ISkill _skill = skillsToDisplay[i];
 			List<string> _cats = _skill.Categories;
 			if (_catagory == "" || _cats.Contains(_catagory)) {
 				if (_search == "" || _skill.Name.ToLower().IndexOf(_search.ToLower()) != -1)
@@ -98,8 +96,8 @@ public class FFD_SkillScreenWindow : MonoBehaviour {
 	}
 	
 	public void ChooseCatagory(int _index) {
-		string tempString = catagory.options[_index].text;
-		ChooseCatagory(tempString);
+		string categoryName = catagory.options[_index].text;
+		ChooseCatagory(categoryName);
 	
 	}
 	
@@ -111,17 +109,17 @@ public class FFD_SkillScreenWindow : MonoBehaviour {
 	}
 	
 	public void SearchUpdate(){
-		string tempString = catagory.options[catagory.value].text;
-		ChooseCatagory(tempString);
+		string categoryName = catagory.options[catagory.value].text;
+		ChooseCatagory(categoryName);
 	}
 	
 	public void ChooseSkill() {
-		int tempInt = skillList.index;
+		int selectedIndex = skillList.index;
 		chosenskill = null;
 		// Any index outside the filtered list, including -1 for no selection, clears the choice
 		// and restores the prompt text.
-		if (tempInt < skills.Count && tempInt >= 0) {
-			chosenskill = skills[tempInt];
+		if (selectedIndex < skills.Count && selectedIndex >= 0) {
+			chosenskill = skills[selectedIndex];
 		}
 		
 		if(chosenskill != null) {
