@@ -62,15 +62,15 @@ public class FFD_General_Store : MonoBehaviour
 		
 		// The store list is filtered by search text ignoring case; upgradeStoreList rows line up
 		// with list rows for Purchase_Sell.
-		List<IEquipmentOption> _strings = Utility.GetAvailableOptions(upgrade, false);
+		List<IEquipmentOption> availableOptions = Utility.GetAvailableOptions(upgrade, false);
 		
 		upgradeStoreList.Clear();
 		string _search = searchString.text;
-		for(int i=0; i<_strings.Count; i++)
+		for(int i=0; i<availableOptions.Count; i++)
 		{
-			if(_search == "" || ( _strings[i].Name.ToLower().IndexOf(_search.ToLower()) != -1) )
+			if(_search == "" || ( availableOptions[i].Name.ToLower().IndexOf(_search.ToLower()) != -1) )
 			{
-				upgradeStoreList.Add(_strings[i]);
+				upgradeStoreList.Add(availableOptions[i]);
 			}
 			
 		}
@@ -236,11 +236,11 @@ public class FFD_General_Store : MonoBehaviour
 			// Selling pays the price for this item, takes the option off the item and also removes
 			// it from the inventory.
 			IEquipmentOption _upgrade = upgradeCharacterList[listlink.index];
-			IUpgradable computer = mainScreen.item.GetUpgradable();
-			int _price = _upgrade.CalculatePrice(computer);
+			IUpgradable upgradable = mainScreen.item.GetUpgradable();
+			int _price = _upgrade.CalculatePrice(upgradable);
 			mainScreen.owner.AddCredits(_price);
 			
-			computer.RemoveOption(_upgrade);
+			upgradable.RemoveOption(_upgrade);
 			
 			mainScreen.owner.RawCharacter.removeEquipment(_upgrade);
 			

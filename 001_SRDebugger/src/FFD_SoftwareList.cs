@@ -163,8 +163,7 @@ public class FFD_SoftwareList : MonoBehaviour {
 			IEquipmentOption tempItem = _hardwareList[i];
 			
 				var format = new FFD_ListControl.ListFormat();
-				IUpgradable thissdf = computer;
-				int price = tempItem.CalculatePrice(thissdf);
+				int price = tempItem.CalculatePrice(computer);
 				format.items = new string[] {tempItem.Name, tempItem.TechLevel.ToString(), "Cr. " + price.ToString()};
 				listlink.LoadData(format);
 		}
@@ -268,9 +267,9 @@ public class FFD_SoftwareList : MonoBehaviour {
 		
 		if (mainScreen.GetEquipmentType() == 1) {
 			if(tablink.index == 0) {
-				IEquipmentOption newSoftware = hardwareGameList[listlink.index].Clone();
-				IUpgradable thissdf = mainScreen.item.GetUpgradable();
-				int cost = newSoftware.CalculatePrice(thissdf);
+				IEquipmentOption newHardware = hardwareGameList[listlink.index].Clone();
+				IUpgradable upgradable = mainScreen.item.GetUpgradable();
+				int cost = newHardware.CalculatePrice(upgradable);
 				if(cost > mainScreen.owner.RawCharacter.Credits) {
 					Debug.Log("Not enough credits...");
 					Action<ModalWindow> hintWindowAction = (window) =>
@@ -279,20 +278,20 @@ public class FFD_SoftwareList : MonoBehaviour {
 					};
 					NavigationManager._instance.ShowModalWindow(ModalID.HINT, hintWindowAction);
 				} else {
-					newSoftware.InstanceID = Guid.NewGuid();
+					newHardware.InstanceID = Guid.NewGuid();
 					mainScreen.owner.SubtractCredits(cost);
 					Debug.Log("Item count: " + mainScreen.owner.RawCharacter.Equipment.Count.ToString());
-					mainScreen.owner.RawCharacter.addEquipment(newSoftware);
+					mainScreen.owner.RawCharacter.addEquipment(newHardware);
 					Debug.Log("Item count: " + mainScreen.owner.RawCharacter.Equipment.Count.ToString());
 					mainScreen.UpdateGUI();
 				}
 			}
 			if(tablink.index == 1) {
 				IEquipmentOption selected = hardwareCharacterList[listlink.index];
-				IUpgradable thissdf = mainScreen.item.GetUpgradable();
+				IUpgradable upgradable = mainScreen.item.GetUpgradable();
 				// The refund is the price worked out against the current upgradable, so it can
 				// differ from what was paid if the computer has changed.
-				int cost = selected.CalculatePrice(thissdf);
+				int cost = selected.CalculatePrice(upgradable);
 				
 				mainScreen.owner.AddCredits(cost);
 				mainScreen.item.GetComputer().RemoveOption(selected);
