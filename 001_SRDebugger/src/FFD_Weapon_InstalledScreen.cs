@@ -347,8 +347,7 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
         IWeapon weapon = mainScreen.item.GetWeapon();
         var item = mainScreen.item;
         IWeapon installed = weaponList[_index];
-        IWeapon _weapon = installed;
-        Consumer consumer = _weapon as Consumer;
+        Consumer consumer = installed as Consumer;
 
 
         NavigationManager nav = Locator.L.Request<ReqNavigationManager, NavigationManager>(new ReqNavigationManager());
@@ -373,8 +372,8 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
 
                     nav.ShowModalWindow(ModalID.RELOAD, (wnd) =>
                     {
-                        Debug.Log("calling manage window Setup() for: RELOAD" + _weapon.Name);
-                        ((ReloadWindow)wnd).Setup(new WeaponDM(_weapon), mainScreen.RefreshPanels);
+                        Debug.Log("calling manage window Setup() for: RELOAD" + installed.Name);
+                        ((ReloadWindow)wnd).Setup(new WeaponDM(installed), mainScreen.RefreshPanels);
                     }, ModalWindowMode.ON_TOP);
                 }
             }
@@ -384,8 +383,8 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
 
                 nav.ShowModalWindow(ModalID.RELOAD, (wnd) =>
                 {
-                    Debug.Log("calling manage window Setup() for: RELOAD" + _weapon.Name);
-                    ((ReloadWindow)wnd).Setup(new WeaponDM(_weapon), mainScreen.RefreshPanels);
+                    Debug.Log("calling manage window Setup() for: RELOAD" + installed.Name);
+                    ((ReloadWindow)wnd).Setup(new WeaponDM(installed), mainScreen.RefreshPanels);
                 }, ModalWindowMode.ON_TOP);
             }
         }
@@ -399,8 +398,8 @@ public class FFD_Weapon_InstalledScreen : MonoBehaviour
             // run after the roll.
             nav.ShowModalWindow(ModalID.ROLL_COMBAT_ATTACK, (wnd) =>
             {
-                Debug.Log("calling manage window Setup() for: RELOAD" + _weapon.Name);
-                ((FFD_AttackWindow)wnd).Setup(0, 0, new WeaponDM(_weapon), mainScreen.RefreshPanels);
+                Debug.Log("calling manage window Setup() for: RELOAD" + installed.Name);
+                ((FFD_AttackWindow)wnd).Setup(0, 0, new WeaponDM(installed), mainScreen.RefreshPanels);
             }, ModalWindowMode.ON_TOP);
         }
 

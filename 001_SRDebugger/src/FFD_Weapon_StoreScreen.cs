@@ -409,7 +409,7 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 
                 // Refund is proportional to the rounds left; e.g. 15 of 30 rounds at Cr. 200 gives
                 // 0.5 * 200 = Cr. 100, truncated toward zero by the int cast.
-                double cost_percent = (double)eq.CurrentAmount / (double)eq.MaxAmount;
+                double cost_percent = (double)eq.CurrentAmount / eq.MaxAmount;
 
                 int refund = (int)(cost_percent * eq.Cost);
 
@@ -428,12 +428,12 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 			return;
 		}
 
-		NavigationManager __instance = Locator.L.Request<ReqNavigationManager, NavigationManager>(new ReqNavigationManager());
+		NavigationManager navManager = Locator.L.Request<ReqNavigationManager, NavigationManager>(new ReqNavigationManager());
 
 		System.Action<ModalWindow> trigger = delegate(ModalWindow window) {
 			(window as DescriptionModalWindow).Setup(namelink.text, descriptionlink.text);
 		};
-		__instance.ShowModalWindow(ModalID.DESCRIPTION, trigger, ModalWindowMode.ON_TOP);
+		navManager.ShowModalWindow(ModalID.DESCRIPTION, trigger, ModalWindowMode.ON_TOP);
 
 	}
 
@@ -686,8 +686,8 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
                 // Before loading, any ammunition already in the weapon is returned to inventory,
                 // given an InstanceID if it lacks one so it can be tracked as its own inventory
                 // entry; exceptions from Unload are ignored.
-                var konsumer = ((IConsumer)sel_item).ConsumableLoaded;
-                if (konsumer is IAmmunition loadedAmmo)
+                var loadedConsumable = ((IConsumer)sel_item).ConsumableLoaded;
+                if (loadedConsumable is IAmmunition loadedAmmo)
                 {
                     if (loadedAmmo.InstanceID == Guid.Empty)
                     {
@@ -859,8 +859,8 @@ public class FFD_Weapon_StoreScreen : MonoBehaviour {
 				
 				IAmmunition sel_equipment = (IAmmunition) bought;
 				
-				var konsumer = ((IMultishotRangedWeapon)sel_item).ConsumableLoaded;
-				if (konsumer is IAmmunition loadedAmmo)
+				var loadedConsumable = ((IMultishotRangedWeapon)sel_item).ConsumableLoaded;
+				if (loadedConsumable is IAmmunition loadedAmmo)
 				{
 					if (loadedAmmo.InstanceID == Guid.Empty)
 					{
