@@ -480,11 +480,11 @@ public class FFD_Battledress_Store : MonoBehaviour {
                 // "requires 3, but ... has 1 left".
                 if (option_ieo is BattleDressMod && item is BattleDress)
                 {
-                    BattleDressMod bdm_bdm = option_ieo as BattleDressMod;
-                    BattleDress bdm_bd = item as BattleDress;
-                    if (bdm_bd.AvailableSlots < bdm_bdm.Slots)
+                    BattleDressMod mod = option_ieo as BattleDressMod;
+                    BattleDress battleDress = item as BattleDress;
+                    if (battleDress.AvailableSlots < mod.Slots)
 
-                        addErrorTest = bdm_bdm.Name + " requires " + bdm_bdm.Slots + ", but " + bdm_bd.Name + " has " + bdm_bd.AvailableSlots + " left.";
+                        addErrorTest = mod.Name + " requires " + mod.Slots + ", but " + battleDress.Name + " has " + battleDress.AvailableSlots + " left.";
                 }
 
                 var ShowHint = new System.Action<ModalWindow>((window) =>

@@ -226,14 +226,14 @@ public class FFD_Computer_SpecialScreen : MonoBehaviour
             // attempt to load contents as image
             try
             {
-                var b = asset.Contents;
-                if (b == null)
+                var bytes = asset.Contents;
+                if (bytes == null)
                     throw new System.Exception("asset.contents is null");
 
                 //HACK: These x/y dimensions don't matter because the call to Texture2d.LoadImage affects the values
                 var image = new Texture2D(4, 4, TextureFormat.ARGB32, false);
                 // LoadImage replaces the 4x4 size with the real size of the image data.
-                return ImageConversion.LoadImage(image, b) ? image : null;
+                return ImageConversion.LoadImage(image, bytes) ? image : null;
             }
             catch (System.Exception)
             {
