@@ -129,7 +129,7 @@ public class FFD_Battledress_MainScreen : MonoBehaviour {
         UpdateGUI();
     }
 
-    public void CloseEdit(bool _b) {
+    public void CloseEdit(bool _saved) {
         Debug.Log("CloseEdit");
         editScreen.gameObject.SetActive(false);
         UpdateGUI();

@@ -125,7 +125,7 @@ public class FFD_Generic_MainScreen : MonoBehaviour
 		UpdateGUI();
 	}
 	
-	public void CloseEdit(bool _b)
+	public void CloseEdit(bool _saved)
 	{
 		Debug.Log("CloseEdit");
 		editScreen.gameObject.SetActive(false);

@@ -137,7 +137,7 @@ public class FFD_MainScreen : MonoBehaviour
         UpdateGUI();
     }
 
-    public void CloseEdit(bool _b)
+    public void CloseEdit(bool _saved)
     {
         Debug.Log("CloseEdit");
 

@@ -144,7 +144,7 @@ public class FFD_MainScreen_Weapons : FFD_MainScreen_Core
         UpdateGUI();
     }
 
-    public void CloseEdit(bool _b)
+    public void CloseEdit(bool _saved)
     {
         Debug.Log("CloseEdit");
         editScreen.gameObject.SetActive(false);
