@@ -44,7 +44,7 @@ public class GameDateModalWindow : ModalWindowInstant
 			int dayValue;
 			// Day range is 0..356 inclusive, so 357 values per year, matching the wrap in
 			// ChangeDayValue.
-			if (!int.TryParse(_dayInput.text, out dayValue) || dayValue < 0 || dayValue > 356)
+			if (!int.TryParse(_dayInput.text, out dayValue) || dayValue < 0 || dayValue > maxDays)
 			{
 				ShowProblem("Wrong day value, Imperial Years are 356 days long.");
 				return;
@@ -52,7 +52,7 @@ public class GameDateModalWindow : ModalWindowInstant
 
 			int yearValue;
 			// Year range matches maxYears, and the buttons clamp to the same bounds.
-			if (!int.TryParse(_yearInput.text, out yearValue) || yearValue < 0 || yearValue > 99999)
+			if (!int.TryParse(_yearInput.text, out yearValue) || yearValue < 0 || yearValue > maxYears)
 			{
 				ShowProblem("Wrong year value, Imperial Callendar starts in year 0 and ends at year 99999");
 				return;
