@@ -370,7 +370,7 @@ public class LoginPanelVC : UpdatableVC
            {
                // Rounds to a whole percent. For example, 512 of 2048 bytes gives 25. Updates are
                // skipped while TotalBytes is 0, which avoids a division by zero.
-               this._screen.UpdateLoadingPercentage(Mathf.RoundToInt((float)arguments.BytesDownloaded/(float)arguments.TotalBytes*100), message);
+               this._screen.UpdateLoadingPercentage(Mathf.RoundToInt((float)arguments.BytesDownloaded/arguments.TotalBytes*100), message);
            }            
         });
         

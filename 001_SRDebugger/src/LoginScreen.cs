@@ -47,10 +47,10 @@ public class LoginScreen : NavigationScreen
         _loadingPanel.ShowGreeting(text);
     }
 	
-	public void ShowAddressablesPanel(bool b, DataModelManager dm)
+	public void ShowAddressablesPanel(bool show, DataModelManager dm)
 	{
-		_addressableDownloadPanel.gameObject.SetActive(b);
-		// Initialize runs even when b is false, so this call always starts a new download wait.
+		_addressableDownloadPanel.gameObject.SetActive(show);
+		// Initialize runs even when show is false, so this call always starts a new download wait.
 		_addressableDownloadPanel.Initialize(dm);        
 	}
 }
