@@ -138,21 +138,21 @@ public class ManagedWeaponPanel : UpdatableVC
 
         // Old clones are destroyed before new ones are made; the template is skipped so it can be
         // cloned again.
-        foreach (Transform transform in AmmoPanelsContainer)
+        foreach (Transform child in AmmoPanelsContainer)
         {
-            if (transform.GetComponent<AmmoPanel>() != AmmoPanelTemplate)
+            if (child.GetComponent<AmmoPanel>() != AmmoPanelTemplate)
             {
-                Destroy(transform.gameObject);
+                Destroy(child.gameObject);
             }
         }
 
         foreach (var wep in componentSource)
         {
-            AmmoPanel item = Instantiate(AmmoPanelTemplate, AmmoPanelsContainer);
-            item.gameObject.SetActive(true);
+            AmmoPanel ammoPanel = Instantiate(AmmoPanelTemplate, AmmoPanelsContainer);
+            ammoPanel.gameObject.SetActive(true);
             // Every entry was added only after an is WeaponDM check, so this cast never yields
             // null.
-            item.Setup(wep as WeaponDM);
+            ammoPanel.Setup(wep as WeaponDM);
         }
     }
 }
