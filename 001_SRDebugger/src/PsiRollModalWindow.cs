@@ -12,16 +12,16 @@ public class PsiRollModalWindow : DraggableAttributeModalWindow {
      public void Setup(SkillDM talentOrPower)
      {
 
-          PsiRollPanelVC _panel = GetComponent<PsiRollPanelVC>();
+          PsiRollPanelVC panel = GetComponent<PsiRollPanelVC>();
 
           if(talentOrPower.type != SkillType.TALENT && talentOrPower.type != SkillType.POWER) {
                Log.Error("PsiRollModalWindow Setup() called with wrong type of skill");
           }
 
           if (talentOrPower.type == SkillType.POWER) {
-               _panel.Setup(talentOrPower.parent, powerToRoll: talentOrPower);
+               panel.Setup(talentOrPower.parent, powerToRoll: talentOrPower);
           } else {
-               _panel.Setup(talentToRoll: talentOrPower);
+               panel.Setup(talentToRoll: talentOrPower);
           }
      }
 }

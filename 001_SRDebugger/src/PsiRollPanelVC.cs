@@ -96,9 +96,9 @@ public class PsiRollPanelVC : UpdatableVC
           List<string> powerNames = new List<string>();
           // Add Defalt talent = 0
           powerNames.Add(undefinedPowerTitle);
-          foreach (SkillDM childeren in talent.children)
+          foreach (SkillDM child in talent.children)
           {
-               powerNames.Add(childeren.title);
+               powerNames.Add(child.title);
           }
           _powerChoice.ClearOptions();
           _powerChoice.AddOptions(powerNames);
