@@ -193,23 +193,23 @@ public class Log : MonoSingleton<Log>
 			while (logsPending.Count > 0)
 			{
 				// Only this loop removes messages, so the count checked above still holds here.
-				string m;
+				string message;
 				lock (logsPending)
-					m = logsPending.Dequeue();
+					message = logsPending.Dequeue();
 				
-				if (string.IsNullOrEmpty(m))
+				if (string.IsNullOrEmpty(message))
 				{
-					m = "empty string in logger queue";
+					message = "empty string in logger queue";
 				}
 				
-				if (m.Contains(quiet))
+				if (message.Contains(quiet))
 				{
-					m = m.Replace(quiet, "");
+					message = message.Replace(quiet, "");
 				}
 
 				// UTC time with hours unpadded, for example "9:05:03". WriteLine adds a second
 				// line ending after the explicit "\r\n".
-				string logLine = DateTime.UtcNow.ToString("H:mm:ss") + " " + m + "\r\n";
+				string logLine = DateTime.UtcNow.ToString("H:mm:ss") + " " + message + "\r\n";
 				
 				file.WriteLine(logLine);
 			}

@@ -17,9 +17,9 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
                 // instantiate the script if it doesn't exist in the scene
                 if (_instance == null)
                 {
-                    GameObject foo = new GameObject();
-                    _instance = foo.AddComponent<T>();
-                    foo.name = typeof(T).ToString();
+                    GameObject singletonObject = new GameObject();
+                    _instance = singletonObject.AddComponent<T>();
+                    singletonObject.name = typeof(T).ToString();
                 }
             }
             return _instance;

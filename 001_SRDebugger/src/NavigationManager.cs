@@ -126,7 +126,7 @@ public class NavigationManager : MonoBehaviour
     /// This runs for every scene load, on this manager that survives scene changes: "Loading"
     /// starts the delayed load, any other scene finishes the pending navigation through Setup.
     /// </summary>
-    private void OnLevelWasLoaded(int num)
+    private void OnLevelWasLoaded(int level)
     {
         if(UnityEngine.Application.loadedLevelName == "Loading")
         {
