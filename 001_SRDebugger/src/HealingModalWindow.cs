@@ -44,12 +44,12 @@ public class HealingModalWindow : ModalWindowInstant {
     private void CheckAttribute(Attr type, AttributeToggleVC toggle) {
         // For example toggle 7 against stored 5 heals 2, and toggle 3 against 5 injures 2; equal
         // values do nothing.
-        int value = toggle.RawValue - _dataModel.Character.FindAttribute(type).RawAttribute.Value;
-        if (value > 0) {
-            _dataModel.Character.FindAttribute(type).Heal(value);
+        int difference = toggle.RawValue - _dataModel.Character.FindAttribute(type).RawAttribute.Value;
+        if (difference > 0) {
+            _dataModel.Character.FindAttribute(type).Heal(difference);
             return;
-        } else if ( value < 0 ) {
-            _dataModel.Character.FindAttribute(type).ApplyInjury(Mathf.Abs(value));
+        } else if ( difference < 0 ) {
+            _dataModel.Character.FindAttribute(type).ApplyInjury(Mathf.Abs(difference));
         }
     }
 }

@@ -80,9 +80,9 @@ public class HealingWindow_FFD : MonoBehaviour
             currentValue = Mathf.Clamp(currentValue - 1, originalValue, max);
             display.text = currentValue.ToString();
         }
-        public void Load(com.torbelio.Traveller.DataModel.Attribute _a)
+        public void Load(com.torbelio.Traveller.DataModel.Attribute _attribute)
         {
-            if (_a == null)
+            if (_attribute == null)
             {
                 currentValue = 0;
                 max = 99;
@@ -90,10 +90,10 @@ public class HealingWindow_FFD : MonoBehaviour
                 display.text = currentValue.ToString();
             } else
             {
-                currentValue = _a.Value;
+                currentValue = _attribute.Value;
                 // The cap is the uninjured value, so healing cannot exceed full health.
-                max = _a.UninjuredValue;
-                originalValue = _a.Value;
+                max = _attribute.UninjuredValue;
+                originalValue = _attribute.Value;
                 display.text = currentValue.ToString();
             }
         }
