@@ -96,8 +96,8 @@ public class JournalVC : UpdatableVC
 		// The edit toggle can be used only from the list, where an entry can be selected.
 		EditEntryTgl.interactable = toListVisible;
 
-		float buttonF = toListVisible ? BUTTONS_POS_BOTTOM : BUTTONS_POS_TOP;
-		ButtonsRow.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, buttonF);
+		float buttonsY = toListVisible ? BUTTONS_POS_BOTTOM : BUTTONS_POS_TOP;
+		ButtonsRow.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, buttonsY);
 
 		AvatarView.gameObject.SetActive(toListVisible);
 		Debug.Log(to.ToString());

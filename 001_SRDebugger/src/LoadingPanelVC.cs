@@ -103,7 +103,7 @@ public class LoadingPanelVC : MonoBehaviour
     /// </summary>
     public void ShowPercentage(float percent, string label = null)
     {
-        var currentCulture = CultureInfo.InvariantCulture;
+        var invariantCulture = CultureInfo.InvariantCulture;
         // Values within 0.01 of zero show the plain "Loading..." text.
         if (Math.Abs(percent) < 0.01)
         {
@@ -113,7 +113,7 @@ public class LoadingPanelVC : MonoBehaviour
         {
             // Invariant culture keeps a dot as the decimal point. For example, 42.5 gives
             // "Loading:  42.5%".
-            _loadingLabel.text = "Loading: " + string.Format(" {0}%", percent.ToString("0.0", currentCulture));
+            _loadingLabel.text = "Loading: " + string.Format(" {0}%", percent.ToString("0.0", invariantCulture));
         }
 
         fillbar.fillAmount = percent/100;            
