@@ -72,19 +72,19 @@ public class SkillsListingVC : ListingBaseVC
         _skills = DataModel.Character.CategorySkills;
         // Children are gathered first and appended after the loop, because adding to _skills while
         // enumerating it would throw.
-        List<SkillDM> equipmentChildSkills = new List<SkillDM>();
-        foreach (SkillDM equipment in _skills)
+        List<SkillDM> childSkills = new List<SkillDM>();
+        foreach (SkillDM parentSkill in _skills)
         {
-            foreach (SkillDM rawEquipmentSkill in equipment.children)
+            foreach (SkillDM childSkill in parentSkill.children)
             {
-                equipmentChildSkills.Add(rawEquipmentSkill);
+                childSkills.Add(childSkill);
             }
         }
-        _skills.AddRange(equipmentChildSkills);
+        _skills.AddRange(childSkills);
 
         // Skills tied to a missing or disabled attribute are dropped. Soc and None skills are
         // always kept.
-        List<SkillDM> toDestroyLists = new List<SkillDM>();
+        List<SkillDM> skillsToRemove = new List<SkillDM>();
         foreach (SkillDM skill in _skills)
         {
             if (skill.attribute != Attr.Soc)
@@ -94,7 +94,7 @@ public class SkillsListingVC : ListingBaseVC
                 {
                     if (att == null || !att.IsEnabled)
                     {
-                        toDestroyLists.Add(skill);
+                        skillsToRemove.Add(skill);
                     }
                     else
                     {
@@ -112,9 +112,9 @@ public class SkillsListingVC : ListingBaseVC
             }
         }
         // Removal runs after the scan for the same enumeration reason as above.
-        foreach (SkillDM removingEquipmentSkill in toDestroyLists)
+        foreach (SkillDM skillToRemove in skillsToRemove)
         {
-            _skills.Remove(removingEquipmentSkill);
+            _skills.Remove(skillToRemove);
         }
 
         FilterAndSortSkills();
@@ -158,7 +158,7 @@ public class SkillsListingVC : ListingBaseVC
         // Cell `index` shows _skills[index*9 .. index*9+8]. The last cell may hold fewer than 9.
         for (int i = 0; i < 9; ++i)
         {
-            int dataIndex = i + (int)(index * 9);
+            int dataIndex = i + index * 9;
             if (dataIndex < _skills.Count)
             {
                 SkillDM skill = _skills[dataIndex];
