@@ -169,7 +169,7 @@ public class TableCellSwitcherVC : MonoBehaviour {
 		for (; colIndex < _currentToggles.Count; colIndex++) {
 			// Returns the first toggle whose start column is at or after the given column, or 0 if
 			// none is.
-			if(GetColumnIndexByToggleIndex((int)colIndex) >= (int)_cIndex) {
+			if(GetColumnIndexByToggleIndex((int)colIndex) >= _cIndex) {
 				return Mathf.Clamp((int)colIndex, 0, 999999);
 			}
 		}
@@ -178,7 +178,7 @@ public class TableCellSwitcherVC : MonoBehaviour {
 
 	public bool moreMenuThanToggles () {
 		float c_Count = (float)_table.DataSource.NumberOfSectionsForTable(_table);
-		float pages = (float)c_Count / _visibleColums;
+		float pages = c_Count / _visibleColums;
 
 		float prevPages = c_Count / ((float)(_currentToggles.Count - 1) * (pages / _currentToggles.Count) * _visibleColums);
 
