@@ -53,9 +53,9 @@ public class TermDM
         string events = string.Empty;
         for (int i = 0; i < Term.events.Count; i++)
         {
-            Event tre = Term.events[i];
+            Event termEvent = Term.events[i];
 
-            events += tre.ToString();
+            events += termEvent.ToString();
 
             if (i < Term.events.Count - 1)
             {
