@@ -253,7 +253,7 @@ namespace _scripts.data_source.data_models {
 
                 rawCharacter.HomeWorld = data;
             } else {
-                rawCharacter.HomeWorld = (World) newValue.world;
+                rawCharacter.HomeWorld = newValue.world;
             }
 
             OnModelUpdated();
@@ -349,9 +349,9 @@ namespace _scripts.data_source.data_models {
             if (attribute == null) {
                 var psi = new Attribute("Psi", 6);
                 psi.Generate();
-                var _attributes1 = rawCharacter.getAttributes().ToList();
-                _attributes1.Add(psi);
-                rawCharacter.setAttributes(_attributes1);
+                var rawAttributes = rawCharacter.getAttributes().ToList();
+                rawAttributes.Add(psi);
+                rawCharacter.setAttributes(rawAttributes);
                 attribute = new AttributeDM(psi, this);
                 attribute.SetDisabledValue(true);
                 _attributes.Add(attribute);
@@ -401,12 +401,12 @@ namespace _scripts.data_source.data_models {
             AttributeDM attributeDm = null;
 
             // A Soc request also matches the first attribute whose type comes after Soc and is
-            // below 11 in the enum. This lets a replacement social attribute stand in when Soc
+            // below Psi in the enum. This lets a replacement social attribute stand in when Soc
             // itself is absent. It returns null if none of them is present.
             if (attributeDm == null && type == Attr.Soc) {
                 Attr atr = Attr.Soc;
-                // Steps forward from Soc through the enum order; the bound of 11 ends the search.
-                while ((int) atr < 11 && attributeDm == null) {
+                // Steps forward from Soc through the enum order; Psi ends the search.
+                while (atr < Attr.Psi && attributeDm == null) {
                     attributeDm = _attributes.Find(attr => {
                         return attr.Type == atr;
                     });
@@ -446,19 +446,19 @@ namespace _scripts.data_source.data_models {
             }
 
             var cleanedItems = new List<EquipmentDM>();
-            foreach (var i in rawItems) {
-                if (i.rawData is UpgradableEquipment) {
-                    cleanedItems.Add(i);
+            foreach (var item in rawItems) {
+                if (item.rawData is UpgradableEquipment) {
+                    cleanedItems.Add(item);
                 } else {
-                    var copy = false;
-                    foreach (var d in cleanedItems) {
-                        if (d.rawData.Id == i.rawData.Id) {
-                            copy = true;
+                    var isCopy = false;
+                    foreach (var kept in cleanedItems) {
+                        if (kept.rawData.Id == item.rawData.Id) {
+                            isCopy = true;
                         }
                     }
 
-                    if (!copy) {
-                        cleanedItems.Add(i);
+                    if (!isCopy) {
+                        cleanedItems.Add(item);
                     }
                 }
             }
@@ -621,16 +621,14 @@ namespace _scripts.data_source.data_models {
         }
 
         public void OverwriteTerm(TermDM termData, string name, string assignment, string title, string rank, string outcomes, string events, string notes) {            
-            var dm = termData;
-            TermDM.UpdateTerm(dm.Term, dm.Term.term, name, assignment, title, rank, outcomes, events, notes);
+            TermDM.UpdateTerm(termData.Term, termData.Term.term, name, assignment, title, rank, outcomes, events, notes);
             Save();
         }
 
         public void RemoveTerm(TermDM termData) {
             _terms.Remove(termData);
 
-            var rawTermData = termData;
-            rawCharacter.CareerHistory.Remove(rawTermData.Term);
+            rawCharacter.CareerHistory.Remove(termData.Term);
             Save();
         }
 
@@ -657,8 +655,7 @@ namespace _scripts.data_source.data_models {
 
         public void RemoveContact(ContactDM contactData) {
             _contacts.Remove(contactData);
-            var rawContact = contactData;
-            rawCharacter.removeEntityIKnow(rawContact.Contact);
+            rawCharacter.removeEntityIKnow(contactData.Contact);
             Save();
         }
 
@@ -698,9 +695,9 @@ namespace _scripts.data_source.data_models {
         /// <summary>
         /// Notes skip the update notification and write at once, not after the delay.
         /// </summary>
-        public void OverwriteNotes(string str)
+        public void OverwriteNotes(string notes)
         {
-            rawCharacter.Notes = str;
+            rawCharacter.Notes = notes;
             _saveRequired      = true;
             SaveToDatamodel();
         }
