@@ -196,9 +196,9 @@ public class WeaponComponentsListPanel : UpdatableVC
         // actually, gun probably needs it's subcomponents too - post process
         invt.AddRange(Manager.Managed.Subcomponents());
 
-        var justAmmo1 = invt.Where(s => s is AmmoDM);
+        var justAmmo = invt.Where(s => s is AmmoDM);
         Debug.Log("INVENTORY: ");
-        foreach (EquipmentDM ammo in justAmmo1) {
+        foreach (EquipmentDM ammo in justAmmo) {
             Debug.Log(ammo.rawData.InstanceID + " [" + ammo.Name + "]");
         }
 

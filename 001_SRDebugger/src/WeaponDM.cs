@@ -125,9 +125,9 @@ public class WeaponDM : EquipmentDM
         bool ret = (RawWeapon as IMultishotRangedWeapon).Load(ammunition.RawAmmunition);
         if (!ret)
         {
-            var a = ammunition.RawAmmunition;
+            var rawAmmo = ammunition.RawAmmunition;
             Debug.LogFormat("GUN: allowable: {0}, id: {1}, instanceId: {2}, loaded: {3}", weapon.ConsumableTypeAllowed, weapon.Id, weapon.InstanceID, weapon.ConsumableLoaded != null);
-            Debug.LogFormat("AMMO: type: {0}, id: {1}, instanceId: {2}", a.ConsumableType, a.Id, a.InstanceID);
+            Debug.LogFormat("AMMO: type: {0}, id: {1}, instanceId: {2}", rawAmmo.ConsumableType, rawAmmo.Id, rawAmmo.InstanceID);
         }
         return ret;
     }
@@ -277,9 +277,9 @@ public class WeaponDM : EquipmentDM
         // to avoid dividing by zero.
         result.rangeMod = (before == 0) ? 0 : Mathf.RoundToInt((float)(weapon.RangeInMeters - before) / before * 100);
 
-        var partial = weapon.DamageModifier - beforeMod;
+        var modChange = weapon.DamageModifier - beforeMod;
         // Empty when the ammo leaves damage unchanged, else signed, as "+1".
-        result.damageMod = (partial == 0) ? "" : X_General.ToSignedString(partial);
+        result.damageMod = (modChange == 0) ? "" : X_General.ToSignedString(modChange);
         result.blastDmg = "";
         result.traits = ammunition.Traits;
 
