@@ -16,8 +16,8 @@ public class WorldProfileTabContentVC : TabContentVC
         // world.
         System.Action<ModalWindow> onWindowCreated = (window) =>
         {
-            WorldSelectionModalWindow _window = (WorldSelectionModalWindow)window;
-            _window.Setup((selected) =>
+            WorldSelectionModalWindow selectionWindow = (WorldSelectionModalWindow)window;
+            selectionWindow.Setup((selected) =>
             {
                 DataModel.Character.OverwriteHomeworld(selected);
             }, true);

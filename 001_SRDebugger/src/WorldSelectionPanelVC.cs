@@ -191,12 +191,12 @@ public class WorldSelectionPanelVC : UpdatableVC
         bool found = false;
         // Cache entries are matched by name, so ApplyTexture must name each texture after the
         // current sector.
-        foreach (Texture2D text in DataModel.Character.StoredSectors)
+        foreach (Texture2D storedSector in DataModel.Character.StoredSectors)
         {
-            if (text.name == DataModel.Character.CurrentSector)
+            if (storedSector.name == DataModel.Character.CurrentSector)
             {
                 found = true;
-                ApplyTexture(text);
+                ApplyTexture(storedSector);
 
                 _scrollRect.gameObject.SetActive(true);
             }
@@ -331,10 +331,10 @@ public class WorldSelectionPanelVC : UpdatableVC
     public List<World> WorldsInSector(string sectorName)
     {
         List<World> worlds = new List<World>();
-        foreach (World i in DataModel.DataManager.Worlds)
+        foreach (World world in DataModel.DataManager.Worlds)
         {
-            if (i.SectorName == sectorName)
-                worlds.Add(i);
+            if (world.SectorName == sectorName)
+                worlds.Add(world);
         }
         return worlds;
     }

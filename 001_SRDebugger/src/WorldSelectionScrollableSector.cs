@@ -57,10 +57,10 @@ public class WorldSelectionScrollableSector : UpdatableVC, IPointerClickHandler
         Point vector = new Point(42, 39);
         // Y is flipped because UI local space grows upward while the hex layout's pixel space
         // grows downward.
-        Point temp = new Point(localPoint.x, -localPoint.y);
+        Point clickPixel = new Point(localPoint.x, -localPoint.y);
         Layout lay = new Layout(Layout.flat, center, vector);
 
-        Hex hex = FractionalHex.HexRound(Layout.PixelToHex(lay, temp));
+        Hex hex = FractionalHex.HexRound(Layout.PixelToHex(lay, clickPixel));
         Point point = Layout.HexToPixel(lay, hex);
 
         _selection.gameObject.SetActive(true);
