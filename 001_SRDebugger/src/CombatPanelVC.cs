@@ -577,7 +577,6 @@ public class CombatPanelVC : UpdatableVC
         int injuredAttributes = DataModel.Character.CountInjuredAttributes(attrsToHeal);
 
         // Heal is enabled only when End, Str or Dex is injured and the character is conscious.
-        // "canHeal" holds that enabled condition.
         bool canHeal = injuredAttributes > 0 && DataModel.Character.States().Contains(com.torbelio.Traveller.DataModel.ManualHealthState.STATE_Conscious);
         _healBtn.SetDisabled(!canHeal);
     }
