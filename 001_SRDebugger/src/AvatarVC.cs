@@ -167,12 +167,12 @@ public class AvatarVC : UpdatableVC
             avatarMask.rectTransform.sizeDelta = SMALL_MASK;
     }
 
-    public RawImage get_imageAvatar()
+    public RawImage GetImageAvatar()
     {
         return this.imageAvatar;
     }
 
-    public RawImage get_modelAvatar()
+    public RawImage GetModelAvatar()
     {
         return this.modelAvatar;
     }
@@ -205,8 +205,8 @@ public class AvatarVC : UpdatableVC
         try
         {
             // Checks which avatar is currently active, then gets the bytes from the active RawImage texture.
-            RawImage imageAvatar = this.get_imageAvatar();
-            RawImage modelAvatar = this.get_modelAvatar();
+            RawImage imageAvatar = this.GetImageAvatar();
+            RawImage modelAvatar = this.GetModelAvatar();
             // A visible picture wins. Otherwise the model's render texture is read back.
             if (imageAvatar != null  && imageAvatar.gameObject.activeSelf)
             {

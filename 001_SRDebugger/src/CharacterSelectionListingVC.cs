@@ -301,7 +301,7 @@ public class CharacterSelectionListingVC : UpdatableVC, ITableDataSource
         }
     }
 
-    public void isCharExported(string path)
+    public void ExportCharacterTo(string path)
     {
         Utility.ExportCharacter(_characters[_selectedCharacterIndex.Value], path);
     }

@@ -285,8 +285,8 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 		{
 			try
 			{
-				var imageAvatar = _avatar.get_imageAvatar();
-				var modelAvatar = _avatar.get_modelAvatar();
+				var imageAvatar = _avatar.GetImageAvatar();
+				var modelAvatar = _avatar.GetModelAvatar();
 				if (imageAvatar != null && imageAvatar.gameObject.activeSelf)
 				{
 					jpgImage = ((Texture2D) imageAvatar.texture).EncodeToJPG();
@@ -351,7 +351,7 @@ public class CharacterSheetSelectionScreen : UnityEngine.MonoBehaviour
 		}, () => saveInProgress == false));
 	}
 	
-	public void isCharExported(string path) {
+	public void ExportCharacterTo(string path) {
 	}
 
 	

@@ -7,7 +7,7 @@ public class FFD_MasterLink : MonoBehaviour
     /// <summary>
     /// Static handle set in Awake. It points to the most recently awakened instance.
     /// </summary>
-    public static FFD_MasterLink i;
+    public static FFD_MasterLink Instance;
     public Canvas encyclopediaCanvas;
 
     public StoreScreen storeScreen;
@@ -19,7 +19,7 @@ public class FFD_MasterLink : MonoBehaviour
     
     private void Awake()
     {
-        i = this;
+        Instance = this;
         // The encyclopedia canvas starts hidden whatever its state in the scene.
         encyclopediaCanvas.gameObject.SetActive(false);
     }

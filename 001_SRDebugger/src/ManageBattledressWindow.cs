@@ -105,7 +105,7 @@ public class ManageBattledressWindow : ModalWindowInstant {
 			OnCloseBtn ();
 			// Screens update after the window closes, so any changes made here show up across the
 			// sheet.
-			FFD_MasterLink.i.UpdateAllScreens ();
+			FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 	}
 

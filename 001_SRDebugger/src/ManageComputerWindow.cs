@@ -102,7 +102,7 @@ public class ManageComputerWindow : ModalWindowInstant {
 		base.Awake ();
 		CloseBtn.onClick.AddListener (() => {
 			OnCloseBtn ();
-			FFD_MasterLink.i.UpdateAllScreens ();
+			FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 	}
 

@@ -103,7 +103,7 @@ public class ManageGenericWindow : ModalWindowInstant {
 		// item state.
 		CloseBtn.onClick.AddListener (() => {
 			OnCloseBtn ();
-			FFD_MasterLink.i.UpdateAllScreens ();
+			FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 	}
 

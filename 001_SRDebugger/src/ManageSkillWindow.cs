@@ -111,7 +111,7 @@ public class ManageSkillWindow : ModalWindowInstant {
 		Debug.Log("CloseSkills");
 		skillScreen.gameObject.SetActive(false);
 		_SkillResponseCallback?.Invoke(_skillProgram);
-		FFD_MasterLink.i.UpdateAllScreens ();
+		FFD_MasterLink.Instance.UpdateAllScreens ();
 		OnCloseBtn();
 	}
 
@@ -119,7 +119,7 @@ public class ManageSkillWindow : ModalWindowInstant {
 		base.Awake ();
 		CloseBtn.onClick.AddListener (() => {
 			OnCloseBtn ();
-			FFD_MasterLink.i.UpdateAllScreens ();
+			FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 	}
 

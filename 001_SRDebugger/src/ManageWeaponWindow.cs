@@ -253,7 +253,7 @@ public class ManageWeaponWindow : ModalWindowInstant {
 		base.Awake ();
 		CloseBtn.onClick.AddListener (() => {
 			OnCloseBtn ();
-			FFD_MasterLink.i.UpdateAllScreens ();
+			FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 		// Owner is set here in Awake, and Setup(EquipmentDM) depends on it.
 		Owner = Locator.L.Request (new ReqSharedDataModel ()).Character;

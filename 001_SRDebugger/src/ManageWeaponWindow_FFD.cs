@@ -33,7 +33,7 @@ public class ManageWeaponWindow_FFD : ModalWindowInstant {
 		base.Awake ();
 		_closeButton.onClick.AddListener (() => {
 			OnCloseBtn ();
-			if (FFD_MasterLink.i != null) FFD_MasterLink.i.UpdateAllScreens ();
+			if (FFD_MasterLink.Instance != null) FFD_MasterLink.Instance.UpdateAllScreens ();
 		});
 	}
 }

@@ -74,9 +74,9 @@ public class ModalWindow : MonoBehaviour
 
     public virtual void CloseWindow()
     {
-        if (FFD_MasterLink.i != null)
+        if (FFD_MasterLink.Instance != null)
         {
-            FFD_MasterLink.i.UpdateAllScreens();
+            FFD_MasterLink.Instance.UpdateAllScreens();
         }
 
         Debug.Log("closing window: " + this.Path());

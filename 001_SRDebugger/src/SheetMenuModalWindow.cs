@@ -55,10 +55,10 @@ public class SheetMenuModalWindow : ModalWindowInstant
         AddOption("Open Encyclopedia", () =>
         {
             // Search is given the current data manager before the canvas is shown.
-            FFD_MasterLink.i.encyclopediaCanvas.GetComponent<AutocompleteSearch>().Init(_dataModel.DataManager);
+            FFD_MasterLink.Instance.encyclopediaCanvas.GetComponent<AutocompleteSearch>().Init(_dataModel.DataManager);
 
             OnCloseBtn();
-            FFD_MasterLink.i.encyclopediaCanvas.gameObject.SetActive(true);
+            FFD_MasterLink.Instance.encyclopediaCanvas.gameObject.SetActive(true);
         });
 
             // On Android only the first four options are added; export, PDF, settings and store
@@ -74,7 +74,7 @@ public class SheetMenuModalWindow : ModalWindowInstant
             {
                 Log.Debug("EXPORTING CHARACTER");
                 CloseWindow();
-                FFD_MasterLink.i.characterSheetSelectionScreen.Show(_avatar, true);
+                FFD_MasterLink.Instance.characterSheetSelectionScreen.Show(_avatar, true);
             });
 
 
@@ -82,14 +82,14 @@ public class SheetMenuModalWindow : ModalWindowInstant
             {
                 this.OnCloseBtn();
 
-                FFD_MasterLink.i.graphicsSettingsController.Show();
+                FFD_MasterLink.Instance.graphicsSettingsController.Show();
 
             });
 
 
             AddOption("Store", () => {
                 this.OnCloseBtn();
-                FFD_MasterLink.i.storeScreen.Show();
+                FFD_MasterLink.Instance.storeScreen.Show();
             });
 
 
@@ -211,7 +211,7 @@ public class SheetMenuModalWindow : ModalWindowInstant
 
         // Only the first path picked is exported; cancelling does nothing.
         FileBrowser.ShowSaveDialog(
-        (paths) => { isCharExported(paths[0]); },
+        (paths) => { ExportCharacterTo(paths[0]); },
         () => { return; },
         false,
         false,
@@ -241,7 +241,7 @@ public class SheetMenuModalWindow : ModalWindowInstant
 
     }
 
-    public void isCharExported (string path)
+    public void ExportCharacterTo (string path)
     {
         Utility.ExportCharacter(_dataModel.Character.rawCharacter, path);
     }

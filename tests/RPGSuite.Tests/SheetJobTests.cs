@@ -61,7 +61,7 @@ namespace RPGSuite.Tests
             Do("click graphicsSettingsController/Close");
             Assert.DoesNotContain("graphicsSettingsController", Shown());
             MenuOption(8);
-            Assert.Equal(Vector3.zero, FFD_MasterLink.i.storeScreen.transform.localPosition);
+            Assert.Equal(Vector3.zero, FFD_MasterLink.Instance.storeScreen.transform.localPosition);
             Do("call StoreScreen.Hide");
 
             Character.OverwriteFinances(0, 0, 4321);
